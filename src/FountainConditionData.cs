@@ -1,0 +1,13 @@
+internal class FountainConditionData : BaseConditionData {
+	public FountainConditionData(Condition item, ConditionItemSaveData? savedData, LevelLibItem levelLib) : base(item, savedData, levelLib) {
+	}
+
+	public override void CountByType(int typeId) {
+		base.CountByType (typeId);
+		// Counts fountain events against the base target from the fields, with no listener
+		// notified.
+		if (typeId == ConditionDataType.FOUNTAIN && !IsDone) {
+    		currentCount++;
+		}
+	}
+}

@@ -1,0 +1,25 @@
+public class TimerBombConditionData : BaseConditionData
+{
+    private int _targetCount;
+
+    public TimerBombConditionData(Condition item, ConditionItemSaveData? savedData, LevelLibItem levelLib) :
+        base(item, savedData, levelLib)
+    {
+    }
+
+    public override void CountByType(int typeId)
+    {
+        if (typeId == 16)
+        {
+            if (!IsDone)
+            {
+                currentCount++;
+            }
+        }
+    }
+    
+    public override string GetName()
+    {
+        return "TimerBomb";
+    }
+}
