@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 
 namespace _GarmeRel.Scripts.Tutorial
 {
     /// <summary>
-    /// Tutorial lock of the UI: while restriction mode is on, only the buttons the tutorial step
-    /// named stay usable. Buttons listen to OnRestrictedModeChange and ask IsRestrictedButton.
+    /// Tutorial lock of the UI: while restriction mode is on, only the buttons the tutorial named
+    /// stay usable. Buttons listen to OnRestrictedModeChange and ask IsRestrictedButton.
     /// </summary>
     public class TutorialUILockController
     {
@@ -24,6 +25,7 @@ namespace _GarmeRel.Scripts.Tutorial
         public bool IsRestrictModeEnabled { get; private set; }
 
         private readonly List<BaseButton> _allowedButtons = new List<BaseButton>();
+        private readonly Dictionary<BaseButton, UnityAction> _unlockOnClick = new Dictionary<BaseButton, UnityAction>();
 
         /// <summary>
         /// True when the button is one the tutorial lets through.
@@ -34,19 +36,22 @@ namespace _GarmeRel.Scripts.Tutorial
         }
 
         /// <summary>
-        /// Turns restriction mode on with this button let through. A new step replaces the buttons
-        /// of the last one; keepOthers adds this button to them instead.
+        /// Turns restriction mode on with this button let through. Unless lockOtherUi is set, a
+        /// click on the button lifts the restriction; with it, the lock stays until
+        /// DisableRestrictionMode.
         /// </summary>
-        public void AddRestrictedButton(BaseButton button, bool keepOthers = false)
+        public void AddRestrictedButton(BaseButton button, bool lockOtherUi = false)
         {
-            if (!keepOthers)
-            {
-                _allowedButtons.Clear();
-            }
-
             if (!_allowedButtons.Contains(button))
             {
                 _allowedButtons.Add(button);
+            }
+
+            if (!lockOtherUi && !_unlockOnClick.ContainsKey(button))
+            {
+                UnityAction unlock = DisableRestrictionMode;
+                _unlockOnClick.Add(button, unlock);
+                button.AddListener(unlock);
             }
 
             IsRestrictModeEnabled = true;
@@ -55,7 +60,16 @@ namespace _GarmeRel.Scripts.Tutorial
 
         public void DisableRestrictionMode()
         {
+            foreach (KeyValuePair<BaseButton, UnityAction> pair in _unlockOnClick)
+            {
+                if (pair.Key != null)
+                {
+                    pair.Key.RemoveListener(pair.Value);
+                }
+            }
+            _unlockOnClick.Clear();
             _allowedButtons.Clear();
+
             IsRestrictModeEnabled = false;
             DispatchChange();
         }
