@@ -53,7 +53,7 @@ public class BaseButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandler,
 		}
 	}
 
-	void OnDestroy()
+	protected virtual void OnDestroy()
 	{
 		DetachTutorialLockListener();
 	}

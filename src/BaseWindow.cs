@@ -78,15 +78,15 @@ public class BaseWindow : MonoBehaviour
             return;
         }
 
+        WindowsManager.Instance.RemoveOpened(this);
+
         if (gameObject.activeInHierarchy)
         {
-            WindowsManager.Instance.RemoveOpened(this);
             CloseAnimation(OnCloseAnimDone);
         }
         else
         {
-            // An inactive window cannot play its close animation, so completion runs at once. In
-            // this path it stays in the opened list.
+            // An inactive window cannot play its close animation, so completion runs at once.
             OnCloseAnimDone();
         }
     }
@@ -101,6 +101,12 @@ public class BaseWindow : MonoBehaviour
         if (_animationStateEvent != null && !_animationStateEvent.statesEnterActions.ContainsKey("Idle"))
         {
             _animationStateEvent.statesEnterActions.Add("Idle", callback);
+        }
+        else if (_animationStateEvent == null)
+        {
+            // Without an animator there is no show animation: it is done after this frame, once the
+            // opener has subscribed to OnShowDone.
+            this.InvokeAfterWaitFrame(callback, 0);
         }
     }
 

@@ -276,7 +276,7 @@ public class DebugLogger : MonoBehaviour
 
 		// The extra log hook is attached only outside debug builds.
 		if (Debug.isDebugBuild == false)
-			Debug.OnLogMessage += OnLogMessageAdded;
+			Application.logMessageReceived += OnLogMessageAdded;
 	}
 
 	private void DetachLogListener()
@@ -284,10 +284,10 @@ public class DebugLogger : MonoBehaviour
 		Application.logMessageReceived -= HandleLog;
 
 		if (Debug.isDebugBuild == false)
-			Debug.OnLogMessage -= OnLogMessageAdded;
+			Application.logMessageReceived -= OnLogMessageAdded;
 	}
 
-	private void OnLogMessageAdded(string logMessage)
+	private void OnLogMessageAdded(string logMessage, string stackTrace, LogType type)
 	{
 		ProcessAddMessageLog(logMessage);
 	}

@@ -1,10 +1,7 @@
 using System;
-using _GarmeRel.Scripts.Debugging;
 using _GarmeRel.Scripts.Player;
-using Garmerel.Json;
 using Garmerel.Native.Crossplatform;
 using Garmerel.SocialPlatforms;
-using PFExtensions;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -270,12 +267,12 @@ public class LoadScene : MonoBehaviour
     {
         Debug.Log("<color=yellow> LoadScene: InitControllers -> started </color>");
         Main.Instance.houseProgressController.Init();
-        Main.Instance.houseImageController.Init(((Action) param[0]));
         Main.Instance.globalInputController.Init();
         Main.Instance.helperController.Init();
         ActionController.Instance.Init();
 
         _GarmeRel.Scripts.Player.Player.Instance.PrepareControllers();
+        Main.Instance.houseImageController.Init(((Action) param[0]));
     }
 
     private void FinalizeInitialization(object[] param)
@@ -302,7 +299,7 @@ public class LoadScene : MonoBehaviour
 
         Action<string, PurchaseResult> onPurchase = (storeId, result) =>
         {
-            if (result != PurchaseResult.PASSED)
+            if (result != PurchaseResult.success)
                 return;
             Product product = IAPManager.Instance.storeController.products.WithStoreSpecificID(storeId);
             if (product == null)

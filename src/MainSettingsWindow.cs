@@ -1,6 +1,6 @@
 using System;
-using LocaleLibrary;
-using LocaleLibrary.UILocale;
+using static LocaleLibrary;
+using static LocaleLibrary.UILocale;
 using Garmerel.Native.Crossplatform;
 using UnityEngine;
 using UnityEngine.UI;

@@ -57,8 +57,9 @@ public class PlayButton : BaseRoundButton
 		}
 	}
 
-	private void OnDestroy()
+	protected override void OnDestroy()
 	{
+		base.OnDestroy();
 		RemoveListener(DispatchClick);
 		if (WindowsManager.Instance != null)
 		{

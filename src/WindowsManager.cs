@@ -6,7 +6,6 @@ using LeTai.Asset.TranslucentImage;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 using _GarmeRel.Scripts.Player.Instadesign.Battles;
-using LocaleLibrary.UILocale.AlertsLocale;
 using UI;
 
 /// <summary>
@@ -129,7 +128,7 @@ public class WindowsManager : MonoBehaviour
             return null;
         }
         
-        var window = Instantiate(prefab);
+        var window = Instantiate<Transform>(prefab);
         window.localPosition = Vector3.zero;
         window.localScale = Vector3.one;
         window.gameObject.SetActive(false);

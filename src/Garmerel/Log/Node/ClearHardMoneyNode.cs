@@ -6,7 +6,7 @@ namespace Garmerel.Log.Node {
 			base.OnClick ();
 
 			// Passes 0 without the true flag that the Inc and Dec nodes pass.
-			Main.Instance.player.ChangeHardForDebug (0);
+			Main.Instance.player.ChangeHardForDebug (0, false);
 		}
 	}
 }

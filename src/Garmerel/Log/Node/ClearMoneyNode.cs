@@ -6,8 +6,8 @@ namespace Garmerel.Log.Node {
 			base.OnClick ();
 
 			// Clears both currencies, soft then hard, each with 0 and no flag.
-			Main.Instance.player.ChangeSoftForDebug (0);
-			Main.Instance.player.ChangeHardForDebug (0);
+			Main.Instance.player.ChangeSoftForDebug (0, false);
+			Main.Instance.player.ChangeHardForDebug (0, false);
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace Garmerel.Log.Node {
 			base.OnClick ();
 
 			// Passes 0 without the true flag used by the 20-step nodes.
-			Main.Instance.player.ChangeSoftForDebug (0);
+			Main.Instance.player.ChangeSoftForDebug (0, false);
 		}
 	}
 }

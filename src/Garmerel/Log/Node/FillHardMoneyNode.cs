@@ -6,7 +6,7 @@ namespace Garmerel.Log.Node {
 			base.OnClick ();
 
 			// Passes 10000000 without the true flag, as the Clear nodes pass 0.
-			Main.Instance.player.ChangeHardForDebug (10000000);
+			Main.Instance.player.ChangeHardForDebug (10000000, false);
 		}
 	}
 }

@@ -6,8 +6,8 @@ namespace Garmerel.Log.Node {
 			base.OnClick ();
 
 			// Fills soft then hard with the same 10000000 value as the single-currency nodes.
-			Main.Instance.player.ChangeSoftForDebug (10000000);
-			Main.Instance.player.ChangeHardForDebug (10000000);
+			Main.Instance.player.ChangeSoftForDebug (10000000, false);
+			Main.Instance.player.ChangeHardForDebug (10000000, false);
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace Garmerel.Log.Node {
 			base.OnClick ();
 
 			// Same 10000000 value and call form as FillHardMoneyNode, for soft currency.
-			Main.Instance.player.ChangeSoftForDebug (10000000);
+			Main.Instance.player.ChangeSoftForDebug (10000000, false);
 		}
 	}
 }
