@@ -1,0 +1,13 @@
+// Stand-in for UnityEngine.Serialization.FormerlySerializedAsAttribute (Unity engine): an editor
+// field-rename marker; it does nothing here.
+using System;
+
+namespace UnityEngine.Serialization
+{
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+	public class FormerlySerializedAsAttribute : Attribute
+	{
+		public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
+		public string oldName { get; }
+	}
+}
