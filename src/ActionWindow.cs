@@ -13,6 +13,7 @@ public class ActionWindow : BaseWindow
 	[SerializeField] private Text _priceTF;
 	[SerializeField] private Text _timerTF;
 	[SerializeField] private Button _purchaseBtn;
+	[SerializeField] private Text _purchaseBtnText;
 	[SerializeField] private BaseButton _closeBtn;
 
 	private BankLibItem _item;
@@ -25,7 +26,7 @@ public class ActionWindow : BaseWindow
 
 		LocaleLibrary.UILocale.ActionLocale locale = Localization.Instance.locale.UI.action;
 		_title.text = locale.panel;
-		_purchaseBtn.GetComponentInChildren<Text>().text = locale.purchase;
+		_purchaseBtnText.text = locale.purchase;
 		_description.text = _item.description;
 		_amountTF.text = _item.amount.ToString();
 		_priceTF.text = _item.price.ToString();

@@ -11,7 +11,9 @@ public class AlertWindow : BaseWindow
 	[SerializeField] private Text _title;
 	[SerializeField] private Text _description;
 	[SerializeField] private Button _okBtn;
+	[SerializeField] private Text _okBtnText;
 	[SerializeField] private Button _cancelBtn;
+	[SerializeField] private Text _cancelBtnText;
 	[SerializeField] private BaseButton _closeBtn;
 
 	private Action<bool> _onDone;
@@ -30,8 +32,8 @@ public class AlertWindow : BaseWindow
 		OnCloseDone += DispatchDone;
 
 		LocaleLibrary.UILocale.AlertsLocale alerts = Localization.Instance.locale.UI.alerts;
-		_okBtn.GetComponentInChildren<Text>().text = alerts.ok;
-		_cancelBtn.GetComponentInChildren<Text>().text = alerts.cancel;
+		_okBtnText.text = alerts.ok;
+		_cancelBtnText.text = alerts.cancel;
 
 		_okBtn.onClick.AddListener(() =>
 		{

@@ -11,6 +11,7 @@ public class AllStarsWindow : BaseWindow
 	[SerializeField] private Text _description;
 	[SerializeField] private Text _result;
 	[SerializeField] private Button _okBtn;
+	[SerializeField] private Text _okBtnText;
 
 	/// <summary>
 	/// options[0]: Action run after closing, may be null.
@@ -32,7 +33,7 @@ public class AllStarsWindow : BaseWindow
 		HouseLibItem house = HouseLibrary.Instance.GetItem(Main.Instance.player.GetHouse().id);
 		_result.text = locale.result + " " + Main.Instance.player.GetSoftNetWorth() + "/" + house.stars;
 
-		_okBtn.GetComponentInChildren<Text>().text = Localization.Instance.locale.UI.alerts.ok;
+		_okBtnText.text = Localization.Instance.locale.UI.alerts.ok;
 		_okBtn.onClick.AddListener(Close);
 	}
 }

@@ -16,6 +16,7 @@ public class BoardAlertWindow : BaseWindow
 	[SerializeField] private Text _title;
 	[SerializeField] private Text _description;
 	[SerializeField] private Button _okBtn;
+	[SerializeField] private Text _okBtnText;
 	[SerializeField] private BaseButton _closeBtn;
 
 	/// <summary>
@@ -26,21 +27,20 @@ public class BoardAlertWindow : BaseWindow
 		base.Load();
 
 		LocaleLibrary.UILocale locale = Localization.Instance.locale.UI;
-		Text okText = _okBtn.GetComponentInChildren<Text>();
 
 		switch ((Type)options[0])
 		{
 			case Type.Facebook:
 				_title.text = locale.settings.login.title;
 				_description.text = locale.instadesign.autorizeTitle;
-				okText.text = locale.settings.login.button;
+				_okBtnText.text = locale.settings.login.button;
 				_okBtn.onClick.AddListener(() => FacebookManager.Instance.LogInWithPublishPermissions(Close, Close));
 				break;
 
 			default:
 				_title.text = locale.alerts.soon.title;
 				_description.text = locale.alerts.soon.description;
-				okText.text = locale.alerts.ok;
+				_okBtnText.text = locale.alerts.ok;
 				_okBtn.onClick.AddListener(Close);
 				break;
 		}

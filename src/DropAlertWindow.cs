@@ -12,6 +12,7 @@ public class DropAlertWindow : BaseWindow
 	[SerializeField] private Text _softCount;
 	[SerializeField] private Text _hardCount;
 	[SerializeField] private Button _takeBtn;
+	[SerializeField] private Text _takeBtnText;
 
 	/// <summary>
 	/// options: Drops, Action run after closing (may be null).
@@ -30,7 +31,7 @@ public class DropAlertWindow : BaseWindow
 		LocaleLibrary.UILocale.AlertsLocale.DropLocale locale = Localization.Instance.locale.UI.alerts.drop;
 		_title.text = locale.title;
 		_description.text = locale.description;
-		_takeBtn.GetComponentInChildren<Text>().text = locale.take;
+		_takeBtnText.text = locale.take;
 
 		_softCount.text = drops.currency.soft.ToString();
 		_softCount.gameObject.SetActive(drops.currency.soft > 0);

@@ -11,6 +11,7 @@ public class HouseEndWindow : BaseWindow
 	[SerializeField] private Text _text;
 	[SerializeField] private Text _hardCount;
 	[SerializeField] private Button _takeBtn;
+	[SerializeField] private Text _takeBtnText;
 
 	/// <summary>
 	/// options: hard coins dropped (int), Action run after closing (may be null).
@@ -29,7 +30,7 @@ public class HouseEndWindow : BaseWindow
 		LocaleLibrary.UILocale.DesignLocale.FinishRewardLocale locale = Localization.Instance.locale.UI.design.finishReward;
 		_title.text = locale.title;
 		_text.text = locale.text;
-		_takeBtn.GetComponentInChildren<Text>().text = locale.button;
+		_takeBtnText.text = locale.button;
 
 		_hardCount.text = hardDropCount.ToString();
 		_hardCount.gameObject.SetActive(hardDropCount > 0);

@@ -10,6 +10,7 @@ public class HouseStartWindow : BaseWindow
 	[SerializeField] private Text _title;
 	[SerializeField] private Text _description;
 	[SerializeField] private Button _startBtn;
+	[SerializeField] private Text _startBtnText;
 
 	/// <summary>
 	/// options[0]: Action run after closing, may be null.
@@ -27,7 +28,7 @@ public class HouseStartWindow : BaseWindow
 		LocaleLibrary.UILocale.DesignLocale.StartLocale locale = Localization.Instance.locale.UI.design.start;
 		_title.text = locale.title;
 		_description.text = locale.description;
-		_startBtn.GetComponentInChildren<Text>().text = locale.button;
+		_startBtnText.text = locale.button;
 
 		_startBtn.onClick.AddListener(Close);
 	}

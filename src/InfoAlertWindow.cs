@@ -11,6 +11,7 @@ public class InfoAlertWindow : BaseWindow
 	[SerializeField] private Text _title;
 	[SerializeField] private Text _description;
 	[SerializeField] private Button _okBtn;
+	[SerializeField] private Text _okBtnText;
 	[SerializeField] private BaseButton _closeBtn;
 
 	/// <summary>
@@ -31,7 +32,7 @@ public class InfoAlertWindow : BaseWindow
 
 		_title.text = (string)options[3];
 		_description.text = (string)options[4];
-		_okBtn.GetComponentInChildren<Text>().text = (string)options[5];
+		_okBtnText.text = (string)options[5];
 
 		_okBtn.onClick.AddListener(() =>
 		{

@@ -10,6 +10,7 @@ public class InternetAlertWindow : BaseWindow
 	[SerializeField] private Text _title;
 	[SerializeField] private Text _description;
 	[SerializeField] private Button _okBtn;
+	[SerializeField] private Text _okBtnText;
 	[SerializeField] private BaseButton _closeBtn;
 
 	/// <summary>
@@ -28,7 +29,7 @@ public class InternetAlertWindow : BaseWindow
 		LocaleLibrary.UILocale.AlertsLocale alerts = Localization.Instance.locale.UI.alerts;
 		_title.text = alerts.internetProblems.title;
 		_description.text = alerts.internetProblems.onLoadDescription;
-		_okBtn.GetComponentInChildren<Text>().text = alerts.ok;
+		_okBtnText.text = alerts.ok;
 
 		_okBtn.onClick.AddListener(Close);
 		_closeBtn.AddListener(Close);

@@ -14,8 +14,10 @@ public class LevelCompleteWindow : BaseWindow
 	[SerializeField] private RectTransform _bonusParent;
 	[SerializeField] private LevelStarWindowItem _starPrefab;
 	[SerializeField] private Button _okBtn;
+	[SerializeField] private Text _okBtnText;
 
 	private readonly LevelWindowStarItemHelper _stars = new LevelWindowStarItemHelper();
+	private bool _starsShown;
 
 	/// <summary>
 	/// options: reward stars (int), bonus stars (int), Action run after closing (may be null).
@@ -34,7 +36,7 @@ public class LevelCompleteWindow : BaseWindow
 		_title.text = locale.win.title;
 		_rewardTF.text = locale.reward;
 		_bonusTF.text = locale.bonus;
-		_okBtn.GetComponentInChildren<Text>().text = Localization.Instance.locale.UI.alerts.ok;
+		_okBtnText.text = Localization.Instance.locale.UI.alerts.ok;
 
 		_stars.Init(_rewardParent, _bonusParent, _rewardTF, _bonusTF);
 		_stars.LoadItems((int)options[0], (int)options[1], _starPrefab);
@@ -44,21 +46,25 @@ public class LevelCompleteWindow : BaseWindow
 
 	protected override void OnShowAnimDone()
 	{
-		_stars.ShowItems(this);
+		if (!_starsShown)
+		{
+			_starsShown = true;
+			_stars.ShowItems(this);
+		}
 		base.OnShowAnimDone();
 	}
 
+	/// <summary>
+	/// The stars hide, and their show routine stops, as the window starts to close.
+	/// </summary>
 	public override void Close()
 	{
-		_stars.HideItems();
-		base.Close();
-	}
-
-	private void OnDestroy()
-	{
-		if (_stars.GetShowRoutine() != null)
+		if (_starsShown)
 		{
+			_starsShown = false;
+			_stars.HideItems();
 			_stars.Clear();
 		}
+		base.Close();
 	}
 }

@@ -11,6 +11,7 @@ public class LevelFailWindow : BaseWindow
 	[SerializeField] private Text _conditionsTF;
 	[SerializeField] private Text _progressTF;
 	[SerializeField] private Button _okBtn;
+	[SerializeField] private Text _okBtnText;
 
 	/// <summary>
 	/// options: the LevelData that failed, Action run after closing (may be null).
@@ -30,7 +31,7 @@ public class LevelFailWindow : BaseWindow
 		_title.text = locale.fail.title;
 		_conditionsTF.text = locale.conditions;
 		_progressTF.text = Mathf.RoundToInt(level.conditionManager.CompletePercentage * 100f) + "%";
-		_okBtn.GetComponentInChildren<Text>().text = Localization.Instance.locale.UI.alerts.ok;
+		_okBtnText.text = Localization.Instance.locale.UI.alerts.ok;
 
 		_okBtn.onClick.AddListener(Close);
 	}

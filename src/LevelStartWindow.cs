@@ -18,6 +18,7 @@ public class LevelStartWindow : BaseWindow
 	[SerializeField] private Button _playBtn;
 
 	private readonly LevelWindowStarItemHelper _stars = new LevelWindowStarItemHelper();
+	private bool _starsShown;
 
 	/// <summary>
 	/// options: reward stars (int), bonus stars (int).
@@ -41,21 +42,25 @@ public class LevelStartWindow : BaseWindow
 
 	protected override void OnShowAnimDone()
 	{
-		_stars.ShowItems(this);
+		if (!_starsShown)
+		{
+			_starsShown = true;
+			_stars.ShowItems(this);
+		}
 		base.OnShowAnimDone();
 	}
 
+	/// <summary>
+	/// The stars hide, and their show routine stops, as the window starts to close.
+	/// </summary>
 	public override void Close()
 	{
-		_stars.HideItems();
-		base.Close();
-	}
-
-	private void OnDestroy()
-	{
-		if (_stars.GetShowRoutine() != null)
+		if (_starsShown)
 		{
+			_starsShown = false;
+			_stars.HideItems();
 			_stars.Clear();
 		}
+		base.Close();
 	}
 }
