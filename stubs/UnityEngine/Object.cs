@@ -121,7 +121,12 @@ namespace UnityEngine
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (!go) return;
-			SceneManagement.SceneManager.MoveToDontDestroyOnLoad(go.transform.root.gameObject);
+			if (go.transform.parent != null)
+			{
+				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+				return;
+			}
+			SceneManagement.SceneManager.MoveToDontDestroyOnLoad(go);
 		}
 
 		// ---- Find ----

@@ -228,7 +228,8 @@ namespace UnityEngine
 
 	public sealed class Sprite : Object
 	{
-		private Sprite() { }
+		// A sprite without a texture: a blank placeholder.
+		public Sprite() { }
 
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
 
