@@ -21,12 +21,7 @@ namespace UnityEngine
 
 		public int fullPathHash { get; }
 		public int shortNameHash { get; }
-		public int nameHash => fullPathHash;
-		public int tagHash => 0;
 		public float length => 0f;
-		public float normalizedTime => 1f;
-		public float speed => 1f;
-		public bool loop => false;
 
 		public bool IsName(string name) => m_Name != null && (name == m_Name || name == "Base Layer." + m_Name);
 
@@ -44,7 +39,6 @@ namespace UnityEngine
 
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
-		public bool applyRootMotion { get; set; }
 
 		public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
 		public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
@@ -82,10 +76,8 @@ namespace UnityEngine
 	public abstract class StateMachineBehaviour : ScriptableObject
 	{
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, Animations.AnimatorControllerPlayable controller) { }
-		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, Animations.AnimatorControllerPlayable controller) { }
 		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex, Animations.AnimatorControllerPlayable controller) { }
 	}
 }

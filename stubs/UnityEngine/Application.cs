@@ -40,20 +40,13 @@ namespace UnityEngine
 		public static RuntimePlatform platform => EngineLoop.Platform;
 		public static string version => EngineLoop.Version;
 		public static string identifier => EngineLoop.Identifier;
-		public static string productName => EngineLoop.Identifier;
 		public static SystemLanguage systemLanguage => EngineLoop.SystemLanguage;
 		public static NetworkReachability internetReachability => EngineLoop.InternetReachability;
 		public static bool isPlaying => true;
-		public static bool isEditor => EngineLoop.Platform == RuntimePlatform.WindowsEditor
-			|| EngineLoop.Platform == RuntimePlatform.OSXEditor || EngineLoop.Platform == RuntimePlatform.LinuxEditor;
-		public static bool isMobilePlatform => EngineLoop.Platform == RuntimePlatform.Android || EngineLoop.Platform == RuntimePlatform.IPhonePlayer;
 		public static int targetFrameRate { get; set; } = -1;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-		public static bool runInBackground { get; set; }
 
 		public static void Quit() => EngineLoop.QuitRequested = true;
-
-		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
 
 		private static string EnsureFolder(string path)
 		{
@@ -74,8 +67,6 @@ namespace UnityEngine
 		public static int height => EngineLoop.ScreenHeight;
 		public static float dpi => EngineLoop.ScreenDpi;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static Rect safeArea => new Rect(0f, 0f, width, height);
 	}
 
 	public static class SleepTimeout
@@ -84,13 +75,9 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-	public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
 	public static class SystemInfo
 	{
 		public static string deviceModel => "StandIn";
-		public static string deviceName => Environment.MachineName;
-		public static string deviceUniqueIdentifier => Environment.MachineName;
 		public static string operatingSystem => Environment.OSVersion.ToString();
 		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
 		public static string graphicsDeviceVersion => "None (stand-in)";

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AsyncOperation and ResourceRequest (Unity engine): an operation that
+// Stand-in for UnityEngine.AsyncOperation (Unity engine): an operation that
 // EngineLoop polls once per frame until it is done; coroutines can yield it.
 using System;
 
@@ -40,12 +40,5 @@ namespace UnityEngine
 			isDone = true;
 			m_Completed?.Invoke(this);
 		}
-	}
-
-	public class ResourceRequest : AsyncOperation
-	{
-		internal ResourceRequest(Object asset) : base(op => true) { this.asset = asset; }
-
-		public Object asset { get; }
 	}
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
-		public float pitch { get; set; } = 1f;
 		public bool mute { get; set; }
 		public bool loop { get; set; }
 		public bool playOnAwake { get; set; } = true;
@@ -44,10 +43,6 @@ namespace UnityEngine
 		}
 
 		public void Stop() => m_Playing = false;
-
-		public void Pause() => m_Playing = false;
-
-		public void UnPause() => m_Playing = clip != null;
 
 		public void PlayOneShot(AudioClip clip) { }
 

@@ -5,21 +5,16 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		public float fieldOfView { get; set; } = 60f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
 		public bool allowHDR { get; set; }
 		public bool allowMSAA { get; set; }
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -32,8 +27,6 @@ namespace UnityEngine
 
 		public static Camera[] allCameras =>
 			Object.FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).OrderBy(c => c.depth).ToArray();
-
-		public static int allCamerasCount => allCameras.Length;
 
 		internal static void ResetStandIn() { }
 
@@ -75,12 +68,6 @@ namespace UnityEngine
 
 		public Vector3 ScreenToWorldPoint(Vector3 position) =>
 			ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z));
-
-		public Vector3 ScreenToViewportPoint(Vector3 position) =>
-			new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
-
-		public Vector3 ViewportToScreenPoint(Vector3 position) =>
-			new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
 
 		public Ray ViewportPointToRay(Vector3 position)
 		{

@@ -19,12 +19,7 @@ namespace UnityEngine
 		public static Color green => new Color(0f, 1f, 0f, 1f);
 		public static Color blue => new Color(0f, 0f, 1f, 1f);
 		public static Color white => new Color(1f, 1f, 1f, 1f);
-		public static Color black => new Color(0f, 0f, 0f, 1f);
 		public static Color yellow => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
-		public static Color cyan => new Color(0f, 1f, 1f, 1f);
-		public static Color magenta => new Color(1f, 0f, 1f, 1f);
-		public static Color gray => new Color(0.5f, 0.5f, 0.5f, 1f);
-		public static Color grey => gray;
 		public static Color clear => new Color(0f, 0f, 0f, 0f);
 
 		public static Color Lerp(Color a, Color b, float t)
@@ -35,17 +30,10 @@ namespace UnityEngine
 		public static Color LerpUnclamped(Color a, Color b, float t) =>
 			new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 
-		public static Color operator +(Color a, Color b) => new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a);
-		public static Color operator -(Color a, Color b) => new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
-		public static Color operator *(Color a, Color b) => new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
 		public static Color operator *(Color a, float b) => new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-		public static Color operator *(float b, Color a) => new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-		public static Color operator /(Color a, float b) => new Color(a.r / b, a.g / b, a.b / b, a.a / b);
 		public static bool operator ==(Color lhs, Color rhs) =>
 			Math.Abs(lhs.r - rhs.r) < 1E-05f && Math.Abs(lhs.g - rhs.g) < 1E-05f && Math.Abs(lhs.b - rhs.b) < 1E-05f && Math.Abs(lhs.a - rhs.a) < 1E-05f;
 		public static bool operator !=(Color lhs, Color rhs) => !(lhs == rhs);
-		public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-		public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
 
 		public bool Equals(Color other) => r == other.r && g == other.g && b == other.b && a == other.a;
 		public override bool Equals(object other) => other is Color c && Equals(c);
@@ -76,15 +64,15 @@ namespace UnityEngine
 		private static readonly System.Collections.Generic.Dictionary<string, Color> Named =
 			new System.Collections.Generic.Dictionary<string, Color>(StringComparer.OrdinalIgnoreCase)
 			{
-				{ "red", Color.red }, { "cyan", Color.cyan }, { "blue", Color.blue }, { "darkblue", new Color(0f, 0f, 160f / 255f) },
+				{ "red", Color.red }, { "cyan", new Color(0f, 1f, 1f) }, { "blue", Color.blue }, { "darkblue", new Color(0f, 0f, 160f / 255f) },
 				{ "lightblue", new Color(173f / 255f, 216f / 255f, 230f / 255f) }, { "purple", new Color(128f / 255f, 0f, 128f / 255f) },
-				{ "yellow", new Color(1f, 1f, 0f) }, { "lime", new Color(0f, 1f, 0f) }, { "fuchsia", Color.magenta },
+				{ "yellow", new Color(1f, 1f, 0f) }, { "lime", new Color(0f, 1f, 0f) }, { "fuchsia", new Color(1f, 0f, 1f) },
 				{ "white", Color.white }, { "silver", new Color(192f / 255f, 192f / 255f, 192f / 255f) },
-				{ "grey", new Color(128f / 255f, 128f / 255f, 128f / 255f) }, { "black", Color.black },
+				{ "grey", new Color(128f / 255f, 128f / 255f, 128f / 255f) }, { "black", new Color(0f, 0f, 0f) },
 				{ "orange", new Color(1f, 165f / 255f, 0f) }, { "brown", new Color(165f / 255f, 42f / 255f, 42f / 255f) },
 				{ "maroon", new Color(128f / 255f, 0f, 0f) }, { "green", new Color(0f, 128f / 255f, 0f) },
 				{ "olive", new Color(128f / 255f, 128f / 255f, 0f) }, { "navy", new Color(0f, 0f, 128f / 255f) },
-				{ "teal", new Color(0f, 128f / 255f, 128f / 255f) }, { "aqua", Color.cyan }, { "magenta", Color.magenta },
+				{ "teal", new Color(0f, 128f / 255f, 128f / 255f) }, { "aqua", new Color(0f, 1f, 1f) }, { "magenta", new Color(1f, 0f, 1f) },
 			};
 
 		// Accepts "#RGB", "#RGBA", "#RRGGBB", "#RRGGBBAA" and the html colour names Unity knows.
@@ -115,18 +103,6 @@ namespace UnityEngine
 				return true;
 			}
 			return false;
-		}
-
-		public static string ToHtmlStringRGB(Color color)
-		{
-			Color32 c = color;
-			return string.Format("{0:X2}{1:X2}{2:X2}", c.r, c.g, c.b);
-		}
-
-		public static string ToHtmlStringRGBA(Color color)
-		{
-			Color32 c = color;
-			return string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", c.r, c.g, c.b, c.a);
 		}
 	}
 }

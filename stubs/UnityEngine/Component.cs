@@ -30,11 +30,8 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => m_GameObject.GetComponent<T>();
 		public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-		public Component GetComponent(string type) => m_GameObject.GetComponent(type);
-		public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
 		public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
 		public Component[] GetComponents(Type type) => m_GameObject.GetComponents(type);
-		public void GetComponents<T>(List<T> results) => m_GameObject.GetComponents(results);
 		public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
 		public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
 		public Component GetComponentInChildren(Type type) => m_GameObject.GetComponentInChildren(type);
@@ -44,11 +41,8 @@ namespace UnityEngine
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_GameObject.GetComponentsInChildren(type, includeInactive);
 		public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
 		public Component GetComponentInParent(Type type) => m_GameObject.GetComponentInParent(type);
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
 		public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
-		public void BroadcastMessage(string methodName) => m_GameObject.BroadcastMessage(methodName);
-		public void BroadcastMessage(string methodName, object value) => m_GameObject.BroadcastMessage(methodName, value);
 	}
 
 	public class Behaviour : Component

@@ -37,10 +37,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	// In Unity a CustomYieldInstruction is an enumerator that keeps the coroutine waiting while keepWaiting.
 	public abstract class CustomYieldInstruction : IEnumerator
 	{

@@ -23,16 +23,6 @@ namespace UnityEngine
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
 		public static void LogException(Exception exception, Object context) => LogException(exception);
 
-		public static void Assert(bool condition)
-		{
-			if (!condition) Write(LogType.Assert, "Assertion failed");
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition) Write(LogType.Assert, message);
-		}
-
 		private static void Write(LogType type, object message, string stackTrace = null)
 		{
 			string text = message is null ? "Null" : message.ToString();

@@ -37,7 +37,6 @@ namespace UnityEngine
 		public Transform transform => m_Transform;
 		public GameObject gameObject => this;
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 
 		public string tag
 		{
@@ -111,28 +110,9 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-				if (c && c.GetType().Name == type) return c;
-			return null;
-		}
-
-		public bool TryGetComponent<T>(out T component)
-		{
-			component = GetComponent<T>();
-			return component != null;
-		}
-
 		public T[] GetComponents<T>() => m_Components.Where(c => c && c is T).Cast<T>().ToArray();
 
 		public Component[] GetComponents(Type type) => m_Components.Where(c => c && type.IsInstanceOfType(c)).ToArray();
-
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponents<T>());
-		}
 
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
@@ -186,31 +166,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			var result = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy) continue;
-				result.AddRange(t.m_GameObject.GetComponents<T>());
-			}
-			return result.ToArray();
-		}
-
 		public void SendMessage(string methodName) => SendMessage(methodName, null);
 
 		public void SendMessage(string methodName, object value)
 		{
 			foreach (Component c in m_Components.ToArray())
 				if (c is MonoBehaviour mb && mb) EngineLoop.SendMessageTo(mb, methodName, value);
-		}
-
-		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null);
-
-		public void BroadcastMessage(string methodName, object value)
-		{
-			foreach (GameObject go in m_Transform.SelfAndDescendants().ToList())
-				if (go.activeInHierarchy) go.SendMessage(methodName, value);
 		}
 
 		// ---- find ----
@@ -238,14 +199,11 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
 		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 
 		public static GameObject[] FindGameObjectsWithTag(string tag) =>
 			EngineLoop.LiveGameObjects().Where(go => go.m_Tag == tag && go.activeInHierarchy).ToArray();
 	}
-
 
 	public class MissingReferenceException : Exception
 	{

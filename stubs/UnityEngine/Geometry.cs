@@ -31,8 +31,6 @@ namespace UnityEngine
 		public float yMax { get => Math.Max(m_YMin, m_YMin + m_Height); set => m_Height = value - m_YMin; }
 
 		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		public bool Contains(Vector3 point) => Contains((Vector2)point);
-		public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
 
 		public static bool operator ==(Rect a, Rect b) => a.Equals(b);
 		public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
@@ -57,18 +55,6 @@ namespace UnityEngine
 		public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
 
 		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
-		public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
-		public void Encapsulate(Bounds b) { Encapsulate(b.center - b.extents); Encapsulate(b.center + b.extents); }
-		public bool Contains(Vector3 p)
-		{
-			Vector3 mn = min, mx = max;
-			return p.x >= mn.x && p.y >= mn.y && p.z >= mn.z && p.x <= mx.x && p.y <= mx.y && p.z <= mx.z;
-		}
-		public bool Intersects(Bounds b)
-		{
-			Vector3 mn = min, mx = max, bmn = b.min, bmx = b.max;
-			return mn.x <= bmx.x && mx.x >= bmn.x && mn.y <= bmx.y && mx.y >= bmn.y && mn.z <= bmx.z && mx.z >= bmn.z;
-		}
 		public override string ToString() => string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents);
 	}
 
@@ -104,7 +90,6 @@ namespace UnityEngine
 			enter = ndot / vdot;
 			return enter > 0f;
 		}
-		public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
 	}
 
 	public struct RaycastHit
@@ -114,6 +99,5 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.GetComponent<Rigidbody>() : null;
 	}
 }

@@ -28,10 +28,7 @@ namespace UnityEngine
 		private static readonly List<Touch> s_Touches = new List<Touch>();
 
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported => true;
 		public static int touchCount => s_Touches.Count;
-		public static Touch[] touches => s_Touches.ToArray();
 		public static Touch GetTouch(int index) => s_Touches[index];
 
 		// The frame in which a "Down"/"Up" set now is seen: the next frame that runs.

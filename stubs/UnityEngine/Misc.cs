@@ -7,8 +7,6 @@ namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
 	// The download cache of asset bundles: bundles are not cached by the stand-in.
 	public static class Caching
 	{
@@ -19,20 +17,18 @@ namespace UnityEngine
 
 	public class GUIStyleState
 	{
-		public Color textColor { get; set; } = Color.black;
+		public Color textColor { get; set; } = new Color(0f, 0f, 0f, 1f);
 	}
 
 	public class GUIStyle
 	{
 		public TextAnchor alignment { get; set; }
 		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 	}
 
 	public static class GUI
 	{
-		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, string text, GUIStyle style) { }
 	}
 

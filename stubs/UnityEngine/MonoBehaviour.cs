@@ -12,8 +12,6 @@ namespace UnityEngine
 		internal bool m_StartQueued;
 		internal bool m_Started;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) throw new System.NullReferenceException("routine is null");

@@ -8,19 +8,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
-	}
-
 	public class Object
 	{
 		private static int s_NextInstanceId;
@@ -41,8 +28,6 @@ namespace UnityEngine
 			get { return m_Name; }
 			set { m_Name = value ?? string.Empty; }
 		}
-
-		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() => m_InstanceID;
 

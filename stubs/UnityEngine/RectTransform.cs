@@ -8,8 +8,6 @@ namespace UnityEngine
 	{
 		public enum Axis { Horizontal, Vertical }
 
-		public enum Edge { Left, Right, Top, Bottom }
-
 		[SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		[SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 		[SerializeField] private Vector2 m_AnchoredPosition = Vector2.zero;
@@ -81,8 +79,8 @@ namespace UnityEngine
 			{
 				Rect pr = ParentRect;
 				Vector2 anchor = new Vector2(
-					Mathf.LerpUnclamped(m_AnchorMin.x, m_AnchorMax.x, m_Pivot.x),
-					Mathf.LerpUnclamped(m_AnchorMin.y, m_AnchorMax.y, m_Pivot.y));
+					m_AnchorMin.x + (m_AnchorMax.x - m_AnchorMin.x) * m_Pivot.x,
+					m_AnchorMin.y + (m_AnchorMax.y - m_AnchorMin.y) * m_Pivot.y);
 				return pr.min + Vector2.Scale(pr.size, anchor);
 			}
 		}
@@ -98,47 +96,17 @@ namespace UnityEngine
 			{
 				m_AnchoredPosition = new Vector2(value.x, value.y) - AnchorReference;
 				m_LocalPosition = value;
-				hasChanged = true;
 			}
 		}
 
 		public void SetSizeWithCurrentAnchors(Axis axis, float size)
 		{
-			int i = (int)axis;
-			Vector2 sd = m_SizeDelta;
-			sd[i] = size - ParentRect.size[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-			m_SizeDelta = sd;
+			Vector2 parentSize = ParentRect.size;
+			if (axis == Axis.Horizontal)
+				m_SizeDelta.x = size - parentSize.x * (m_AnchorMax.x - m_AnchorMin.x);
+			else
+				m_SizeDelta.y = size - parentSize.y * (m_AnchorMax.y - m_AnchorMin.y);
 		}
-
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-		{
-			int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-			bool end = edge == Edge.Top || edge == Edge.Right;
-			float anchorValue = end ? 1f : 0f;
-			Vector2 a = m_AnchorMin; a[axis] = anchorValue; m_AnchorMin = a;
-			a = m_AnchorMax; a[axis] = anchorValue; m_AnchorMax = a;
-			Vector2 sd = m_SizeDelta; sd[axis] = size; m_SizeDelta = sd;
-			Vector2 ap = m_AnchoredPosition;
-			ap[axis] = end ? -inset - size * (1f - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-			m_AnchoredPosition = ap;
-		}
-
-		public void GetLocalCorners(Vector3[] fourCornersArray)
-		{
-			Rect r = rect;
-			fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-			fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-			fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-			fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-		}
-
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			GetLocalCorners(fourCornersArray);
-			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
-		}
-
-		public void ForceUpdateRectTransforms() { }
 	}
 
 	public static class RectTransformUtility

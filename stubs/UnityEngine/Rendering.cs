@@ -1,6 +1,5 @@
 // Stand-in for Unity's rendering components and assets (Unity engine): Renderer, SpriteRenderer,
-// MeshRenderer, MeshFilter, TrailRenderer, LineRenderer, Material, Shader, Light, ParticleSystem. Nothing
-// is drawn: members keep their state.
+// MeshRenderer, TrailRenderer, Material, Light, ParticleSystem. Nothing is drawn: members keep their state.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -12,16 +11,9 @@ namespace UnityEngine
 		private Material m_Material;
 
 		public bool enabled { get; set; } = true;
-		public bool isVisible => enabled && gameObject.activeInHierarchy;
 		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 		public int sortingOrder { get; set; }
 		public Material sharedMaterial { get; set; }
-		public Material[] sharedMaterials
-		{
-			get { return sharedMaterial != null ? new[] { sharedMaterial } : new Material[0]; }
-			set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
-		}
 
 		// Like Unity, reading material gives this renderer its own copy of the shared material.
 		public Material material
@@ -37,8 +29,6 @@ namespace UnityEngine
 				sharedMaterial = value;
 			}
 		}
-
-		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 
 	public sealed class SpriteRenderer : Renderer
@@ -46,65 +36,42 @@ namespace UnityEngine
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
 		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 	}
 
 	public class MeshRenderer : Renderer { }
 
-	public sealed class MeshFilter : Component { }
-
 	public sealed class TrailRenderer : Renderer
 	{
-		public float time { get; set; } = 5f;
-		public bool emitting { get; set; } = true;
 		public void Clear() { }
-	}
-
-	public class Shader : Object
-	{
-		public static Shader Find(string name) => new Shader { name = name };
 	}
 
 	public class Material : Object
 	{
 		private readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
 		private readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-		private readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
 		private readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
-
-		public Material(Shader shader) { this.shader = shader; }
 
 		public Material(Material source)
 		{
-			shader = source.shader;
 			name = source.name;
 			foreach (var p in source.m_Colors) m_Colors[p.Key] = p.Value;
 			foreach (var p in source.m_Textures) m_Textures[p.Key] = p.Value;
-			foreach (var p in source.m_Floats) m_Floats[p.Key] = p.Value;
 			foreach (var p in source.m_Offsets) m_Offsets[p.Key] = p.Value;
 		}
 
-		public Shader shader { get; set; }
-		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 
 		public void SetColor(string name, Color value) => m_Colors[name] = value;
 		public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color c) ? c : Color.white;
 		public void SetTexture(string name, Texture value) => m_Textures[name] = value;
 		public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out Texture t) ? t : null;
-		public void SetFloat(string name, float value) => m_Floats[name] = value;
-		public float GetFloat(string name) => m_Floats.TryGetValue(name, out float f) ? f : 0f;
 		public void SetTextureOffset(string name, Vector2 value) => m_Offsets[name] = value;
 		public Vector2 GetTextureOffset(string name) => m_Offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
-		public bool HasProperty(string name) => m_Colors.ContainsKey(name) || m_Textures.ContainsKey(name) || m_Floats.ContainsKey(name);
 	}
 
 	public sealed class Light : Behaviour
 	{
 		public LightShadows shadows { get; set; }
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
 	}
 
 	public sealed class ParticleSystem : Component

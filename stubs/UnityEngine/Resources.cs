@@ -40,10 +40,6 @@ namespace UnityEngine
 			return Fit(LoadFile(key, systemTypeInstance), systemTypeInstance);
 		}
 
-		public static ResourceRequest LoadAsync(string path) => new ResourceRequest(Load(path));
-
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest(Load<T>(path));
-
 		private static Object Fit(Object asset, Type type)
 		{
 			if (!asset) return null;

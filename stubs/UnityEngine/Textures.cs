@@ -12,16 +12,10 @@ namespace UnityEngine
 
 	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7 }
 
-	public enum FilterMode { Point, Bilinear, Trilinear }
-
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public sealed class Texture2D : Texture
@@ -41,9 +35,7 @@ namespace UnityEngine
 
 		public TextureFormat format { get; }
 
-		public bool LoadImage(byte[] data) => LoadImage(data, false);
-
-		public bool LoadImage(byte[] data, bool markNonReadable)
+		public bool LoadImage(byte[] data)
 		{
 			if (data == null || !TryReadSize(data, out int w, out int h)) return false;
 			width = w;
@@ -53,8 +45,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public Color GetPixel(int x, int y) => Pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x < 0 || y < 0 || x >= width || y >= height) return;
@@ -62,17 +52,7 @@ namespace UnityEngine
 			m_Encoded = null;
 		}
 
-		public Color32[] GetPixels32() => (Color32[])Pixels.Clone();
-
-		public void SetPixels32(Color32[] colors)
-		{
-			m_Pixels = (Color32[])colors.Clone();
-			m_Encoded = null;
-		}
-
 		public void Apply() { }
-
-		public void Apply(bool updateMipmaps) { }
 
 		// Reads from RenderTexture.active, which the stand-in never draws into: the pixels become blank.
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -97,8 +77,6 @@ namespace UnityEngine
 			if (m_Encoded != null && IsPng(m_Encoded)) return (byte[])m_Encoded.Clone();
 			return Png.Encode(Pixels, width, height);
 		}
-
-		public byte[] EncodeToJPG() => EncodeToJPG(75);
 
 		public byte[] EncodeToJPG(int quality)
 		{
@@ -219,10 +197,7 @@ namespace UnityEngine
 		public static RenderTexture active { get; set; }
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
-		public bool IsCreated() => m_Created;
-		private bool m_Created;
-		public bool Create() => m_Created = true;
-		public void Release() => m_Created = false;
+		public void Release() { }
 		public void DiscardContents() { }
 	}
 
@@ -238,7 +213,6 @@ namespace UnityEngine
 
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public Rect textureRect => rect;
 		// In pixels from the rect's bottom-left corner, like Unity.
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }

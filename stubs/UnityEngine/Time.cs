@@ -11,10 +11,7 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float timeSinceLevelLoad => time;
 		public static int frameCount { get; private set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float smoothDeltaTime => deltaTime;
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 
 		public static float timeScale

@@ -16,26 +16,24 @@ namespace UnityEngine
 		internal Quaternion m_LocalRotation = Quaternion.identity;
 		internal Vector3 m_LocalScale = Vector3.one;
 
-		public bool hasChanged { get; set; }
-
 		// ---- local / world placement ----
 
 		public virtual Vector3 localPosition
 		{
 			get { return m_LocalPosition; }
-			set { m_LocalPosition = value; hasChanged = true; }
+			set { m_LocalPosition = value; }
 		}
 
 		public Quaternion localRotation
 		{
 			get { return m_LocalRotation; }
-			set { m_LocalRotation = value; hasChanged = true; }
+			set { m_LocalRotation = value; }
 		}
 
 		public Vector3 localScale
 		{
 			get { return m_LocalScale; }
-			set { m_LocalScale = value; hasChanged = true; }
+			set { m_LocalScale = value; }
 		}
 
 		public Vector3 position
@@ -56,48 +54,18 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		public Vector3 localEulerAngles
-		{
-			get { return m_LocalRotation.eulerAngles; }
-			set { localRotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 lossyScale
 		{
 			get { return m_Parent != null ? Vector3.Scale(m_Parent.lossyScale, m_LocalScale) : m_LocalScale; }
 		}
 
-		public Vector3 forward
-		{
-			get { return rotation * Vector3.forward; }
-			set { rotation = Quaternion.LookRotation(value); }
-		}
-
-		public Vector3 up
-		{
-			get { return rotation * Vector3.up; }
-			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
-		}
-
-		public Vector3 right
-		{
-			get { return rotation * Vector3.right; }
-			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
-		}
-
-		public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-		{
-			this.position = position;
-			this.rotation = rotation;
-		}
+		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint(Vector3 position)
 		{
 			Vector3 p = m_LocalRotation * Vector3.Scale(position, m_LocalScale) + localPosition;
 			return m_Parent != null ? m_Parent.TransformPoint(p) : p;
 		}
-
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
@@ -106,36 +74,8 @@ namespace UnityEngine
 			return DivideByScale(p, m_LocalScale);
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-
-		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-
-		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			Vector3 v = m_LocalRotation * Vector3.Scale(vector, m_LocalScale);
-			return m_Parent != null ? m_Parent.TransformVector(v) : v;
-		}
-
-		public Vector3 InverseTransformVector(Vector3 vector)
-		{
-			Vector3 v = m_Parent != null ? m_Parent.InverseTransformVector(vector) : vector;
-			return DivideByScale(Quaternion.Inverse(m_LocalRotation) * v, m_LocalScale);
-		}
-
 		private static Vector3 DivideByScale(Vector3 v, Vector3 s) =>
 			new Vector3(s.x != 0f ? v.x / s.x : 0f, s.y != 0f ? v.y / s.y : 0f, s.z != 0f ? v.z / s.z : 0f);
-
-		public void Translate(Vector3 translation) => Translate(translation, Space.Self);
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			if (relativeTo == Space.World) position += translation;
-			else position += TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
 		public void Rotate(Vector3 eulers) => Rotate(eulers, Space.Self);
 
@@ -149,31 +89,6 @@ namespace UnityEngine
 		public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
 
 		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-
-		public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
-
-		public void Rotate(Vector3 axis, float angle, Space relativeTo)
-		{
-			if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-
-		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-		{
-			Vector3 d = worldPosition - position;
-			if (d.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(d, worldUp);
-		}
 
 		// ---- hierarchy ----
 
@@ -216,7 +131,6 @@ namespace UnityEngine
 				Vector3 ps = p != null ? p.lossyScale : Vector3.one;
 				m_LocalScale = DivideByScale(worldScale, ps);
 			}
-			hasChanged = true;
 			EngineLoop.RefreshActiveState(m_GameObject);
 		}
 
@@ -248,18 +162,6 @@ namespace UnityEngine
 
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
-		public bool IsChildOf(Transform parent)
-		{
-			for (Transform t = this; t != null; t = t.m_Parent)
-				if (ReferenceEquals(t, parent)) return true;
-			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
-		}
-
 		// Finds a direct child by name, or a descendant by a path "a/b/c".
 		public Transform Find(string n)
 		{
@@ -276,8 +178,6 @@ namespace UnityEngine
 			}
 			return current;
 		}
-
-		public Transform FindChild(string n) => Find(n);
 
 		public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 

@@ -93,12 +93,10 @@ namespace UnityEngine
 
 		public string url => m_Request.url;
 		public bool isDone => m_Operation.isDone;
-		public float progress => m_Operation.isDone ? 1f : 0f;
 		public override bool keepWaiting => !m_Operation.isDone;
 		public byte[] bytes => isDone ? m_Request.downloadHandler.data ?? new byte[0] : new byte[0];
 		public string text => isDone ? m_Request.downloadHandler.text ?? string.Empty : string.Empty;
 		public string error => isDone ? m_Request.error : null;
-		public Dictionary<string, string> responseHeaders => m_Request.GetResponseHeaders() ?? new Dictionary<string, string>();
 
 		// A new texture on every read, as in Unity; it is blank-sized 8x8 when the bytes are no image.
 		public Texture2D texture

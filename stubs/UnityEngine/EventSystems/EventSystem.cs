@@ -9,10 +9,7 @@ namespace UnityEngine.EventSystems
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-	public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 	public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
@@ -34,7 +31,6 @@ namespace UnityEngine.EventSystems
 		internal EventSystem currentInputModule { get; }
 		public bool used { get; private set; }
 		public void Use() => used = true;
-		public GameObject selectedObject { get; set; }
 	}
 
 	public class PointerEventData : BaseEventData
@@ -50,15 +46,8 @@ namespace UnityEngine.EventSystems
 		public InputButton button { get; set; }
 		public int pointerId { get; set; }
 		public int clickCount { get; set; }
-		public float clickTime { get; set; }
 		public bool dragging { get; set; }
-		public bool eligibleForClick { get; set; }
-		public bool useDragThreshold { get; set; } = true;
 		public Camera enterEventCamera { get; set; }
-		public Camera pressEventCamera { get; set; }
-		public GameObject pointerEnter { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
 	}
 
 	public class EventSystem : UIBehaviour
@@ -69,14 +58,8 @@ namespace UnityEngine.EventSystems
 
 		public int pixelDragThreshold { get; set; } = 10;
 		public GameObject currentSelectedGameObject { get; private set; }
-		public GameObject firstSelectedGameObject { get; set; }
-		public bool sendNavigationEvents { get; set; } = true;
 
 		public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-
-		// Nothing is under the pointer without an input module.
-		public bool IsPointerOverGameObject() => false;
-		public bool IsPointerOverGameObject(int pointerId) => false;
 
 		protected override void OnEnable()
 		{

@@ -8,8 +8,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -30,8 +28,6 @@ namespace UnityEngine.Events
 		}
 
 		public void RemoveAllListeners() => Listeners.Clear();
-
-		public int GetPersistentEventCount() => 0;
 
 		// Invokes a snapshot, so listeners added or removed during the call take effect next time.
 		protected Delegate[] Snapshot() => Listeners.ToArray();
@@ -58,18 +54,6 @@ namespace UnityEngine.Events
 		public void Invoke(T0 arg0)
 		{
 			foreach (Delegate d in Snapshot()) ((UnityAction<T0>)d)(arg0);
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) => Add(call);
-		public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (Delegate d in Snapshot()) ((UnityAction<T0, T1>)d)(arg0, arg1);
 		}
 	}
 }

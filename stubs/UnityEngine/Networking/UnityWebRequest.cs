@@ -16,9 +16,6 @@ namespace UnityEngine.Networking
 	{
 		public const string kHttpVerbGET = "GET";
 		public const string kHttpVerbPOST = "POST";
-		public const string kHttpVerbPUT = "PUT";
-		public const string kHttpVerbDELETE = "DELETE";
-		public const string kHttpVerbHEAD = "HEAD";
 
 		private static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseCookies = false })
 		{
@@ -50,8 +47,6 @@ namespace UnityEngine.Networking
 		public string url { get; set; }
 		public string method { get; set; }
 		public int timeout { get; set; }
-		public bool chunkedTransfer { get; set; }
-		public bool disposeDownloadHandlerOnDispose { get; set; } = true;
 		public DownloadHandler downloadHandler { get; set; }
 		public UploadHandler uploadHandler { get; set; }
 		public long responseCode { get; private set; }
@@ -59,9 +54,6 @@ namespace UnityEngine.Networking
 		public bool isNetworkError { get; private set; }
 		public bool isHttpError => responseCode >= 400;
 		public bool isDone => m_Operation != null && m_Operation.isDone;
-		public float downloadProgress => isDone ? 1f : (m_Operation != null ? 0.5f : 0f);
-		public float uploadProgress => isDone ? 1f : 0f;
-		public ulong downloadedBytes => (ulong)(downloadHandler?.data?.Length ?? 0);
 
 		public static UnityWebRequest Get(string uri) =>
 			new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
@@ -85,12 +77,8 @@ namespace UnityEngine.Networking
 
 		public void SetRequestHeader(string name, string value) => m_Headers[name] = value;
 
-		public string GetRequestHeader(string name) => m_Headers.TryGetValue(name, out string v) ? v : null;
-
 		public string GetResponseHeader(string name) =>
 			m_ResponseHeaders != null && m_ResponseHeaders.TryGetValue(name, out string v) ? v : null;
-
-		public Dictionary<string, string> GetResponseHeaders() => m_ResponseHeaders;
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
@@ -106,15 +94,12 @@ namespace UnityEngine.Networking
 			return m_Operation;
 		}
 
-		[Obsolete("Use SendWebRequest")]
-		public UnityWebRequestAsyncOperation Send() => SendWebRequest();
-
 		public void Abort() => m_Cancel?.Cancel();
 
 		public void Dispose()
 		{
 			m_Cancel?.Cancel();
-			if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
+			downloadHandler?.Dispose();
 			uploadHandler?.Dispose();
 		}
 
@@ -238,26 +223,6 @@ namespace UnityEngine.Networking
 	}
 
 	public sealed class DownloadHandlerBuffer : DownloadHandler { }
-
-	public sealed class DownloadHandlerTexture : DownloadHandler
-	{
-		private Texture2D m_Texture;
-
-		public Texture2D texture
-		{
-			get
-			{
-				if (m_Texture == null && data != null)
-				{
-					var t = new Texture2D(2, 2);
-					if (t.LoadImage(data)) m_Texture = t;
-				}
-				return m_Texture;
-			}
-		}
-
-		public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
-	}
 
 	// The stand-in cannot read Unity bundle contents: a downloaded bundle holds its bytes and no assets.
 	public sealed class DownloadHandlerAssetBundle : DownloadHandler

@@ -10,8 +10,6 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode { Single, Additive }
 
-	public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
-
 	internal sealed class SceneData
 	{
 		private static int s_NextHandle;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI graphics (Unity engine): Graphic, MaskableGraphic, Image, RawImage, Text.
+// Stand-in for UnityEngine.UI graphics (Unity engine): Graphic, Image, RawImage, Text.
 // Nothing is drawn: they keep state (colour, sprite, text ...). Image.fillAmount is clamped to [0,1] like
 // Unity; preferred sizes come from the sprite/texture size or, for Text, from a fixed glyph-size model
 // (0.5 x fontSize per character, lineSpacing x fontSize per line).
@@ -31,39 +31,23 @@ namespace UnityEngine.UI
 		// Nothing animates the alpha here: it is set to the target at once.
 		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
 
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) =>
-			canvasRenderer.SetColor(targetColor);
-
 		public virtual void SetNativeSize() { }
-
-		public virtual void SetAllDirty() { }
 
 		public virtual float preferredWidth => 0f;
 		public virtual float preferredHeight => 0f;
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-		public bool maskable { get; set; } = true;
-	}
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		public enum Type { Simple, Sliced, Tiled, Filled }
-		public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
 		[SerializeField] private Sprite m_Sprite;
 		[SerializeField] private Type m_Type;
-		[SerializeField] private FillMethod m_FillMethod = FillMethod.Radial360;
 		[SerializeField] private float m_FillAmount = 1f;
-		[SerializeField] private bool m_PreserveAspect;
 
 		public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-		public Sprite overrideSprite { get => m_Sprite; set => m_Sprite = value; }
 		public Type type { get => m_Type; set => m_Type = value; }
-		public FillMethod fillMethod { get => m_FillMethod; set => m_FillMethod = value; }
 		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-		public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
 
 		public override float preferredWidth => m_Sprite != null ? m_Sprite.rect.width : 0f;
 		public override float preferredHeight => m_Sprite != null ? m_Sprite.rect.height : 0f;
@@ -76,7 +60,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class RawImage : MaskableGraphic
+	public class RawImage : Graphic
 	{
 		[SerializeField] private Texture m_Texture;
 		[SerializeField] private Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
@@ -95,35 +79,23 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Font : Object { }
-
 	public enum HorizontalWrapMode { Wrap, Overflow }
 
-	public enum VerticalWrapMode { Truncate, Overflow }
-
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[SerializeField] protected string m_Text = string.Empty;
 		[SerializeField] private int m_FontSize = 14;
 		[SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
 		[SerializeField] private float m_LineSpacing = 1f;
 		[SerializeField] private bool m_SupportRichText = true;
-		[SerializeField] private Font m_Font;
-		[SerializeField] private FontStyle m_FontStyle;
-		[SerializeField] private bool m_ResizeTextForBestFit;
 		[SerializeField] private HorizontalWrapMode m_HorizontalOverflow;
-		[SerializeField] private VerticalWrapMode m_VerticalOverflow;
 
 		public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
 		public int fontSize { get => m_FontSize; set => m_FontSize = value; }
 		public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
 		public float lineSpacing { get => m_LineSpacing; set => m_LineSpacing = value; }
 		public bool supportRichText { get => m_SupportRichText; set => m_SupportRichText = value; }
-		public Font font { get => m_Font; set => m_Font = value; }
-		public FontStyle fontStyle { get => m_FontStyle; set => m_FontStyle = value; }
-		public bool resizeTextForBestFit { get => m_ResizeTextForBestFit; set => m_ResizeTextForBestFit = value; }
 		public HorizontalWrapMode horizontalOverflow { get => m_HorizontalOverflow; set => m_HorizontalOverflow = value; }
-		public VerticalWrapMode verticalOverflow { get => m_VerticalOverflow; set => m_VerticalOverflow = value; }
 
 		private string[] Lines => StripTags(m_Text).Split('\n');
 

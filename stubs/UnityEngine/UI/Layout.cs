@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI layout components (Unity engine): LayoutElement, LayoutGroup,
-// HorizontalLayoutGroup, VerticalLayoutGroup, GridLayoutGroup, ContentSizeFitter, AspectRatioFitter and
+// HorizontalLayoutGroup, GridLayoutGroup, ContentSizeFitter, AspectRatioFitter and
 // LayoutUtility. They keep their settings; LayoutUtility reports preferred sizes from the layout
 // elements on an object (a LayoutElement's own value wins, else the largest graphic/group value), and
 // ContentSizeFitter.SetLayout* sizes its rect to them.
@@ -17,20 +17,12 @@ namespace UnityEngine.UI
 	public class LayoutElement : UIBehaviour, ILayoutElement
 	{
 		[SerializeField] private bool m_IgnoreLayout;
-		[SerializeField] private float m_MinWidth = -1f;
-		[SerializeField] private float m_MinHeight = -1f;
 		[SerializeField] private float m_PreferredWidth = -1f;
 		[SerializeField] private float m_PreferredHeight = -1f;
-		[SerializeField] private float m_FlexibleWidth = -1f;
-		[SerializeField] private float m_FlexibleHeight = -1f;
 
 		public bool ignoreLayout { get => m_IgnoreLayout; set => m_IgnoreLayout = value; }
-		public float minWidth { get => m_MinWidth; set => m_MinWidth = value; }
-		public float minHeight { get => m_MinHeight; set => m_MinHeight = value; }
 		public float preferredWidth { get => m_PreferredWidth; set => m_PreferredWidth = value; }
 		public float preferredHeight { get => m_PreferredHeight; set => m_PreferredHeight = value; }
-		public float flexibleWidth { get => m_FlexibleWidth; set => m_FlexibleWidth = value; }
-		public float flexibleHeight { get => m_FlexibleHeight; set => m_FlexibleHeight = value; }
 	}
 
 	public class RectOffset
@@ -111,31 +103,19 @@ namespace UnityEngine.UI
 		public override float preferredHeight => Across(true);
 	}
 
-	public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-	{
-		public override float preferredWidth => Across(false);
-		public override float preferredHeight => Along(true);
-	}
-
 	public class GridLayoutGroup : LayoutGroup
 	{
 		public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
-		public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
-		public enum Axis { Horizontal, Vertical }
 
 		[SerializeField] private Vector2 m_CellSize = new Vector2(100f, 100f);
 		[SerializeField] private Vector2 m_Spacing = Vector2.zero;
 		[SerializeField] private Constraint m_Constraint;
 		[SerializeField] private int m_ConstraintCount = 2;
-		[SerializeField] private Corner m_StartCorner;
-		[SerializeField] private Axis m_StartAxis;
 
 		public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
 		public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
 		public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
 		public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Mathf.Max(1, value); }
-		public Corner startCorner { get => m_StartCorner; set => m_StartCorner = value; }
-		public Axis startAxis { get => m_StartAxis; set => m_StartAxis = value; }
 
 		private int Columns
 		{
@@ -181,12 +161,6 @@ namespace UnityEngine.UI
 		{
 			if (m_HorizontalFit == FitMode.PreferredSize && transform is RectTransform rt)
 				rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, LayoutUtility.GetPreferredWidth(rt));
-		}
-
-		public void SetLayoutVertical()
-		{
-			if (m_VerticalFit == FitMode.PreferredSize && transform is RectTransform rt)
-				rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, LayoutUtility.GetPreferredHeight(rt));
 		}
 	}
 

@@ -15,12 +15,9 @@ namespace UnityEngine.UI
 
 		[SerializeField] private bool m_Interactable = true;
 		[SerializeField] private Transition m_Transition = Transition.ColorTint;
-		[SerializeField] private Graphic m_TargetGraphic;
 
 		public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 		public Transition transition { get => m_Transition; set => m_Transition = value; }
-		public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
-		public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
 
 		public virtual bool IsInteractable() => m_Interactable;
 
@@ -57,22 +54,14 @@ namespace UnityEngine.UI
 		[Serializable]
 		public class OnChangeEvent : UnityEvent<string> { }
 
-		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
-
 		[SerializeField] protected string m_Text = string.Empty;
 		[SerializeField] private int m_CharacterLimit;
-		[SerializeField] private ContentType m_ContentType;
-		[SerializeField] private Text m_TextComponent;
-		[SerializeField] private Graphic m_Placeholder;
 		[SerializeField] private SubmitEvent m_OnEndEdit = new SubmitEvent();
 		[SerializeField] private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
 		public OnValidateInput onValidateInput { get; set; }
 		public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
 		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
-		public Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
-		public Graphic placeholder { get => m_Placeholder; set => m_Placeholder = value; }
 		public bool isFocused { get; private set; }
 
 		public int characterLimit
@@ -94,7 +83,6 @@ namespace UnityEngine.UI
 				if (m_CharacterLimit > 0 && v.Length > m_CharacterLimit) v = v.Substring(0, m_CharacterLimit);
 				if (v == m_Text) return;
 				m_Text = v;
-				if (m_TextComponent != null) m_TextComponent.text = v;
 				m_OnValueChanged.Invoke(v);
 			}
 		}
@@ -104,10 +92,6 @@ namespace UnityEngine.UI
 			base.Select();
 			isFocused = true;
 		}
-
-		public void ActivateInputField() => isFocused = true;
-
-		public void DeactivateInputField() => isFocused = false;
 
 		/// <summary>Stand-in: a user typing `typed` at the end of the field and then leaving it.</summary>
 		public void TypeAndEndEdit(string typed)
@@ -132,33 +116,22 @@ namespace UnityEngine.UI
 
 		[SerializeField] private float m_MinValue;
 		[SerializeField] private float m_MaxValue = 1f;
-		[SerializeField] private bool m_WholeNumbers;
 		[SerializeField] protected float m_Value;
 		[SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
 		public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 		public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, false); } }
 		public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, false); } }
-		public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, false); } }
 
 		public virtual float value
 		{
-			get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
+			get => m_Value;
 			set => Set(value, true);
 		}
-
-		public float normalizedValue
-		{
-			get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-			set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-		}
-
-		public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
 		protected virtual void Set(float input, bool sendCallback)
 		{
 			float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
-			if (m_WholeNumbers) v = Mathf.Round(v);
 			if (m_Value == v) return;
 			m_Value = v;
 			if (sendCallback) m_OnValueChanged.Invoke(v);
