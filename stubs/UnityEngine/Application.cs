@@ -30,8 +30,20 @@ namespace UnityEngine
 
 		public static event LogCallback logMessageReceived;
 
-		internal static void RaiseLog(string condition, string stackTrace, LogType type) =>
-			logMessageReceived?.Invoke(condition, stackTrace, type);
+		private static readonly System.Collections.Concurrent.ConcurrentQueue<(string, string, LogType)> s_Queued =
+			new System.Collections.Concurrent.ConcurrentQueue<(string, string, LogType)>();
+
+		// As in Unity, the event is raised on the main thread: messages from other threads wait for the next frame.
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			if (EngineLoop.OnMainThread) logMessageReceived?.Invoke(condition, stackTrace, type);
+			else s_Queued.Enqueue((condition, stackTrace, type));
+		}
+
+		internal static void DeliverQueuedLogs()
+		{
+			while (s_Queued.TryDequeue(out var m)) logMessageReceived?.Invoke(m.Item1, m.Item2, m.Item3);
+		}
 
 		public static string persistentDataPath => EnsureFolder(EngineLoop.PersistentDataPath);
 		public static string streamingAssetsPath => EngineLoop.StreamingAssetsPath;
@@ -57,6 +69,7 @@ namespace UnityEngine
 		internal static void ResetStandIn()
 		{
 			logMessageReceived = null;
+			while (s_Queued.TryDequeue(out _)) { }
 			targetFrameRate = -1;
 		}
 	}

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.AudioSource and AudioClip (Unity engine): nothing is heard. A source keeps
 // clip/volume/mute/loop; isPlaying is true from Play() until the clip's length has passed (unscaled time)
 // or Stop(), always while looping. PlayOneShot plays nothing audible.
+using System;
+
 namespace UnityEngine
 {
 	public sealed class AudioClip : Object
@@ -18,8 +20,8 @@ namespace UnityEngine
 
 	public sealed class AudioSource : Behaviour
 	{
-		private bool m_Playing;
-		private float m_StartedAt;
+		[NonSerialized] private bool m_Playing;
+		[NonSerialized] private float m_StartedAt;
 
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;

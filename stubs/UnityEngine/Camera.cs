@@ -28,8 +28,6 @@ namespace UnityEngine
 		public static Camera[] allCameras =>
 			Object.FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).OrderBy(c => c.depth).ToArray();
 
-		internal static void ResetStandIn() { }
-
 		public void Render() { }
 
 		// Half extents of the view at distance 1 (perspective) or in world units (orthographic).

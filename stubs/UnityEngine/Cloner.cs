@@ -97,6 +97,35 @@ namespace UnityEngine
 		{
 			foreach (FieldInfo f in SerializationRules.Fields(source.GetType()))
 				f.SetValue(target, CopyValue(f.GetValue(source), f.FieldType, map, 0));
+			// The stand-in's own engine components keep their state in plain fields and auto-properties:
+			// those are copied too (collections as copies), except [NonSerialized] run-time state.
+			for (Type t = source.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour)
+				&& t != typeof(Component) && t != typeof(Transform); t = t.BaseType)
+			{
+				if (t.Assembly != typeof(Object).Assembly) continue;
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsNotSerialized || Array.IndexOf(SerializationRules.Fields(source.GetType()), f) >= 0) continue;
+					f.SetValue(target, CopyEngineValue(f.GetValue(source), map));
+				}
+			}
+		}
+
+		private static object CopyEngineValue(object value, Dictionary<Object, Object> map)
+		{
+			switch (value)
+			{
+				case null:
+					return null;
+				case Object o:
+					return map.TryGetValue(o, out Object mapped) ? mapped : o;
+				case Delegate _:
+					return null;
+				case ICollection c when !(value is Array) && value.GetType().Namespace == "System.Collections.Generic":
+					return Activator.CreateInstance(value.GetType(), c);
+				default:
+					return value;
+			}
 		}
 
 		private static object CopyValue(object value, Type type, Dictionary<Object, Object> map, int depth)
@@ -131,7 +160,7 @@ namespace UnityEngine
 		// serialized fields get copies of their [Serializable] values, arrays and lists.
 		private static Object CloneAsset(Object original)
 		{
-			Object copy = original.CloneShallow();
+			Object copy = original is Material m ? new Material(m) : original.CloneShallow();
 			var map = new Dictionary<Object, Object> { { original, copy } };
 			foreach (FieldInfo f in SerializationRules.Fields(original.GetType()))
 				f.SetValue(copy, CopyValue(f.GetValue(original), f.FieldType, map, 0));

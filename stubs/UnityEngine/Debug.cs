@@ -36,6 +36,5 @@ namespace UnityEngine
 			Application.RaiseLog(text, stackTrace, type);
 		}
 
-		internal static void ResetStandIn() { }
 	}
 }

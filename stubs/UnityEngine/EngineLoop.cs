@@ -64,21 +64,26 @@ namespace UnityEngine
 		private static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
 		private static readonly Dictionary<string, Action<Scene>> s_SceneBuilders = new Dictionary<string, Action<Scene>>();
 		private static bool s_InEndOfFrame;
+		private static System.Threading.Thread s_MainThread;
+
+		// Whether the caller runs on the thread that runs the frames (any thread before the first frame).
+		internal static bool OnMainThread => s_MainThread == null || s_MainThread == System.Threading.Thread.CurrentThread;
 
 		// ---- frame loop ----
 
-		/// <summary>Runs one frame: finished async operations (scene activation, requests), pending Starts,
+		/// <summary>Runs one frame: log messages queued by other threads, finished async operations (scene activation, requests), pending Starts,
 		/// Update, OnUpdate, coroutines, LateUpdate, OnGUI, end-of-frame coroutines, then destroys.</summary>
 		public static void RunFrame(float deltaTime = 1f / 60f)
 		{
+			s_MainThread = System.Threading.Thread.CurrentThread;
 			Time.Advance(deltaTime);
+			Application.DeliverQueuedLogs();
 			TickOperations();
 			RunPendingStarts();
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 				if (mb.m_Started && mb.m_EnableSent && !mb.m_Destroyed) SendMessageTo(mb, "Update", null);
 			OnUpdate?.Invoke();
 			RunCoroutines(false);
-			RunPendingStarts();
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 				if (mb.m_Started && mb.m_EnableSent && !mb.m_Destroyed) SendMessageTo(mb, "LateUpdate", null);
 			ProcessDestroyQueue();
@@ -139,8 +144,7 @@ namespace UnityEngine
 			Time.ResetStandIn();
 			Input.ResetStandIn();
 			Application.ResetStandIn();
-			Debug.ResetStandIn();
-			Camera.ResetStandIn();
+			Social.Active = null;
 			EventSystems.EventSystem.current = null;
 		}
 

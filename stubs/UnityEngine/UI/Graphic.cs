@@ -7,6 +7,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+	[RequireComponent(typeof(RectTransform), typeof(CanvasRenderer))]
 	public abstract class Graphic : UIBehaviour, ILayoutElement
 	{
 		[SerializeField] protected Color m_Color = Color.white;
@@ -19,14 +20,7 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform => transform as RectTransform;
 		public Canvas canvas => GetComponentInParent<Canvas>();
 
-		public CanvasRenderer canvasRenderer
-		{
-			get
-			{
-				CanvasRenderer r = GetComponent<CanvasRenderer>();
-				return r != null ? r : gameObject.AddComponent<CanvasRenderer>();
-			}
-		}
+		public CanvasRenderer canvasRenderer => GetComponent<CanvasRenderer>();
 
 		// Nothing animates the alpha here: it is set to the target at once.
 		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);

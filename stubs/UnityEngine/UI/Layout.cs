@@ -37,6 +37,7 @@ namespace UnityEngine.UI
 		public int vertical => top + bottom;
 	}
 
+	[RequireComponent(typeof(RectTransform))]
 	public abstract class LayoutGroup : UIBehaviour, ILayoutElement
 	{
 		[SerializeField] protected RectOffset m_Padding = new RectOffset();

@@ -62,7 +62,7 @@ namespace UnityEngine.UI
 		public OnValidateInput onValidateInput { get; set; }
 		public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
 		public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-		public bool isFocused { get; private set; }
+		[field: NonSerialized] public bool isFocused { get; private set; }
 
 		public int characterLimit
 		{
