@@ -60,6 +60,13 @@ namespace UnityEngine
 
 		public static void Quit() => EngineLoop.QuitRequested = true;
 
+		// No browser here: the stand-in logs the address and keeps it (EngineLoop.LastOpenedUrl).
+		public static void OpenURL(string url)
+		{
+			EngineLoop.LastOpenedUrl = url;
+			Debug.Log("Application.OpenURL: " + url);
+		}
+
 		private static string EnsureFolder(string path)
 		{
 			if (!string.IsNullOrEmpty(path)) Directory.CreateDirectory(path);

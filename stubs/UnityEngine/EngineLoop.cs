@@ -48,6 +48,9 @@ namespace UnityEngine
 		public static SystemLanguage SystemLanguage = SystemLanguage.English;
 		public static NetworkReachability InternetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
+		/// <summary>The last address given to Application.OpenURL.</summary>
+		public static string LastOpenedUrl { get; internal set; }
+
 		/// <summary>Set by Application.Quit(); the stand-in does not end the process.</summary>
 		public static bool QuitRequested { get; internal set; }
 
@@ -138,6 +141,7 @@ namespace UnityEngine
 			s_SceneBuilders.Clear();
 			OnUpdate = null;
 			QuitRequested = false;
+			LastOpenedUrl = null;
 			SceneManager.ResetStandIn();
 			Resources.ResetStandIn();
 			PlayerPrefs.ResetStandIn();

@@ -1,5 +1,5 @@
 // Stand-in for small Unity engine types (Unity engine): TextAnchor, Caching, GUI/GUIStyle (IMGUI draws
-// nothing), and the Android Java bridge (AndroidJavaObject/Class/Runnable: no Java VM exists here, so a
+// nothing and is never clicked), and the Android Java bridge (AndroidJavaObject/Class/Runnable: no Java VM exists here, so a
 // call throws like Unity does off-device).
 using System;
 
@@ -27,9 +27,12 @@ namespace UnityEngine
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 	}
 
+	// Nothing is drawn and nothing is clicked headless: a button answers false, a toggle keeps its value.
 	public static class GUI
 	{
 		public static void Label(Rect position, string text, GUIStyle style) { }
+		public static bool Button(Rect position, string text) => false;
+		public static bool Toggle(Rect position, bool value, string text) => value;
 	}
 
 	public delegate void AndroidJavaRunnable();
