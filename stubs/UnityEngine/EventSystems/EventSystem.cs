@@ -61,6 +61,10 @@ namespace UnityEngine.EventSystems
 
 		public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
+		// Without an input module nothing is under the pointer.
+		public bool IsPointerOverGameObject() => false;
+		public bool IsPointerOverGameObject(int pointerId) => false;
+
 		protected override void OnEnable()
 		{
 			s_Systems.Add(this);
