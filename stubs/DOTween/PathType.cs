@@ -1,0 +1,9 @@
+// Stand-in for DOTween (Demigiant, DG.Tweening): how DOPath joins its waypoints.
+namespace DG.Tweening
+{
+    public enum PathType
+    {
+        Linear,
+        CatmullRom
+    }
+}

@@ -1,0 +1,55 @@
+// Stand-in for DOTween (Demigiant, DG.Tweening): the list of running tweens, moved once per frame
+// of the engine stand-in (UnityEngine.EngineLoop.OnUpdate) by Time.deltaTime.
+using System.Collections.Generic;
+
+namespace DG.Tweening
+{
+    internal static class TweenManager
+    {
+        private static readonly List<Tween> _active = new List<Tween>();
+        private static bool _hooked;
+
+        internal static void Add(Tween tween)
+        {
+            if (!_hooked)
+            {
+                _hooked = true;
+                UnityEngine.EngineLoop.OnUpdate += Update;
+            }
+            _active.Add(tween);
+        }
+
+        internal static void Remove(Tween tween)
+        {
+            _active.Remove(tween);
+        }
+
+        /// <summary>The running tweens (not those inside a sequence) with this target.</summary>
+        internal static List<Tween> WithTarget(object target)
+        {
+            List<Tween> found = new List<Tween>();
+            foreach (Tween tween in _active)
+            {
+                if (tween.isActive && tween.target != null && ReferenceEquals(tween.target, target))
+                {
+                    found.Add(tween);
+                }
+            }
+            return found;
+        }
+
+        private static void Update()
+        {
+            float deltaTime = UnityEngine.Time.deltaTime;
+            // Tweens made during this frame's callbacks start on the next frame.
+            Tween[] running = _active.ToArray();
+            foreach (Tween tween in running)
+            {
+                if (tween.isActive && tween.sequenceParent == null)
+                {
+                    tween.Advance(deltaTime);
+                }
+            }
+        }
+    }
+}
