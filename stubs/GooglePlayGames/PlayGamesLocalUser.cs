@@ -17,6 +17,18 @@ namespace GooglePlayGames
             get { return false; }
         }
 
+        /// <summary>Empty while signed out.</summary>
+        public string userName
+        {
+            get { return string.Empty; }
+        }
+
+        /// <summary>Empty while signed out.</summary>
+        public string id
+        {
+            get { return string.Empty; }
+        }
+
         public void Authenticate(Action<bool> callback)
         {
             Debug.Log("PlayGamesPlatform stand-in: no Play Games services, not signed in");

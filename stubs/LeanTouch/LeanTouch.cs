@@ -72,7 +72,7 @@ namespace Lean.Touch
             {
                 for (int i = 0; i < Input.touchCount; i++)
                 {
-                    Touch touch = Input.GetTouch(i);
+                    UnityEngine.Touch touch = Input.GetTouch(i);
                     if (touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled)
                     {
                         Press(touch.fingerId, touch.position);
@@ -117,25 +117,18 @@ namespace Lean.Touch
                 finger.Index = index;
                 finger.StartScreenPosition = screenPosition;
                 finger.LastScreenPosition = screenPosition;
-                finger.StartedOverGui = PointOverGui(screenPosition);
+                finger.StartedOverGui = PointerOverGui(index);
                 Fingers.Add(finger);
             }
             finger.ScreenPosition = screenPosition;
             finger.Set = true;
         }
 
-        private static bool PointOverGui(Vector2 screenPosition)
+        /// <summary>Whether the pointer (touch fingerId, -1 the mouse) is over a uGUI element.</summary>
+        private static bool PointerOverGui(int index)
         {
             EventSystem eventSystem = EventSystem.current;
-            if (eventSystem == null)
-            {
-                return false;
-            }
-            PointerEventData pointer = new PointerEventData(eventSystem);
-            pointer.position = screenPosition;
-            List<RaycastResult> results = new List<RaycastResult>();
-            eventSystem.RaycastAll(pointer, results);
-            return results.Count > 0;
+            return eventSystem != null && eventSystem.IsPointerOverGameObject(index);
         }
     }
 }
