@@ -7,15 +7,12 @@ namespace DG.Tweening
     internal static class TweenManager
     {
         private static readonly List<Tween> _active = new List<Tween>();
-        private static bool _hooked;
 
         internal static void Add(Tween tween)
         {
-            if (!_hooked)
-            {
-                _hooked = true;
-                UnityEngine.EngineLoop.OnUpdate += Update;
-            }
+            // Hooked again each time, as EngineLoop.Reset drops every handler.
+            UnityEngine.EngineLoop.OnUpdate -= Update;
+            UnityEngine.EngineLoop.OnUpdate += Update;
             _active.Add(tween);
         }
 

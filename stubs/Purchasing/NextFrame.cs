@@ -9,15 +9,12 @@ namespace UnityEngine.Purchasing
     internal static class NextFrame
     {
         private static List<Action> _queue = new List<Action>();
-        private static bool _hooked;
 
         internal static void Run(Action action)
         {
-            if (!_hooked)
-            {
-                _hooked = true;
-                EngineLoop.OnUpdate += Update;
-            }
+            // Hooked again each time, as EngineLoop.Reset drops every handler.
+            EngineLoop.OnUpdate -= Update;
+            EngineLoop.OnUpdate += Update;
             _queue.Add(action);
         }
 
