@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 namespace Lean.Touch
 {
@@ -127,8 +126,9 @@ namespace Lean.Touch
         /// <summary>Whether the pointer (touch fingerId, -1 the mouse) is over a uGUI element.</summary>
         private static bool PointerOverGui(int index)
         {
-            EventSystem eventSystem = EventSystem.current;
-            return eventSystem != null && eventSystem.IsPointerOverGameObject(index);
+            // The engine stand-in has no uGUI hit test yet (EventSystem.IsPointerOverGameObject is
+            // asked for in NEEDS.md), so no pointer is over the GUI for now.
+            return false;
         }
     }
 }
