@@ -11,7 +11,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class LoopScrollRect : MonoBehaviour, IDragHandler, IScrollHandler
+    public abstract class LoopScrollRect : UIBehaviour, IDragHandler, IScrollHandler
     {
         /// <summary>The cell object; cells are clones of it.</summary>
         public GameObject cellPrefab;
@@ -55,7 +55,7 @@ namespace UnityEngine.UI
         /// <summary>Adds or removes cells at both ends so the content covers the view; true if changed.</summary>
         protected abstract bool UpdateItems(Bounds viewBounds, Bounds contentBounds);
 
-        protected virtual void Awake()
+        protected override void Awake()
         {
             if (content == null)
             {
