@@ -1,5 +1,6 @@
 // Stand-in for DOTween (Demigiant, DG.Tweening): the list of running tweens, moved once per frame
-// of the engine stand-in (UnityEngine.EngineLoop.OnUpdate) by Time.deltaTime.
+// of the engine stand-in (UnityEngine.EngineLoop.OnUpdate) by Time.deltaTime. A tween that
+// throws is dropped with a warning (safe mode), so one broken tween stops no other.
 using System.Collections.Generic;
 
 namespace DG.Tweening
@@ -44,7 +45,18 @@ namespace DG.Tweening
             {
                 if (tween.isActive && tween.sequenceParent == null)
                 {
-                    tween.Advance(deltaTime);
+                    try
+                    {
+                        tween.Advance(deltaTime);
+                    }
+                    catch (System.Exception exception)
+                    {
+                        // As DOTween's safe mode: a tween whose setter or callback throws is
+                        // dropped with a warning, and the other tweens go on.
+                        UnityEngine.Debug.LogWarning("DOTween stand-in: a tween threw and was killed: " + exception);
+                        tween.isActive = false;
+                        Remove(tween);
+                    }
                 }
             }
         }
