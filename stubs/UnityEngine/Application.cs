@@ -30,8 +30,20 @@ namespace UnityEngine
 
 		public static event LogCallback logMessageReceived;
 
-		internal static void RaiseLog(string condition, string stackTrace, LogType type) =>
-			logMessageReceived?.Invoke(condition, stackTrace, type);
+		private static readonly System.Collections.Concurrent.ConcurrentQueue<(string, string, LogType)> s_Queued =
+			new System.Collections.Concurrent.ConcurrentQueue<(string, string, LogType)>();
+
+		// As in Unity, the event is raised on the main thread: messages from other threads wait for the next frame.
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			if (EngineLoop.OnMainThread) logMessageReceived?.Invoke(condition, stackTrace, type);
+			else s_Queued.Enqueue((condition, stackTrace, type));
+		}
+
+		internal static void DeliverQueuedLogs()
+		{
+			while (s_Queued.TryDequeue(out var m)) logMessageReceived?.Invoke(m.Item1, m.Item2, m.Item3);
+		}
 
 		public static string persistentDataPath => EnsureFolder(EngineLoop.PersistentDataPath);
 		public static string streamingAssetsPath => EngineLoop.StreamingAssetsPath;
@@ -40,20 +52,20 @@ namespace UnityEngine
 		public static RuntimePlatform platform => EngineLoop.Platform;
 		public static string version => EngineLoop.Version;
 		public static string identifier => EngineLoop.Identifier;
-		public static string productName => EngineLoop.Identifier;
 		public static SystemLanguage systemLanguage => EngineLoop.SystemLanguage;
 		public static NetworkReachability internetReachability => EngineLoop.InternetReachability;
 		public static bool isPlaying => true;
-		public static bool isEditor => EngineLoop.Platform == RuntimePlatform.WindowsEditor
-			|| EngineLoop.Platform == RuntimePlatform.OSXEditor || EngineLoop.Platform == RuntimePlatform.LinuxEditor;
-		public static bool isMobilePlatform => EngineLoop.Platform == RuntimePlatform.Android || EngineLoop.Platform == RuntimePlatform.IPhonePlayer;
 		public static int targetFrameRate { get; set; } = -1;
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-		public static bool runInBackground { get; set; }
 
 		public static void Quit() => EngineLoop.QuitRequested = true;
 
-		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
+		// No browser here: the stand-in logs the address and keeps it (EngineLoop.LastOpenedUrl).
+		public static void OpenURL(string url)
+		{
+			EngineLoop.LastOpenedUrl = url;
+			Debug.Log("Application.OpenURL: " + url);
+		}
 
 		private static string EnsureFolder(string path)
 		{
@@ -64,6 +76,7 @@ namespace UnityEngine
 		internal static void ResetStandIn()
 		{
 			logMessageReceived = null;
+			while (s_Queued.TryDequeue(out _)) { }
 			targetFrameRate = -1;
 		}
 	}
@@ -74,8 +87,6 @@ namespace UnityEngine
 		public static int height => EngineLoop.ScreenHeight;
 		public static float dpi => EngineLoop.ScreenDpi;
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
-		public static Rect safeArea => new Rect(0f, 0f, width, height);
 	}
 
 	public static class SleepTimeout
@@ -84,13 +95,9 @@ namespace UnityEngine
 		public const int SystemSetting = -2;
 	}
 
-	public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
 	public static class SystemInfo
 	{
 		public static string deviceModel => "StandIn";
-		public static string deviceName => Environment.MachineName;
-		public static string deviceUniqueIdentifier => Environment.MachineName;
 		public static string operatingSystem => Environment.OSVersion.ToString();
 		public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
 		public static string graphicsDeviceVersion => "None (stand-in)";

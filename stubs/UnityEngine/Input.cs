@@ -28,10 +28,7 @@ namespace UnityEngine
 		private static readonly List<Touch> s_Touches = new List<Touch>();
 
 		public static Vector3 mousePosition { get; set; }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool touchSupported => true;
 		public static int touchCount => s_Touches.Count;
-		public static Touch[] touches => s_Touches.ToArray();
 		public static Touch GetTouch(int index) => s_Touches[index];
 
 		// The frame in which a "Down"/"Up" set now is seen: the next frame that runs.
@@ -105,6 +102,7 @@ namespace UnityEngine
 		Return = 13,
 		Escape = 27,
 		Space = 32,
+		BackQuote = 96,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		Delete = 127,
