@@ -288,6 +288,25 @@ public class ShellTests : IDisposable
 	}
 
 	[Fact]
+	public void DebugConsoleToggle_ShowsAndDismissesTheWidget()
+	{
+		GameObject prefab = EngineLoop.CreatePrefab("GraphicsApiWidget");
+		FillFields(prefab.AddComponent<Garmerel.Log.Widget.GraphicsApiWidget>());
+		EngineLoop.RegisterResource("HUD/GraphicsApiWidget", prefab);
+		HUDDelegate hud = HUDDelegate.Instance;
+		GraphicsApiNode node = hud.VisibleNodes.OfType<GraphicsApiNode>().Single();
+
+		hud.Press(node);
+		var widget = node.GetComponentInChildren<Garmerel.Log.Widget.GraphicsApiWidget>();
+		Assert.Equal(SystemInfo.graphicsDeviceVersion, Field<Text>(widget, "_apiLabel").text);
+		hud.Press(node);
+		EngineLoop.RunFrame();
+
+		Assert.False(node.IsOn);
+		Assert.Null(node.GetComponentInChildren<Garmerel.Log.Widget.GraphicsApiWidget>());
+	}
+
+	[Fact]
 	public void SwitchLoad_ReplacesTheClickAction()
 	{
 		SwitchController toggle = Build<SwitchController>("Switch");
