@@ -183,7 +183,7 @@ public class IAPManager : IStoreListener
 
         if (OnPurchaseProcessed != null)
         {
-            PurchaseResult result = failureReason == PurchaseFailureReason.UserCancelled ? PurchaseResult.cancelled : PurchaseResult.billingError;
+            PurchaseResult result = failureReason == PurchaseFailureReason.UserCancelled ? PurchaseResult.cancel : PurchaseResult.failure;
             OnPurchaseProcessed(product.definition.storeSpecificId, result);
         }
     }

@@ -1,5 +1,4 @@
 using System.Collections;
-using PFExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Player = _GarmeRel.Scripts.Player.Player;

@@ -379,6 +379,33 @@ public static class PFExtension
         return dateTime.TrimEnd(':');
     }
 
+    /// <summary>
+    /// Seconds to time string with whole days in front when showDays is set, e.g. "1:02:03:04".
+    /// </summary>
+    public static string SecondsToTime(int seconds, bool showDays, bool showHours, bool showMinutes, bool showSeconds)
+    {
+        TimeSpan time = TimeSpan.FromSeconds(seconds);
+        var dateTime = showDays ? time.Days + ":" : string.Empty;
+        return (dateTime + SecondsToTime(seconds, showHours, showMinutes, showSeconds)).TrimEnd(':');
+    }
+
+    /// <summary>
+    /// Local date and time of a UTC timestamp in seconds.
+    /// </summary>
+    public static DateTime TimestampToDateTime(int timestamp)
+    {
+        return GetUtcDateTime(timestamp).ToLocalTime();
+    }
+
+    /// <summary>
+    /// Moves a delay in seconds from now so that it does not end at night (see ShiftToNextDay).
+    /// </summary>
+    public static void MissNightTime(ref int interval)
+    {
+        int now = GetTimestamp();
+        interval = ShiftToNextDay(now + interval) - now;
+    }
+
     public static string GetDateFormat(long stamp, bool milliseconds = false)
     {
         var dateTime = new DateTime();

@@ -1,7 +1,6 @@
 using System;
 using _GarmeRel.Scripts;
 using DG.Tweening;
-using Content;
 using Localization;
 using Localization.Scripts;
 using PassKit;
