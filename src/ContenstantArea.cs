@@ -2,7 +2,6 @@ using _GarmeRel.Scripts.Player;
 using _GarmeRel.Scripts.Player.Instadesign;
 using _GarmeRel.Scripts.Player.Instadesign.Battles;
 using DG.Tweening;
-using ZalmeNex;
 using System;
 using System.Collections;
 using System.Text;

@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
 using _GarmeRel.Scripts;
-using _GarmeRel.Scripts.Game;
-using _GarmeRel.Scripts.Game.Sounds;
 using _GarmeRel.Scripts.Player;
 using _GarmeRel.Scripts.Player.Instadesign;
 using _GarmeRel.Scripts.Player.Instadesign.Likes;
-using _GarmeRel.Scripts.Player.Level;
-using _GarmeRel.Scripts.Services;
-using _GarmeRel.Scripts.Services.PopupMenu;
-using _GarmeRel.Scripts.UI.Buttons;
-using PFExtensions;
 using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;

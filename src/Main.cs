@@ -79,4 +79,15 @@ public class Main : MonoBehaviour
         if(helperController != null)
             helperController.Update();
     }
+
+    // Lives and retention notifications are scheduled while the game is in the background.
+    private void OnApplicationPause(bool pauseStatus)
+    {
+        if (!isLoadingDone)
+            return;
+        if (pauseStatus)
+            LocalNotificationManager.CreateAll();
+        else
+            LocalNotificationManager.CancelAllSent();
+    }
 }
