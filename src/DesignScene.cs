@@ -9,6 +9,7 @@ using _GarmeRel.Scripts.Player;
 using _GarmeRel.Scripts.Player.Instadesign;
 using _GarmeRel.Scripts.Player.Instadesign.Likes;
 using _GarmeRel.Scripts.Server.Requests;
+using AssemblyCSharp;
 
 /// <summary>
 /// Viewer for another player's design: a row of photo thumbnails, a main image and a like button.

@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Client;
+using AssemblyCSharp;
 
 /// <summary>
 /// One thumbnail in the design viewer; the small preview loads at once and the full photo only on

@@ -4,6 +4,7 @@ using _GarmeRel.Scripts;
 using _GarmeRel.Scripts.Player;
 using _GarmeRel.Scripts.Player.Instadesign;
 using _GarmeRel.Scripts.Player.Instadesign.Likes;
+using PFExtensions;
 using UI;
 using UnityEngine;
 using UnityEngine.EventSystems;

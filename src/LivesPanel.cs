@@ -1,4 +1,5 @@
 using System.Collections;
+using PFExtensions;
 using UnityEngine;
 using UnityEngine.UI;
 using Player = _GarmeRel.Scripts.Player.Player;

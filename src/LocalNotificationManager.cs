@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Garmerel.Native.Crossplatform;
+using PFExtensions;
 using UnityEngine;
 
 public class LocalNotificationManager
