@@ -1,7 +1,6 @@
 using System;
 using DG.Tweening;
-using LocaleLibrary;
-using LocaleLibrary.UILocale;
+using static LocaleLibrary.UILocale;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,4 @@
 using System;
-using LocaleLibrary;
-using LocaleLibrary.UILocale;
 using UnityEngine;
 using UnityEngine.UI;
 
