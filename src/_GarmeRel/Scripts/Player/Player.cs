@@ -61,7 +61,6 @@ namespace _GarmeRel.Scripts.Player
 				if (_controllersPrepared)
 				{
 					Lives.Update();
-					Instadesign.Update();
 					Likes.Update();
 					Battles.Update();
 				}

@@ -6,11 +6,11 @@ using UnityEngine;
 namespace _GarmeRel.Scripts.Player.Instadesign
 {
 	/// <summary>
-	/// The design feed: the player's own published designs, the newest designs (global and local,
-	/// at most once per client.top.newTopDelay seconds) and the most liked of the day, week and
-	/// month (fetched here every client.top.generate seconds, as the screen never asks for them).
-	/// Failed fetches are retried after client.instadesign.errorRefreshDelay seconds. Lists are
-	/// replaced, never null.
+	/// The design feed: the player's own published designs, and the tops: the newest designs
+	/// (global and local) and the most liked of the day, week and month. The screen never asks for
+	/// the popular ones, so both tops are fetched together, at start and when the newest are asked
+	/// for, at most once per client.top.newTopDelay seconds (errorRefreshDelay after a failure).
+	/// Lists are replaced, never null.
 	/// </summary>
 	public class PlayerInstadesignController
 	{
@@ -22,10 +22,7 @@ namespace _GarmeRel.Scripts.Player.Instadesign
 		public InstadesignTopPopularData InstadesignTopPopular { get; private set; }
 
 		private readonly PlayerModel _model;
-		private bool _prepared;
 		private int _nextTopNewStamp;
-		private int _nextTopPopularStamp;
-		private int _topPopularRequestsLeft;
 
 		public PlayerInstadesignController(PlayerModel model)
 		{
@@ -47,18 +44,8 @@ namespace _GarmeRel.Scripts.Player.Instadesign
 
 		public void Prepare()
 		{
-			_prepared = true;
 			UpdatePlayerInstadesign();
 			UpdateTopNew();
-			UpdateTopPopular();
-		}
-
-		public void Update()
-		{
-			if (_prepared && _topPopularRequestsLeft == 0 && PFExtension.GetTimestamp() >= _nextTopPopularStamp)
-			{
-				UpdateTopPopular();
-			}
 		}
 
 		public void UpdatePlayerInstadesign()
@@ -92,6 +79,9 @@ namespace _GarmeRel.Scripts.Player.Instadesign
 
 			RequestTopNew(RequestInstadesignTopNewFilter.global, list => InstadesignTopNew.global = list);
 			RequestTopNew(RequestInstadesignTopNewFilter.local, list => InstadesignTopNew.local = list);
+			RequestTopPopular(RequestInstadesignTopPopPeriod.day, Top.dailyTopItems, list => InstadesignTopPopular.dayly = list);
+			RequestTopPopular(RequestInstadesignTopPopPeriod.week, Top.weeklyTopItems, list => InstadesignTopPopular.weekly = list);
+			RequestTopPopular(RequestInstadesignTopPopPeriod.month, Top.monthlyTopItems, list => InstadesignTopPopular.monthly = list);
 		}
 
 		private void RequestTopNew(RequestInstadesignTopNewFilter filter, Action<List<UserWork>> store)
@@ -114,20 +104,10 @@ namespace _GarmeRel.Scripts.Player.Instadesign
 			}, () => _nextTopNewStamp = PFExtension.GetTimestamp() + ErrorRefreshDelay);
 		}
 
-		private void UpdateTopPopular()
-		{
-			_nextTopPopularStamp = PFExtension.GetTimestamp() + Top.generate;
-			_topPopularRequestsLeft = 3;
-			RequestTopPopular(RequestInstadesignTopPopPeriod.day, Top.dailyTopItems, list => InstadesignTopPopular.dayly = list);
-			RequestTopPopular(RequestInstadesignTopPopPeriod.week, Top.weeklyTopItems, list => InstadesignTopPopular.weekly = list);
-			RequestTopPopular(RequestInstadesignTopPopPeriod.month, Top.monthlyTopItems, list => InstadesignTopPopular.monthly = list);
-		}
-
 		private void RequestTopPopular(RequestInstadesignTopPopPeriod period, int count, Action<List<UserWork>> store)
 		{
 			RequestInstadesignTopPop.Send(period, 0, count, items =>
 			{
-				_topPopularRequestsLeft--;
 				var list = new List<UserWork>();
 				if (items != null)
 				{
@@ -137,11 +117,7 @@ namespace _GarmeRel.Scripts.Player.Instadesign
 					}
 				}
 				store(list);
-			}, () =>
-			{
-				_topPopularRequestsLeft--;
-				_nextTopPopularStamp = PFExtension.GetTimestamp() + ErrorRefreshDelay;
-			});
+			}, () => _nextTopNewStamp = PFExtension.GetTimestamp() + ErrorRefreshDelay);
 		}
 
 		/// <summary>
