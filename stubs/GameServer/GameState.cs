@@ -268,7 +268,7 @@ namespace GameServer
             {
                 throw new BadRequestException("unknown filter " + filter);
             }
-            works = works.OrderByDescending(w => w.creation).Skip(skip);
+            works = works.OrderByDescending(w => w.creation).ThenByDescending(w => w.id).Skip(skip);
             if (limit > 0)
             {
                 works = works.Take(limit);
