@@ -128,7 +128,7 @@ public sealed class FieldData
 				cellRow [col] = cell;
 				cells [index] = cell;
 				if (row == 0) {
-					CellData[] cellCol = new CellData[12];
+					CellData[] cellCol = new CellData[8];
 					cellCols [col] = cellCol;
 					cellCol [row] = cell;
 				} else {
@@ -1223,6 +1223,7 @@ public sealed class FieldData
 
 		for(int j = 0; j < cells.Length; ++j) {
 			cells[j].interestedCaterpillar = null;
+			cells[j].isReservedForCaterpillar = false;
 			while (cells [j].elements.Count > 0) {
 				cells [j].RemoveElement (cells [j].elements [0]);
 			}

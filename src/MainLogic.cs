@@ -188,8 +188,9 @@ public sealed class MainLogic
     /// </summary>
     public void Save(bool needsTurnIncrement = false)
     {
-        _saveData.Insert(_nextSaveSlot, _level.SaveToObject());
-        _saveData.ToArray()[_nextSaveSlot].needsTurnIncrement = needsTurnIncrement;
+        LevelSaveData saveData = _level.SaveToObject();
+        saveData.needsTurnIncrement = needsTurnIncrement;
+        _saveData.Insert(_nextSaveSlot, saveData);
 
         if (onRewindAvailabilityChanged != null)
             onRewindAvailabilityChanged(RewindPossible);

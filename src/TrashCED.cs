@@ -224,7 +224,7 @@ public class TrashCED : BaseCellElementData, ICellFallModifier
         }
     }
     
-    public bool HasDrop(int elementId, bool isBrick)
+    public bool HasDrop(int elementId, bool isBrick = false)
     {
         for (int idxDrop = 0; idxDrop < _drop.Count; idxDrop++)
         {

@@ -1,0 +1,16 @@
+/// <summary>
+/// Fish (13): a coloured brick that, when it leaves the board, goes to the nearest cat
+/// (CatManager tells fishListener).
+/// </summary>
+public class FishBrickState : BaseBrickState
+{
+    public IFishListener fishListener;
+
+    public override void TakeHit(int hitType, ColorLibItem hitColor, BaseMatchData fromMatch)
+    {
+        if (IsDestroyingHit(hitType))
+        {
+            Blow();
+        }
+    }
+}
