@@ -1,8 +1,6 @@
 using DefaultNamespace;
 using DefaultNamespace.Caterpillar;
-using DefaultNamespace.Gameplay.Cell;
 using DefaultNamespace.Gameplay.Luck;
-using DefaultNamespace.Gameplay.Web;
 using System;
 using System.Linq;
 using UnityEngine;

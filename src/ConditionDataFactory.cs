@@ -74,6 +74,9 @@ public sealed class ConditionDataFactory {
 			
 			case ConditionDataType.FLOWER_POT:
 				return new FlowerPotConditionData(item, savedData, levelLib);
+
+			case ConditionDataType.BELKA:
+				return new BelkaConditionData(item, savedData, levelLib);
 		}
 
 		return null;

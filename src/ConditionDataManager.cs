@@ -112,6 +112,11 @@ public class ConditionDataManager {
 
 	public void SetConditions(LevelLibItem libItem, Dictionary<int, ConditionItemSaveData> savedData = null) {
 		List<BaseConditionData> conditions = new List<BaseConditionData>();
+		// The score goal (type 0) comes first: the first star's points. It is left out of the main
+		// goals and the average, and is the only goal of a level without goals.
+		ScoreConditionData score = new ScoreConditionData();
+		score.LoadScoreCondition(libItem.MinGradingPoints, savedData != null && savedData.ContainsKey(ConditionDataType.SCORE) ? savedData[ConditionDataType.SCORE] : (ConditionItemSaveData?)null);
+		conditions.Add(score);
 		List<BaseConditionData> conds = ConditionDataFactory.CreateConditions(libItem, savedData);
 		if(conds != null) {
 			conditions = conditions.Concat(conds).ToList();

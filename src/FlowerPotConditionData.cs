@@ -53,8 +53,8 @@ public class FlowerPotConditionData : BaseConditionData {
 
 	public override float CompletePercentage {
 		get {
-			// Divides by the pot count, not the scaled target, so this ratio can exceed 1.
-			return (float)this.currentCount / (float)this._targetCount;
+			// currentCount counts bailers, so it is divided by the bailers all pots need.
+			return (float)this.currentCount / (float)TargetCount;
 		}
 	}
 

@@ -33,6 +33,10 @@ public class LocustGeneratorCED : BaseCellElementData, IActor
         _locustManager.Load();
         _field.actorManager.Add(this);
         _willGenerateNextTurn = param.willGen;
+        if (_willGenerateNextTurn)
+        {
+            CurrentColor = ColorLibrary.Instance.GetItem(param.color);
+        }
     }
     
     #region IActor implementation
@@ -138,7 +142,8 @@ public class LocustGeneratorCED : BaseCellElementData, IActor
         var result = new CEDParamStruct
         {
             id = _libItem.id,
-            willGen = _willGenerateNextTurn
+            willGen = _willGenerateNextTurn,
+            color = CurrentColor != null ? CurrentColor.id : 0
         };
         return result;
     }

@@ -39,13 +39,13 @@ public class SpiderCED : BaseCellElementData
         // body
         var body = new SpiderBodyCED();
         // The bodies are built directly, not through SpawnCellElement; the cell below must exist.
-        body.Init(parentCell, field, new CEDParamStruct { spider = this });
+        body.Init(parentCell, field, new CEDParamStruct { parent = this });
         parentCell.AddElement(body);
         _bodies.Add(body);
         
         CellData cellBottom =  parentCell.bottomCell;
         body =  new SpiderBodyCED();
-        body.Init(cellBottom, field, new CEDParamStruct { spider = this });
+        body.Init(cellBottom, field, new CEDParamStruct { parent = this });
         cellBottom.AddElement(body);
         _bodies.Add(body);
         

@@ -55,4 +55,12 @@ public class SprawlerCED : BaseCellElementData
             listener.OnElementSpecificDataChanged();
         }
     }
+
+    /// <summary>
+    /// Saved as pregenerated, so a rewind brings it back without counting a full sprawler again.
+    /// </summary>
+    public override CEDParamStruct SaveToObject()
+    {
+        return new CEDParamStruct { id = _libItem.id, level = level, isPregenerated = true };
+    }
 }

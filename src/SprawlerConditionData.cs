@@ -25,7 +25,7 @@ public class SprawlerConditionData : BaseConditionData
 
     private int GetMaxPossibleCount(Map map)
     {
-        // One flag per cell of an 8 by 12 board, indexed row by row as 12 * x + y.
+        // One flag per cell of an 8 by 12 board, indexed row by row as 12 * y + x (y is the row).
         List<bool> fieldsList = new List<bool>();
 
         //создаем список ячеек поля (8х12) все true
@@ -43,7 +43,7 @@ public class SprawlerConditionData : BaseConditionData
             foreach (var cel in map.cell)
             {
                 // Each listed cell is excluded; a cell given twice is still excluded only once.
-                fieldsList[12 * cel.x + cel.y] = false;
+                fieldsList[12 * cel.y + cel.x] = false;
             }
         }
 
@@ -51,21 +51,21 @@ public class SprawlerConditionData : BaseConditionData
         {
             foreach (var element in map.element)
             {
-                switch (element.value.level)
+                switch (element.value.id)
                 {
                     
                     case 12:
                     {
-                        fieldsList[12 * element.x + element.y] = false;
+                        fieldsList[12 * element.y + element.x] = false;
                         break;
                     }
-                    // Level 25 covers a 3 by 3 block starting at the element; the loop bounds clip
+                    // Element 25 covers a 3 by 3 block starting at the element; the loop bounds clip
                     // it at the board edge.
                     case 25:
                     {
-                        for (int i = element.x; i < 8 && (i < element.x + 3); i++)
+                        for (int i = element.y; i < 8 && (i < element.y + 3); i++)
                         {
-                            for (int j = element.y; j < 12 && (j < element.y + 3); j++)
+                            for (int j = element.x; j < 12 && (j < element.x + 3); j++)
                             {
                                 fieldsList[12 * i + j] = false;
                             }

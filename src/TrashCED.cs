@@ -28,7 +28,7 @@ public class TrashCED : BaseCellElementData, ICellFallModifier
         level = Math.Max(1, level);
         
         // A missing drop list becomes an empty one, so later AddDrop and lookups never meet null.
-        _drop = param.drop != null ? param.drop : new List<CEDParamStruct>(1);
+        _drop = param.drop != null ? new List<CEDParamStruct>(param.drop) : new List<CEDParamStruct>(1);
 
         blocksBricks = true;
 
@@ -241,7 +241,7 @@ public class TrashCED : BaseCellElementData, ICellFallModifier
     public override CEDParamStruct SaveToObject()
     {
         // An empty drop list is saved as null, and Init turns that back into an empty list.
-        List<CEDParamStruct> drop = _drop.Count > 0 ? _drop : null;
+        List<CEDParamStruct> drop = _drop.Count > 0 ? new List<CEDParamStruct>(_drop) : null;
         var result = new CEDParamStruct
         {
             id = _libItem.id,

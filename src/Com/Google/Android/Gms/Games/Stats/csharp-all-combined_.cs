@@ -444,7 +444,7 @@ public partial struct LocaleLibrary {
 		}
 
 
-		public LevelLocale level;
+		public UILocale.LevelLocale level;
 
 		public string tapMessage;
 

@@ -1,0 +1,7 @@
+/// <summary>
+/// View of a chameleon (ChameleonCED.chameleonListener): it has picked its next colour.
+/// </summary>
+public interface IChameleonListener
+{
+    void OnColorize();
+}
