@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The shipped library, the cell elements of the cells area and the goals, on levels of
+    /// StreamingAssets/Library_en.txt built headless (LevelData without a view).
+    /// </summary>
+    [Collection("Engine")]
+    public class CellsTests
+    {
+        private static string StreamingAssets()
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string path = Path.Combine(dir.FullName, "StreamingAssets");
+                if (Directory.Exists(path))
+                {
+                    return path;
+                }
+            }
+            throw new DirectoryNotFoundException("StreamingAssets");
+        }
+
+        private static LevelData Level(int order)
+        {
+            LibraryData.Clear();
+            string json = File.ReadAllText(Path.Combine(StreamingAssets(), "Library_en.txt"));
+            _GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(json).Init();
+            var level = new LevelData();
+            level.Init();
+            level.Preload(LevelLibrary.Instance.GetItemByOrder(order));
+            level.Load();
+            return level;
+        }
+
+        [Theory]
+        [InlineData("en")]
+        [InlineData("ru")]
+        public void ShippedLibraryLoadsThroughLibraryManager(string language)
+        {
+            EngineLoop.Reset();
+            EngineLoop.StreamingAssetsPath = StreamingAssets();
+            EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "cells-tests-" + Guid.NewGuid());
+            SettingsManager.SetLanguage(language);
+            bool? loaded = null;
+
+            LibraryManager.Instance.CreateLibrary(ok => loaded = ok);
+            EngineLoop.RunUntil(() => loaded != null);
+
+            Assert.True(loaded);
+            Assert.True(File.Exists(Path.Combine(EngineLoop.PersistentDataPath, "Library", "Library.txt")));
+            Assert.Equal(11, LevelLibrary.Instance.itemsDict.Count);
+            Assert.Equal("soft", CurrencyLibrary.Instance.GetSoft().name);
+            Assert.NotNull(HouseLibrary.Instance.GetItem(1));
+            Assert.Contains(language, SettingsLibrary.Instance.locale.available);
+            Assert.False(string.IsNullOrEmpty(Localization.Instance.locale.UI.level.win.title));
+        }
+
+        [Fact]
+        public void HamsterRoadLeadsFromTheHamsterToItsReceiver()
+        {
+            LevelData level = Level(9);
+            CellData cell = level.field.GetCell(7, 1);
+            int steps = 0;
+
+            for (; cell.NextCaterpillarCell != null; cell = cell.NextCaterpillarCell)
+            {
+                steps++;
+            }
+
+            Assert.Equal(5, steps);
+            Assert.True(cell.hasCaterpillarReceiver && cell.hasCaterpillarRoad);
+            Assert.Equal(1, level.conditionManager.GuidableHorizontal.TargetCount);
+        }
+
+        [Fact]
+        public void CatHoldsItsBlockAndARewindDoesNotDoubleItsBody()
+        {
+            LevelData level = Level(8);
+            CellData[] block = Enumerable.Range(0, 9).Select(i => level.field.GetCell(5 + i / 3, 9 + i % 3)).ToArray();
+            int elements = level.field.cells.Sum(c => c.elements.Count);
+
+            level.field.LoadFromObject(level.field.SaveToObject());
+
+            Assert.All(block, c => Assert.True(c.fixedBrick == null && c.blocksBricks && !c.AllowsSwap));
+            Assert.Equal(elements, level.field.cells.Sum(c => c.elements.Count));
+            Assert.Equal(9, block.Count(c => c.GetElementData(typeof(CatBodyCED)) != null));
+            Assert.Equal(3, level.conditionManager.Cat.TargetCount);
+        }
+
+        [Fact]
+        public void NutOfABrokenShellLeafCountsForTheBelkaWhenItLands()
+        {
+            LevelData level = Level(8);
+            CellData leaf = level.field.GetCell(6, 4);
+
+            leaf.TakeHit(HitType.FORCE);
+            int beforeLanding = level.conditionManager.Belka.currentCount;
+            level.timeLineManager.Update(1000);
+
+            Assert.False(leaf.hasShellLeaf);
+            Assert.Equal(0, beforeLanding);
+            Assert.Equal(1, level.conditionManager.Belka.currentCount);
+            Assert.Equal(2, level.conditionManager.Belka.TargetCount);
+        }
+
+        [Fact]
+        public void ShellIgnoresTheNeighbourHitAndCountsItsGoalWhenMatched()
+        {
+            LevelData level = Level(4);
+            CellData shell = level.field.GetCell(4, 4);
+
+            shell.TakeHit(HitType.MOVE);
+            bool keptByNeighbourHit = shell.hasShell;
+            shell.TakeHit(HitType.MATCH, shell.fixedBrick.color);
+
+            Assert.True(keptByNeighbourHit);
+            Assert.False(shell.hasShell);
+            Assert.Equal(1, level.conditionManager.ConditionByType(typeof(ShellConditionData)).currentCount);
+        }
+
+        [Fact]
+        public void GoalsCountThroughTheConditionManager()
+        {
+            LevelData scoreLevel = Level(2);
+            Assert.True(scoreLevel.conditionManager.TestScoreOnlyCondition());
+            Assert.False(scoreLevel.conditionManager.IsComplete());
+            scoreLevel.ChangeScore(scoreLevel.LibItem.MinGradingPoints);
+            Assert.True(scoreLevel.conditionManager.IsComplete());
+
+            LevelData treasureLevel = Level(5);
+            treasureLevel.field.GetCell(6, 5).TakeHit(HitType.MOVE);
+            treasureLevel.timeLineManager.Update(1000);
+            Assert.Equal(2, treasureLevel.conditionManager.ConditionByType(typeof(TreasureConditionData)).currentCount);
+            Assert.False(treasureLevel.conditionManager.IsCompleteMainConditions());
+
+            // 96 cells less the disabled one in column 11, less the 80 the goal leaves free.
+            Assert.Equal(15, Level(11).conditionManager.ConditionByType(typeof(SprawlerConditionData)).TargetCount);
+        }
+    }
+}
