@@ -26,14 +26,18 @@ namespace Game.Tests
             throw new DirectoryNotFoundException("StreamingAssets");
         }
 
-        private static LevelData Level(int order)
+        /// <summary>
+        /// Level ids equal their orders in the shipped data. By id, since GetItemByOrder keeps the
+        /// items of the first load.
+        /// </summary>
+        private static LevelData Level(int id)
         {
             LibraryData.Clear();
             string json = File.ReadAllText(Path.Combine(StreamingAssets(), "Library_en.txt"));
             _GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(json).Init();
             var level = new LevelData();
             level.Init();
-            level.Preload(LevelLibrary.Instance.GetItemByOrder(order));
+            level.Preload(LevelLibrary.Instance.GetItem(id));
             level.Load();
             return level;
         }
