@@ -795,7 +795,8 @@ public class EffectsManager
     }
 
     /// <summary>
-    /// Darts: as many darts as the boost's count hit random cells that can take a hit.
+    /// Darts: as many darts as the client settings give (dartsNum) hit random cells that can take a
+    /// hit.
     /// </summary>
     public void Darts()
     {
@@ -809,7 +810,7 @@ public class EffectsManager
         }
         candidates.Shuffle();
 
-        int count = BoostLibrary.Instance.GetItem(BoostLibrary.ID_DARTS).GetCount();
+        int count = SettingsLibrary.Instance.client.dartsNum;
         List<CellData> targets = candidates.GetRange(0, Math.Min(count, candidates.Count));
         List<int> delays = GetTargetDelays(targets.Count);
         if (listener != null)
@@ -990,12 +991,7 @@ public class EffectsManager
                 }
             }
 
-            bricks.Shuffle();
-            for (int j = 0; j < cells.Count; j++)
-            {
-                cells[j].fixedBrick = bricks[j];
-                bricks[j].FixToCell(cells[j], false);
-            }
+            PlaceAvoidingLines(cells, bricks);
             shufflesWithoutRecolors++;
 
             if (_field.matchManager.GetMatchList().Count > 0)
@@ -1023,6 +1019,53 @@ public class EffectsManager
         {
             complete(null);
         }
+    }
+
+    /// <summary>
+    /// Puts the bricks into the cells in a random order, cell by cell, each taking the first brick
+    /// left that does not line up three of a colour with what is already in place.
+    /// </summary>
+    private static void PlaceAvoidingLines(List<CellData> cells, List<BrickData> bricks)
+    {
+        List<BrickData> pool = new List<BrickData>(bricks);
+        pool.Shuffle();
+        foreach (CellData cell in cells)
+        {
+            cell.fixedBrick = null;
+        }
+
+        foreach (CellData cell in cells)
+        {
+            int pick = 0;
+            for (int j = 0; j < pool.Count; j++)
+            {
+                if (!LinesUp(cell, pool[j].color))
+                {
+                    pick = j;
+                    break;
+                }
+            }
+            BrickData brick = pool[pick];
+            pool.RemoveAt(pick);
+            cell.fixedBrick = brick;
+            brick.FixToCell(cell, false);
+        }
+    }
+
+    private static bool LinesUp(CellData cell, ColorLibItem color)
+    {
+        return RunOf(cell.leftCell, color, c => c.leftCell) + RunOf(cell.rightCell, color, c => c.rightCell) >= 2
+            || RunOf(cell.topCell, color, c => c.topCell) + RunOf(cell.bottomCell, color, c => c.bottomCell) >= 2;
+    }
+
+    private static int RunOf(CellData cell, ColorLibItem color, Func<CellData, CellData> next)
+    {
+        int count = 0;
+        for (; cell != null && HasBrickOfColor(cell, color); cell = next(cell))
+        {
+            count++;
+        }
+        return count;
     }
 
     private void CompleteShuffle(List<CellData> cells, Action<bool> onDone)

@@ -86,6 +86,28 @@ public class FlyManager : BaseGenerator, IActor
             return null;
         }
 
+        // A player ahead of the level's luck rule gets flies on the bricks of the moves he has,
+        // unless the client settings let this turn pass (flyNegativeLuckIgnoreChance, in percent).
+        if (_field.level.luckManager.GetLuck(false) < 0
+            && UnityEngine.Random.Range(0, 100) >= SettingsLibrary.Instance.client.flyNegativeLuckIgnoreChance)
+        {
+            List<CellData> moveCells = new List<CellData>();
+            foreach (MoveData move in _field.swapManager.swapSearchManager.AvailableMoves)
+            {
+                foreach (CellData cell in move.cells)
+                {
+                    if (cells.Contains(cell) && !moveCells.Contains(cell))
+                    {
+                        moveCells.Add(cell);
+                    }
+                }
+            }
+            if (moveCells.Count > 0)
+            {
+                cells = moveCells;
+            }
+        }
+
         CellData target = cells.GetRandomElement();
         _destinations[fly] = target;
         return target;

@@ -12,6 +12,10 @@ public class StarBrickElement : IBrickElement, IActor
     /// Turns left before the star fades; 0 means it stays until its brick goes.
     /// </summary>
     private int _turnsLeft;
+    /// <summary>
+    /// A star put on during the turn's actors sits out that turn.
+    /// </summary>
+    private bool _skipNextTurn;
     private bool _isGone;
 
     public int Id
@@ -30,6 +34,7 @@ public class StarBrickElement : IBrickElement, IActor
         _brick = brick;
         _field = field;
         _turnsLeft = source.element != null ? source.element.lifeTime : field.starManager.count;
+        _skipNextTurn = source.element == null;
         _field.actorManager.Add(this);
     }
 
@@ -38,6 +43,11 @@ public class StarBrickElement : IBrickElement, IActor
     /// </summary>
     public void Play()
     {
+        if (_skipNextTurn)
+        {
+            _skipNextTurn = false;
+            return;
+        }
         if (_turnsLeft <= 0 || _isGone)
         {
             return;
