@@ -15,9 +15,6 @@ namespace Game.Tests
     /// </summary>
     internal static class EffectsBoard
     {
-        private static readonly object LoadLock = new object();
-        private static bool _loaded;
-
         [Serializable]
         private class Libraries
         {
@@ -30,30 +27,30 @@ namespace Game.Tests
             public ControlLibrary control;
         }
 
+        /// <summary>
+        /// Afresh for every level, as other tests load other library data.
+        /// </summary>
         private static void LoadLibraries()
         {
-            lock (LoadLock)
+            string dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "StreamingAssets", "Library_en.txt")))
             {
-                if (_loaded)
-                {
-                    return;
-                }
-                string dir = AppContext.BaseDirectory;
-                while (!File.Exists(Path.Combine(dir, "StreamingAssets", "Library_en.txt")))
-                {
-                    dir = Path.GetDirectoryName(dir);
-                }
-                Libraries libs = JsonUtility.FromJson<Libraries>(File.ReadAllText(Path.Combine(dir, "StreamingAssets", "Library_en.txt")));
-                SpecialGeneratorLibrary.Instance.Init(libs.generator);
-                BrickLibrary.Instance.Init(libs.gem);
-                CellElementLibrary.Instance.Init(libs.element);
-                BoostLibrary.Instance.Init(libs.boost);
-                ColorLibrary.Instance.Init(libs.color);
-                LuckLibrary.Instance.Init(libs.luck);
-                SettingsLibrary.Instance.Init(libs.control);
-                BrickData.Init();
-                _loaded = true;
+                dir = Path.GetDirectoryName(dir);
             }
+            Libraries libs = JsonUtility.FromJson<Libraries>(File.ReadAllText(Path.Combine(dir, "StreamingAssets", "Library_en.txt")));
+            BaseLibrary[] libraries = { SpecialGeneratorLibrary.Instance, BrickLibrary.Instance, CellElementLibrary.Instance, BoostLibrary.Instance, ColorLibrary.Instance, LuckLibrary.Instance };
+            foreach (BaseLibrary library in libraries)
+            {
+                library.Clear();
+            }
+            SpecialGeneratorLibrary.Instance.Init(libs.generator);
+            BrickLibrary.Instance.Init(libs.gem);
+            CellElementLibrary.Instance.Init(libs.element);
+            BoostLibrary.Instance.Init(libs.boost);
+            ColorLibrary.Instance.Init(libs.color);
+            LuckLibrary.Instance.Init(libs.luck);
+            SettingsLibrary.Instance.Init(libs.control);
+            BrickData.Init();
         }
 
         /// <summary>
@@ -230,7 +227,7 @@ namespace Game.Tests
         public void OnSpecialBrickCreate(CellData sourceCell, CellData targetCell, Action onFlyDone = null) { calls.Add("SpecialBrickCreate"); if (onFlyDone != null) onFlyDone(); }
     }
 
-    [Collection("Model")]
+    [Collection("Engine")]
     public class EffectsTests
     {
         public EffectsTests()
