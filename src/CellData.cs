@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DefaultNamespace.Caterpillar;
-using DefaultNamespace.Gameplay.Web;
 using UnityEngine;
 
 /// <summary>

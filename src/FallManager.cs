@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SmartLocalization;
 using UnityEngine;
 
 public class FallManager
