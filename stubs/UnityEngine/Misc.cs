@@ -1,13 +1,11 @@
 // Stand-in for small Unity engine types (Unity engine): TextAnchor, Caching, GUI/GUIStyle (IMGUI draws
-// nothing), and the Android Java bridge (AndroidJavaObject/Class/Runnable: no Java VM exists here, so a
+// nothing and is never clicked), and the Android Java bridge (AndroidJavaObject/Class/Runnable: no Java VM exists here, so a
 // call throws like Unity does off-device).
 using System;
 
 namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
 	// The download cache of asset bundles: bundles are not cached by the stand-in.
 	public static class Caching
@@ -19,21 +17,22 @@ namespace UnityEngine
 
 	public class GUIStyleState
 	{
-		public Color textColor { get; set; } = Color.black;
+		public Color textColor { get; set; } = new Color(0f, 0f, 0f, 1f);
 	}
 
 	public class GUIStyle
 	{
 		public TextAnchor alignment { get; set; }
 		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 	}
 
+	// Nothing is drawn and nothing is clicked headless: a button answers false, a toggle keeps its value.
 	public static class GUI
 	{
-		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, string text, GUIStyle style) { }
+		public static bool Button(Rect position, string text) => false;
+		public static bool Toggle(Rect position, bool value, string text) => value;
 	}
 
 	public delegate void AndroidJavaRunnable();
