@@ -270,7 +270,7 @@ public class EffectsManager
     /// </summary>
     public void Crosshit(CellData targetCell, List<CellData> consumedCells)
     {
-        BlowConsumed(consumedCells);
+        BlowConsumed(consumedCells, targetCell);
         if (listener != null)
         {
             listener.OnLineHit(false, targetCell, LINE_HIT_DURATION, 0);
@@ -286,7 +286,7 @@ public class EffectsManager
     /// </summary>
     public void LargeCrossHit(CellData targetCell, List<CellData> consumedCells)
     {
-        BlowConsumed(consumedCells);
+        BlowConsumed(consumedCells, targetCell);
         if (listener != null)
         {
             listener.OnLargeCrossHit(targetCell);
@@ -316,7 +316,7 @@ public class EffectsManager
     /// </summary>
     public void LineColorBomb(ColorLibItem color, CellData bombCell, List<CellData> consumedCells)
     {
-        BlowConsumed(consumedCells);
+        BlowConsumed(consumedCells, bombCell);
         BrickData bomb = bombCell.fixedBrick;
         bomb.AddHitLock();
 
@@ -352,7 +352,7 @@ public class EffectsManager
     /// </summary>
     public void HitEverything(CellData sourceCell, CellData targetCell)
     {
-        BlowConsumed(new List<CellData> { sourceCell, targetCell });
+        BlowConsumed(new List<CellData> { sourceCell, targetCell }, targetCell);
         if (listener != null)
         {
             listener.OnHitEverything(targetCell);
@@ -377,7 +377,7 @@ public class EffectsManager
     /// </summary>
     public void BombColorBomb(ColorLibItem firstColor, ColorLibItem secondColor, CellData bombCell, List<CellData> consumedCells)
     {
-        BlowConsumed(consumedCells);
+        BlowConsumed(consumedCells, bombCell);
         BrickData bomb = bombCell.fixedBrick;
         bomb.AddHitLock();
 
@@ -414,7 +414,7 @@ public class EffectsManager
     /// </summary>
     public void DoubleBomb(CellData targetCell, CellData sourceCell)
     {
-        BlowConsumed(new List<CellData> { targetCell, sourceCell });
+        BlowConsumed(new List<CellData> { targetCell, sourceCell }, targetCell);
         if (listener != null)
         {
             listener.OnCircleBoom(targetCell, 2);
@@ -1257,10 +1257,15 @@ public class EffectsManager
     }
 
     /// <summary>
-    /// Used-up special bricks of a combo are blown without their own effect.
+    /// Used-up special bricks of a combo are blown without their own effect; the view shows their
+    /// score at the combo's cell.
     /// </summary>
-    private void BlowConsumed(List<CellData> consumedCells)
+    private void BlowConsumed(List<CellData> consumedCells, CellData mainCell)
     {
+        if (listener != null)
+        {
+            listener.SetScoreRedirection(consumedCells, mainCell);
+        }
         foreach (CellData cell in consumedCells)
         {
             if (cell.fixedBrick != null)
