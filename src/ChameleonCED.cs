@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using devtodev.analytics;
 using DG.Tweening;
 using DefaultNamespace;
 using DefaultNamespace.Gameplay.Luck;

@@ -16,9 +16,9 @@ public static class ConditionType
     public const int Shell = ConditionDataType.SHELL;
     public const int SHELL = ConditionDataType.SHELL;
     /// <summary>
-    /// A marked (iced) brick blown.
+    /// The ice of an opened treasure.
     /// </summary>
-    public const int ICE = ConditionDataType.MARK;
+    public const int ICE = ConditionDataType.TREASURE;
     public const int Treasure = ConditionDataType.TREASURE;
     public const int Spider = ConditionDataType.SPIDER;
     public const int COLOR = ConditionDataType.COLOR;
