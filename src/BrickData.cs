@@ -10,10 +10,10 @@ using UnityEngine;
 public class BrickData
 {
     /// <summary>
-    /// Fall speeds in cells per ms: a falling brick starts slow and speeds up to the maximum.
+    /// Fall speeds in cells per ms (per ms squared), when the client settings give none: a falling
+    /// brick starts at rest and speeds up to the maximum.
     /// </summary>
-    private const float FALL_START_SPEED = 0.004f;
-    private const float FALL_ACCELERATION = 0.00004f;
+    private const float FALL_ACCELERATION = 0.0001f;
     private const float FALL_MAX_SPEED = 0.02f;
 
     /// <summary>
@@ -264,7 +264,7 @@ public class BrickData
         fallIsActive = true;
         if (!continueMode)
         {
-            _fallSpeed = FALL_START_SPEED;
+            _fallSpeed = 0;
             _passedCellCount = 0;
             if (listener != null)
             {
@@ -283,7 +283,7 @@ public class BrickData
         destCell = cell;
         floatRow = cell.row - 1;
         floatCol = cell.col;
-        _fallSpeed = FALL_START_SPEED;
+        _fallSpeed = 0;
         _passedCellCount = 0;
         fallIsActive = true;
         if (listener != null)
@@ -298,7 +298,10 @@ public class BrickData
     /// </summary>
     public void UpdateFall(int timePassed, Action<BrickData> onLand)
     {
-        _fallSpeed = Mathf.Min(_fallSpeed + FALL_ACCELERATION * timePassed, FALL_MAX_SPEED);
+        ControlLibrary.ControlClient client = SettingsLibrary.Instance.client;
+        float acceleration = client != null && client.brickFallAcceleration > 0 ? client.brickFallAcceleration : FALL_ACCELERATION;
+        float maxSpeed = client != null && client.brickFallMaxVelocity > 0 ? client.brickFallMaxVelocity : FALL_MAX_SPEED;
+        _fallSpeed = Mathf.Min(_fallSpeed + acceleration * timePassed, maxSpeed);
         float step = _fallSpeed * timePassed;
         float dRow = destCell.row - floatRow;
         float dCol = destCell.col - floatCol;

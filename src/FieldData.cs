@@ -377,6 +377,7 @@ public sealed class FieldData
 						generatesRunes = elements [i].value.generatesRunes,
 						count = elements [i].value.count,
 						conditionCount = elements [i].value.conditionCount,
+						predefinedColors = elements [i].value.predefinedColors,
 						isPregenerated = true
 					});
 				}

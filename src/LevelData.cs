@@ -62,6 +62,7 @@ public class LevelData
     private int _score;
     private int _blockEventCount;
     private int _finalEffectPasses;
+    private bool _isWinPending;
 
     public void Init()
     {
@@ -118,6 +119,7 @@ public class LevelData
         _score = 0;
         _blockEventCount = 0;
         _finalEffectPasses = 0;
+        _isWinPending = false;
 
         _leftTurnCount = isTimeRestricted ? 0 : _libItem.RestrictionCount;
         _leftTime = isTimeRestricted ? _libItem.RestrictionCount * 1000 : 0;
@@ -496,22 +498,29 @@ public class LevelData
 
     /// <summary>
     /// On a settled board: the main goals met start the final effect; a restriction run out fails
-    /// the level; after the final effect the level is won, or fails on points when the score goal
-    /// is still open.
+    /// the level; after the final effect the level is won (after the sunset delay), or fails on
+    /// points when the score goal is still open.
     /// </summary>
     private void UpdateLevelState()
     {
-        if (isFinished)
+        if (isFinished || _isWinPending)
         {
             return;
         }
 
         if (!isMainConditionsComplete)
         {
-            if (conditionManager.IsCompleteMainConditions())
+            // A level with only the score goal plays its restriction out; the score decides after
+            // the final effect.
+            bool scoreOnly = conditionManager.TestScoreOnlyCondition();
+            if ((!scoreOnly || IsRestrictionExhausted) && conditionManager.IsCompleteMainConditions())
             {
                 isMainConditionsComplete = true;
                 leftTurnBeforeEffects = LeftTurnCount;
+                if (isTimeRestricted && SettingsLibrary.Instance.client != null)
+                {
+                    ChangeScore(LeftTurnCount * SettingsLibrary.Instance.client.convertionTimeToScore);
+                }
             }
             else if (IsRestrictionExhausted)
             {
@@ -531,8 +540,10 @@ public class LevelData
 
         if (conditionManager.IsComplete())
         {
-            isConditionsComplete = true;
-            isFinished = true;
+            // The board rests a moment (client levelSunsetDelay) before the level ends.
+            _isWinPending = true;
+            int delay = SettingsLibrary.Instance.client != null ? SettingsLibrary.Instance.client.levelSunsetDelay : 0;
+            timeLineManager.Add(delay, OnSunsetDone);
         }
         else if (IsRestrictionExhausted)
         {
@@ -540,9 +551,17 @@ public class LevelData
         }
     }
 
+    private void OnSunsetDone(object[] param)
+    {
+        _isWinPending = false;
+        isConditionsComplete = true;
+        isFinished = true;
+    }
+
     /// <summary>
-    /// One pass of the final effect: a turn left becomes a line brick, or, with no turns left,
-    /// every special brick on the board is blown. False when there is nothing left to do.
+    /// One pass of the final effect: a turn left scores and becomes a line brick, or, with no
+    /// turns left, every special brick on the board is blown. False when there is nothing left to
+    /// do.
     /// </summary>
     private bool PlayFinalEffectPass()
     {
@@ -555,6 +574,10 @@ public class LevelData
         if (!isTimeRestricted && _leftTurnCount > 0)
         {
             DecrementTurnCount(1);
+            if (SettingsLibrary.Instance.client != null)
+            {
+                ChangeScore(SettingsLibrary.Instance.client.convertionTurnsToScore);
+            }
             CellData cell = PickFinalEffectCell();
             if (cell != null)
             {

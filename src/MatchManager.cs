@@ -149,6 +149,7 @@ public class MatchManager
             _field.listener.OnMatchBlow(match);
         }
         _field.level.conditionManager.CountByMatchBlow(match);
+        _field.level.ChangeScore(GetMatchScore(match));
         if (match.IsSquare)
         {
             FeedWhale(match);
@@ -194,6 +195,31 @@ public class MatchManager
                 MakeSpecialBrick(special, match);
             }
         }
+    }
+
+    /// <summary>
+    /// Bonus of the match shape from the client settings, on top of the points of its bricks.
+    /// </summary>
+    private static int GetMatchScore(BaseMatchData match)
+    {
+        ControlLibrary.ControlClient client = SettingsLibrary.Instance.client;
+        if (client == null)
+        {
+            return 0;
+        }
+        if (match is FiveMatchData)
+        {
+            return client.fiveMatchScore;
+        }
+        if (match is FourMatchData)
+        {
+            return client.fourMatchScore;
+        }
+        if (match.IsSquare)
+        {
+            return client.squareMatchScore;
+        }
+        return match.SpecialBrickId == BrickLibrary.ID_BOMB ? client.typeTLMatchScore : 0;
     }
 
     /// <summary>

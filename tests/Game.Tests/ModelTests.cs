@@ -1,0 +1,441 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// A level of the shipped library played headless as LevelRoundFlow plays it: LevelData under
+    /// MainLogic with UserInputLogic, UserDecisionLogic and BoostLogic, no field view; the player's
+    /// taps and drags go into the field hit area in cell units (1.1 per cell, y downwards).
+    /// </summary>
+    internal class ModelLevel
+    {
+        [Serializable]
+        private class Libraries
+        {
+            public LevelLibItem[] level;
+            public BrickLibItem[] gem;
+            public CellElementLibItem[] element;
+            public SpecialGeneratorLibItem[] generator;
+            public BoostLibItem[] boost;
+            public ColorLibItem[] color;
+            public LuckLibItem[] luck;
+            public ControlLibrary control;
+            public LocaleLibrary locale;
+        }
+
+        public readonly LevelData level;
+        public readonly MainLogic main;
+        public readonly FieldViewHitArea hitArea;
+        public readonly LevelScreen screen;
+
+        private class NoHighlighter : IBrickHighlighter
+        {
+            public void Highlight(CellData cell)
+            {
+            }
+
+            public void Hide()
+            {
+            }
+        }
+
+        public ModelLevel(int levelId, int seed = 7)
+        {
+            UnityEngine.Random.InitState(seed);
+            LoadLibraries();
+            BaseFieldView.fieldScale = 1f;
+            screen = BuildLevelScreen();
+
+            level = new LevelData();
+            level.Init();
+            screen.Level = level;
+            level.SetStartBoost(null);
+            level.Preload(LevelLibrary.Instance.GetItem(levelId));
+            level.Load();
+
+            hitArea = new GameObject("FieldViewHitArea").AddComponent<FieldViewHitArea>();
+            main = new MainLogic(level);
+            main.SetLogic(new UserInputLogic(main, level, hitArea, null, new NoHighlighter()), new UserDecisionLogic(main), new BoostLogic(level, main, hitArea));
+            main.Start();
+            Settle();
+        }
+
+        private static void LoadLibraries()
+        {
+            string dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "StreamingAssets", "Library_en.txt")))
+            {
+                dir = Path.GetDirectoryName(dir);
+            }
+            Libraries libs = JsonUtility.FromJson<Libraries>(File.ReadAllText(Path.Combine(dir, "StreamingAssets", "Library_en.txt")));
+            BaseLibrary[] libraries = { SpecialGeneratorLibrary.Instance, LevelLibrary.Instance, BrickLibrary.Instance, CellElementLibrary.Instance, BoostLibrary.Instance, ColorLibrary.Instance, LuckLibrary.Instance };
+            foreach (BaseLibrary library in libraries)
+            {
+                library.Clear();
+            }
+            SpecialGeneratorLibrary.Instance.Init(libs.generator);
+            LevelLibrary.Instance.Init(libs.level);
+            BrickLibrary.Instance.Init(libs.gem);
+            CellElementLibrary.Instance.Init(libs.element);
+            BoostLibrary.Instance.Init(libs.boost);
+            ColorLibrary.Instance.Init(libs.color);
+            SettingsLibrary.Instance.Init(libs.control);
+            Localization.Instance.Init(libs.locale);
+            LuckLibrary.Instance.Init(libs.luck);
+            BrickData.Init();
+        }
+
+        /// <summary>
+        /// The level screen without its view: the decision logic shows its boost alerts on it.
+        /// Its Awake finds no scene to build and stops, as the screen here has nothing to show.
+        /// </summary>
+        private static LevelScreen BuildLevelScreen()
+        {
+            LevelScreen screen = LevelScreen.Instance;
+            var hardPanel = new GameObject("HardPanel").AddComponent<HardPanel>();
+            SetField(hardPanel, "bankButton", new GameObject("BankButton").AddComponent<BaseButton>());
+            new GameObject("HardButton").AddComponent<Button>().transform.SetParent(hardPanel.transform);
+
+            var alert = new GameObject("BoostAlertPanel").AddComponent<RectTransform>().gameObject.AddComponent<BoostAlertPanel>();
+            foreach (string text in new[] { "_title", "_price", "_description" })
+            {
+                var label = new GameObject(text).AddComponent<Text>();
+                label.gameObject.AddComponent<ContentSizeFitter>();
+                SetField(alert, text, label);
+            }
+            SetField(alert, "_okBtn", new GameObject("Ok").AddComponent<Button>());
+            SetField(alert, "_cancelBtn", new GameObject("Cancel").AddComponent<Button>());
+            SetField(screen, "hardPanel", hardPanel);
+            SetField(screen, "_boostAlertPanel", alert);
+            alert.Init();
+            return screen;
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        }
+
+        public void Tick(int ms = 20)
+        {
+            main.Update(ms);
+        }
+
+        public bool IsSettled
+        {
+            get { return level.field.IsStable && level.timeLineManager.IsStable && !level.endTurnManager.userMadeSwap; }
+        }
+
+        /// <summary>
+        /// Plays until the board, the timeline and the turn have settled (or the level is over).
+        /// </summary>
+        public void Settle()
+        {
+            int settledFrames = 0;
+            for (int t = 0; t < 120000 && settledFrames < 3 && !main.isFinished; t += 20)
+            {
+                Tick();
+                settledFrames = IsSettled ? settledFrames + 1 : 0;
+            }
+        }
+
+        /// <summary>
+        /// Plays on until the round is over (won, or failed and the continue declined).
+        /// </summary>
+        public void PlayOut()
+        {
+            for (int t = 0; t < 120000 && !main.isFinished; t += 20)
+            {
+                Tick();
+            }
+        }
+
+        public void Drag(int row, int col, int toRow, int toCol)
+        {
+            Press(row, col, toRow, toCol);
+            Settle();
+        }
+
+        /// <summary>
+        /// A drag from one cell to the next, played until the swap itself is over (120 ms).
+        /// </summary>
+        public void Press(int row, int col, int toRow, int toCol)
+        {
+            hitArea.mouseDownDelegate(col * 1.1f, row * 1.1f);
+            hitArea.mouseDragDelegate(toCol * 1.1f, toRow * 1.1f);
+            hitArea.mouseUpDelegate(toCol * 1.1f, toRow * 1.1f);
+            for (int t = 0; t <= SwapManager.SWAP_TIME; t += 20)
+            {
+                Tick();
+            }
+        }
+
+        public CellData Cell(int row, int col)
+        {
+            return level.field.GetCell(row, col);
+        }
+
+        /// <summary>
+        /// Gives the bricks the colours of the rows ('a'..'e' = colours 1..5, other letters keep the
+        /// brick); without rows, a board with no match and no move.
+        /// </summary>
+        public void Paint(params string[] rows)
+        {
+            for (int r = 0; r < 8; r++)
+            {
+                for (int c = 0; c < 12; c++)
+                {
+                    char ch = rows.Length > r && rows[r] != null ? rows[r][c] : '-';
+                    int color = ch >= 'a' && ch <= 'e' ? ch - 'a' + 1 : (c + 2 * r) % 5 + 1;
+                    BrickData brick = Cell(r, c).fixedBrick;
+                    if (brick != null && brick.isColored && (ch == '-' || (ch >= 'a' && ch <= 'e')))
+                    {
+                        brick.ChangeColor(ColorLibrary.Instance.GetItem(color));
+                    }
+                }
+            }
+        }
+
+        public List<Color32> Colours()
+        {
+            return level.field.cells.Select(c => c.fixedBrick != null && c.fixedBrick.color != null ? (Color32)c.fixedBrick.color.GetColor() : new Color32()).ToList();
+        }
+    }
+
+    /// <summary>
+    /// Records what a brick shows of its hints.
+    /// </summary>
+    internal class HintListener : IBrickDataListener
+    {
+        public readonly List<HintType> hints = new List<HintType>();
+
+        public void OnBrickPositionChange(bool fromGenerator = false, bool fromFixToCell = false, bool fromStartFalling = false) { }
+        public void OnBrickBlow(bool isForcedSimple) { }
+        public void OnBrickHit() { }
+        public void OnBrickLand(int passedCellCount) { }
+        public void OnBrickIsPrimaryInSwap() { }
+        public void OnStateSpecificDataChanged() { }
+        public void OnColorChanged() { }
+        public void ShowHint(HintType type, bool needAdditive) { hints.Add(type); }
+        public void ShowFailSwap(CellData targetCell) { }
+        public void OnBrickElementAdded(IBrickElement element) { }
+        public void OnBrickElementRemoved(IBrickElement element) { }
+    }
+
+    /// <summary>
+    /// The match-3 model (survey A): jobs 8, 9 and 12 through MainLogic, then the rules they rest
+    /// on. Level ids are those of StreamingAssets/Library_en.txt (1 colour goal, 2 score only,
+    /// 3 time, 9 hamster road).
+    /// </summary>
+    [Collection("Engine")]
+    public class ModelTests
+    {
+        [Fact]
+        public void Job08_ShippedLevelIsPlayedWithFieldSwapsToAWin()
+        {
+            var play = new ModelLevel(1);
+            ColorLibItem goalColour = ColorLibrary.Instance.GetItem(1);
+
+            for (int turn = 0; turn < 20 && !play.level.isMainConditionsComplete; turn++)
+            {
+                List<MoveData> moves = play.level.field.swapManager.swapSearchManager.AvailableMoves;
+                MoveData move = moves.OrderByDescending(m => m.cells.Count(c => c != null && c.fixedBrick != null && c.fixedBrick.color == goalColour)).First();
+                play.Drag(move.primarySwapCell.row, move.primarySwapCell.col, move.secondarySwapCell.row, move.secondarySwapCell.col);
+            }
+            play.PlayOut();
+
+            Assert.True(play.main.isFinished && play.main.isSuccess);
+            Assert.True(play.level.ConditionList.OfType<ColorConditionData>().Single().IsDone);
+            // The turns left at the goal became line bricks of the final effect and were blown.
+            Assert.Equal(20 - play.level.turnsPassed, play.level.leftTurnBeforeEffects);
+            Assert.Equal(0, play.level.LeftTurnCount);
+            Assert.True(play.level.fxBrickCount >= play.level.leftTurnBeforeEffects);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Job08_TurnsRunOutAndTheContinueOfferDecidesTheLevel(bool accept)
+        {
+            var play = new ModelLevel(1);
+            play.Paint(null, null, null, null, null, null, "--a---------", "aa----------");
+            play.level.DecrementTurnCount(play.level.LeftTurnCount - 1);
+
+            play.Drag(6, 2, 7, 2);
+            BoostAlertPanel offer = play.screen.boostConfirm;
+
+            Assert.Equal(RestrictionType.TURN, play.level.FailedRestrictionType);
+            Assert.True(play.main.IsPaused() && offer.isShowing);
+            if (accept)
+            {
+                offer.LockByTutorial();
+                offer.OkBtn.onClick.Invoke();
+                play.Settle();
+                Assert.False(play.main.isFinished || play.level.isFinished || play.main.IsPaused());
+                Assert.Equal(BoostLibrary.Instance.GetItem(15).properties[0].value, play.level.LeftTurnCount);
+            }
+            else
+            {
+                play.screen.boostConfirm.GetType().GetMethod("OnCancelBtnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(offer, null);
+                Assert.True(play.main.isFinished && !play.main.isSuccess);
+            }
+        }
+
+        [Theory]
+        [InlineData(null, "--a---------", "aa-a--------", 6, 2, 7, 2, typeof(LineBrickState))]
+        [InlineData(null, "--a---------", "aa-aa-------", 6, 2, 7, 2, typeof(ColorBombBrickState))]
+        [InlineData("--c---------", "--c---------", "cc-c--------", 7, 3, 7, 2, typeof(BombBrickState))]
+        public void Job09_MatchShapesLeaveTheirSpecialBrickWhereTheSwapEnded(string row5, string row6, string row7, int row, int col, int toRow, int toCol, Type special)
+        {
+            var play = new ModelLevel(1);
+            play.Paint(null, null, null, null, null, row5, row6, row7);
+            Assert.Empty(play.level.field.matchManager.GetMatchList());
+
+            play.Press(row, col, toRow, toCol);
+
+            Assert.IsType(special, play.Cell(toRow, toCol).fixedBrick.State);
+            Assert.True(play.level.field.cells.Count(c => c.fixedBrick != null && c.fixedBrick.State.GetType() == special) == 1);
+        }
+
+        [Fact]
+        public void Job12_IdleBoardShowsAHintAndRewindTakesBackTheTurn()
+        {
+            var play = new ModelLevel(1);
+            var listeners = play.level.field.cells.Where(c => c.fixedBrick != null).Select(c => { var listener = new HintListener(); c.fixedBrick.listener = listener; return listener; }).ToList();
+            UserInputLogic.hintDelay = 1000;
+            play.main.UserInputLogic.NotifyUserIsActive();
+            for (int t = 0; t < 1200; t += 20)
+            {
+                play.Tick();
+            }
+            Assert.Contains(listeners, l => l.hints.Count > 0);
+
+            List<Color32> before = play.Colours();
+            MoveData move = play.level.field.swapManager.swapSearchManager.AvailableMoves[0];
+            play.Drag(move.primarySwapCell.row, move.primarySwapCell.col, move.secondarySwapCell.row, move.secondarySwapCell.col);
+            Assert.Equal(19, play.level.LeftTurnCount);
+            Assert.True(play.main.RewindPossible);
+
+            play.screen.ProcessBoostItemClick(BoostLibrary.Instance.GetItem(BoostLibrary.ID_REWIND));
+            play.Settle();
+
+            Assert.Equal(20, play.level.LeftTurnCount);
+            Assert.Equal(before, play.Colours());
+        }
+
+        [Theory]
+        [InlineData("aaa---------", typeof(BaseMatchData), 3, 0)]
+        [InlineData("aaaa--------", typeof(FourMatchData), 4, BrickLibrary.ID_LINE)]
+        [InlineData("aaaaa-------", typeof(FiveMatchData), 5, BrickLibrary.ID_COLOR_BOMB)]
+        [InlineData("aaa---------|a|a", typeof(BaseMatchData), 5, BrickLibrary.ID_BOMB)]
+        public void MatchShapes(string shape, Type type, int cells, int special)
+        {
+            var play = new ModelLevel(2);
+            string[] parts = shape.Split('|');
+            play.Paint(null, null, null, null, null, parts.Length > 2 ? "a-----------" : null, parts.Length > 1 ? "a-----------" : null, parts[0]);
+
+            BaseMatchData match = play.level.field.matchManager.GetMatchList().Single();
+
+            Assert.IsType(type, match);
+            Assert.Equal(cells, match.cells.Count);
+            Assert.Equal(special, match.SpecialBrickId);
+        }
+
+        [Fact]
+        public void SwapWithoutMatchGoesBackAndCostsNoTurn()
+        {
+            var play = new ModelLevel(2);
+            play.Paint();
+            List<Color32> before = play.Colours();
+
+            play.Drag(5, 5, 5, 6);
+
+            Assert.Equal(before, play.Colours());
+            Assert.Equal(15, play.level.LeftTurnCount);
+            Assert.Equal(0, play.level.turnsPassed);
+        }
+
+        [Fact]
+        public void MatchOfThreeScoresItsBricksAndTheNeighbourHitBreaksGarbage()
+        {
+            var play = new ModelLevel(2);
+            play.Paint(null, null, null, null, null, null, "--a---------", "aa----------");
+            play.level.field.ReplaceBrick(play.Cell(7, 3), new BrickParams { id = BrickLibrary.ID_GARBAGE });
+            play.Settle();
+            BrickData garbage = play.Cell(7, 3).fixedBrick;
+
+            play.Drag(6, 2, 7, 2);
+
+            Assert.Null(garbage.FixedCell);
+            Assert.Equal(14, play.level.LeftTurnCount);
+            Assert.Equal(1, play.level.turnsPassed);
+            Assert.True(play.level.conditionManager.Score.currentCount >= 3 * BrickLibrary.Instance.GetItem(1).points + BrickLibrary.Instance.GetItem(BrickLibrary.ID_GARBAGE).points);
+        }
+
+        [Fact]
+        public void TimeLevelFailsWhenItsClockRunsOut()
+        {
+            var play = new ModelLevel(3);
+
+            for (int t = 0; t < 59000; t += 20)
+            {
+                play.Tick();
+            }
+            Assert.Equal(-1, play.level.FailedRestrictionType);
+            Assert.Equal(1, play.level.LeftTurnCount);
+            play.level.frozenTimeLeft = 2000;
+            for (int t = 0; t < 2000; t += 20)
+            {
+                play.Tick();
+            }
+            Assert.Equal(1, play.level.LeftTurnCount);
+            for (int t = 0; t < 1100; t += 20)
+            {
+                play.Tick();
+            }
+
+            Assert.Equal(RestrictionType.TIME, play.level.FailedRestrictionType);
+            Assert.True(play.main.IsPaused());
+        }
+
+        [Fact]
+        public void ScoreOnlyLevelPlaysItsTurnsOutAndWinsOnTheFirstStarsPoints()
+        {
+            var play = new ModelLevel(2);
+            play.level.ChangeScore(play.level.LibItem.MinGradingPoints);
+            play.Settle();
+            Assert.False(play.level.isMainConditionsComplete);
+
+            play.level.DecrementTurnCount(play.level.LeftTurnCount);
+            play.PlayOut();
+
+            Assert.True(play.main.isFinished && play.main.isSuccess);
+        }
+
+        [Fact]
+        public void CaterpillarWalksIntoTheCellsEmptiedAheadAndCountsAtTheEndOfItsRoad()
+        {
+            var play = new ModelLevel(9);
+            BrickData hamster = play.Cell(7, 1).fixedBrick;
+            GuideHorizontalConditionData goal = play.level.conditionManager.GuidableHorizontal;
+
+            for (int step = 0; step < 10 && hamster.FixedCell != null; step++)
+            {
+                CellData ahead = hamster.FixedCell.NextCaterpillarCell;
+                play.level.field.SimpleBlowBrick(ahead.fixedBrick);
+                play.Settle();
+            }
+
+            Assert.Null(hamster.FixedCell);
+            Assert.True(goal.IsDone);
+            Assert.Equal(1f, goal.CompletePercentage);
+        }
+    }
+}
