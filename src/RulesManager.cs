@@ -2,6 +2,7 @@ public class RulesManager
 {
     private LevelData _level;
     private LuckOptions[] _rule;
+    private bool _allowSquareMatches;
 
     public void Init(LevelData level)
     {
@@ -33,16 +34,19 @@ public class RulesManager
 
     public void Clear()
     {
+        _allowSquareMatches = false;
     }
 
     public void AddSquareRule()
     {
+        _allowSquareMatches = true;
     }
 
     /// <summary>
-    /// Square matches are disabled, so the square pattern search in SwapSearchManager never runs.
+    /// Square matches (and the square pattern search in SwapSearchManager) are on once a whale has
+    /// added the square rule.
     /// </summary>
-    public bool AllowSquareMatches => false;
+    public bool AllowSquareMatches => _allowSquareMatches;
 
     public LuckOptions[] Rule
     {

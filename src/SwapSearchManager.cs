@@ -300,7 +300,7 @@ public class SwapSearchManager
             return;
         }
 
-        if (cell.hasFly || swappingCell.hasFly || swappingCell.fixedBrick.reactsToPreswap)
+        if (cell.hasFly || swappingCell.hasFly || (swappingCell.fixedBrick != null && swappingCell.fixedBrick.reactsToPreswap))
         {
             return;
         }
@@ -353,7 +353,7 @@ public class SwapSearchManager
                 continue;
             }
 
-            if (needOneCell.fixedBrick.color != cell.fixedBrick.color)
+            if (needOneCell.fixedBrick == null || needOneCell.fixedBrick.color != cell.fixedBrick.color)
             {
                 continue;
             }

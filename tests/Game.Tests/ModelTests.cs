@@ -349,6 +349,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SquareMatchFeedsTheWhaleOfAWhaleLevel()
+        {
+            var play = new ModelLevel(7);
+            play.Paint(null, null, null, null, null, null, "-------ee---", "-------ee---");
+            WhaleCED whale = (WhaleCED)play.Cell(5, 0).GetElementData(typeof(WhaleCED));
+
+            Assert.True(play.level.field.matchManager.GetMatchList().Single().IsSquare);
+            play.level.field.matchManager.MatchSimple(play.Cell(6, 7));
+            play.Settle();
+
+            Assert.Equal(0.2f, whale.FedRatio);
+        }
+
+        [Fact]
         public void SwapWithoutMatchGoesBackAndCostsNoTurn()
         {
             var play = new ModelLevel(2);
