@@ -434,6 +434,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RuneCannotBeBlownButIsCollectedOnItsReceiver()
+        {
+            var play = new ModelLevel(6);
+            play.level.field.ReplaceBrick(play.Cell(6, 5), new BrickParams { id = BrickLibrary.ID_FALL_GUIDABLE });
+            BrickData rune = play.Cell(6, 5).fixedBrick;
+            play.Settle();
+
+            play.Cell(6, 5).TakeHit(HitType.FORCE);
+            Assert.Same(rune, play.Cell(6, 5).fixedBrick);
+            play.level.field.SimpleBlowBrick(play.Cell(7, 5).fixedBrick);
+            play.Settle();
+
+            Assert.Null(rune.FixedCell);
+            Assert.Equal(1, play.level.ConditionList.OfType<GuideVerticalConditionData>().Single().currentCount);
+        }
+
+        [Fact]
         public void CaterpillarWalksIntoTheCellsEmptiedAheadAndCountsAtTheEndOfItsRoad()
         {
             var play = new ModelLevel(9);
