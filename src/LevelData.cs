@@ -415,6 +415,10 @@ public class LevelData
         {
             field.SimpleRemoveBrick(locust);
         }
+        if (field.effectsManager.listener != null)
+        {
+            field.effectsManager.listener.OnLocustReset();
+        }
     }
 
     /// <summary>

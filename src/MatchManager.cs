@@ -193,6 +193,10 @@ public class MatchManager
             if (target.fixedBrick == special)
             {
                 MakeSpecialBrick(special, match);
+                if (_field.effectsManager.listener != null)
+                {
+                    _field.effectsManager.listener.OnSpecialBrickCreate(target, target);
+                }
             }
         }
     }
