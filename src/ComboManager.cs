@@ -129,6 +129,7 @@ public class ComboManager {
 			// queue.
 			sourceCell.TakeHit(3);
 			sourceCell.fixedBrick.RemoveHitLock();
+			this._field.SimpleBlowBrick(sourceCell.fixedBrick);
 			this._field.delayedEffectManager.Add(new DelayedEffect(param => {
 				this._field.matchManager.MatchAtLanding((CellData)param[0]);
 			}, targetCell));
@@ -143,7 +144,6 @@ public class ComboManager {
 			this._field.effectsManager.Swissknife(color, targetCell, null);
 			targetCell.TakeHit(3);
 			targetCell.fixedBrick.RemoveHitLock();
-			// Only this direction also blows the knife brick directly.
 			this._field.SimpleBlowBrick(targetCell.fixedBrick);
 			this._field.delayedEffectManager.Add(new DelayedEffect(param => {
 				this._field.matchManager.MatchAtLanding((CellData)param[0]);
@@ -210,7 +210,7 @@ public class ComboManager {
 		if(sourceCell.fixedBrick.State is ColorBombBrickState &&
 			targetCell.fixedBrick.State is BombBrickState) {
 			this._field.effectsManager.OnSpecialCombo(() => {
-				var color = this._field.level.GetRandomColor(sourceCell.fixedBrick.color);
+				var color = this._field.level.GetRandomColor(targetCell.fixedBrick.color);
 				this._field.effectsManager.BombColorBomb(targetCell.fixedBrick.color, color, sourceCell, new List<CellData>() { targetCell });
 			}, targetCell);
 			return true;

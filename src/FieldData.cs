@@ -695,6 +695,7 @@ public sealed class FieldData
 						ReplaceBrick(shufflableCells [cellInstallIndex], new BrickParams () {
 							id = boostInstalledBricks [i]
 						});
+						bricks [cellInstallIndex] = shufflableCells [cellInstallIndex].fixedBrick;
 					}
 				}
 			}

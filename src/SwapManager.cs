@@ -278,11 +278,8 @@ public class SwapManager
         {
             toCell = GetNextLocustPathCell(locustCell);
 
-            // When the path gives no next cell, toCell stays null and is dereferenced just below.
-            if (toCell != null)
-            {
-                return ProcessSwapLocust(locustCell, toCell);
-            }
+            // When the path gives no next cell, the locust stays (ProcessSwapLocust refuses null).
+            return ProcessSwapLocust(locustCell, toCell);
         }
 
         if (toCell.fixedBrick != null && toCell.fixedBrick.State is LocustBrickState)
