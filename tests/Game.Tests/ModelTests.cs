@@ -434,6 +434,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LocustClimbingOntoItsReceiverFailsTheLevelWithoutAnOffer()
+        {
+            var play = new ModelLevel(9);
+            play.level.field.ReplaceBrick(play.Cell(2, 10), new BrickParams { id = BrickLibrary.ID_LOCUST, color = 1 });
+            play.Settle();
+
+            play.level.endTurnManager.OnUserMadeSwap();
+            play.PlayOut();
+
+            Assert.Equal(RestrictionType.LOCUST, play.level.FailedRestrictionType);
+            Assert.True(play.main.isFinished && !play.main.isSuccess);
+            Assert.False(play.screen.boostConfirm.isShowing);
+        }
+
+        [Fact]
         public void RuneCannotBeBlownButIsCollectedOnItsReceiver()
         {
             var play = new ModelLevel(6);
