@@ -5,8 +5,9 @@ using UnityEngine.UI;
 namespace _GarmeRel.Scripts.Tutorial
 {
     /// <summary>
-    /// "Press this button" step. The targets are raised above a dimming hider, the character slides
-    /// in with a bubble of _bubbleText and an arrow points at _arrowTarget. A click on
+    /// "Press this button" step. The screen is dimmed but for the arrow target and the targets are
+    /// raised above the dimming; the character slides in with a bubble of _bubbleText and an arrow
+    /// points at _arrowTarget. A click on
     /// _targetButton (or, without one, OnUserClick) saves the step and hides the tooltip; the step
     /// completes when every hide animation counted in _animationsCounter has finished.
     /// </summary>
@@ -15,6 +16,7 @@ namespace _GarmeRel.Scripts.Tutorial
         private const float CHARACTER_ANIM_DURATION = .2f;
         private const float CHARACTER_HIDDEN_SHIFT = 550f;
 
+        private static readonly Vector2 HIGHLIGHT_MULTIPLIER = new Vector2(1.04f, 1.04f);
         private static readonly Vector2 LEFT_CHARACTER_POSITION = new Vector2(150f, 0f);
         private static readonly Vector2 RIGHT_CHARACTER_POSITION = new Vector2(-150f, 0f);
 
@@ -62,12 +64,13 @@ namespace _GarmeRel.Scripts.Tutorial
         }
 
         /// <summary>
-        /// Subclasses set the targets and texts first, then call this: the screen is dimmed and the
-        /// targets are put above the dimming.
+        /// Subclasses set the targets and texts first, then call this: the screen is dimmed but
+        /// for a cut-out around the arrow target, which takes the clicks, and the targets are put
+        /// above the dimming.
         /// </summary>
         protected virtual void PrepareTargets()
         {
-            utility.ShowHider();
+            utility.HighlightUiElement(_arrowTarget, HIGHLIGHT_MULTIPLIER);
             PlaceTargetsOnTopLayer();
         }
 
