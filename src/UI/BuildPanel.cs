@@ -65,12 +65,12 @@ namespace UI
         public void PrepareForTutorial()
         {
             _scroll.RefillCells();
-            _scroll.vertical = false;
+            dragAndScrollController.IsScrollLocked = true;
         }
 
         public void ResetForTutorial()
         {
-            _scroll.vertical = true;
+            dragAndScrollController.IsScrollLocked = false;
         }
 
         /// <summary>
@@ -119,6 +119,11 @@ namespace UI
             private bool _isScrolling;
             private bool _isDraggedOut;
 
+            /// <summary>
+            /// While set, drags inside the panel do not move the list.
+            /// </summary>
+            public bool IsScrollLocked { get; set; }
+
             public DragAndScrollController(LoopScrollRect scroll, RectTransform panelArea)
             {
                 _scroll = scroll;
@@ -144,6 +149,11 @@ namespace UI
                     StopScrolling(eventData);
                     _isDraggedOut = true;
                     HouseEditorSceneManager.instance.OnMarketDecorDragOut(item.getLibItem());
+                    return;
+                }
+
+                if (IsScrollLocked)
+                {
                     return;
                 }
 
