@@ -33,6 +33,12 @@ public class DialogueLibrary : BaseLibrary
 
     private List<DialogueLibItem> _items;
 
+    public override void Clear()
+    {
+        base.Clear();
+        _items = null;
+    }
+
     public DialogueLibItem GetItem(int id)
     {
         return (DialogueLibItem) GetBaseItem(id);
@@ -40,7 +46,7 @@ public class DialogueLibrary : BaseLibrary
 
     /// <summary>
     /// Returns the first dialogue whose house matches, or null if none does. The list is cached on
-    /// first use, so items added after that are not seen.
+    /// first use until the library is cleared.
     /// </summary>
     public DialogueLibItem GetItemByHouseID(int id)
     {

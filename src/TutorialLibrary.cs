@@ -19,9 +19,15 @@ public class TutorialLibrary : BaseLibrary
     public static readonly TutorialLibrary Instance = new TutorialLibrary();
 
     /// <summary>
-    /// Cached on first lookup and never reset, so items loaded after the first call are not seen.
+    /// Cached on first lookup until the library is cleared.
     /// </summary>
     private List<TutorialLibItem> _items;
+
+    public override void Clear()
+    {
+        base.Clear();
+        _items = null;
+    }
 
     public TutorialLibItem GetItem(int id)
     {

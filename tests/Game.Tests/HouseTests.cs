@@ -1,0 +1,314 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// House editor, design finishing, camera and dialogue helpers, tutorials: the logic under the
+    /// editor's screens, on the shipped library with a fresh player (no scene or prefab needed).
+    /// </summary>
+    [Collection("Engine")]
+    public class HouseTests
+    {
+        private static string StreamingAssets()
+        {
+            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string path = Path.Combine(dir.FullName, "StreamingAssets");
+                if (Directory.Exists(path))
+                {
+                    return path;
+                }
+            }
+            throw new DirectoryNotFoundException("StreamingAssets");
+        }
+
+        private static PlayerModel NewPlayer(int soft)
+        {
+            EngineLoop.Reset();
+            EngineLoop.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), "house-tests-" + Guid.NewGuid() + ".json");
+            LibraryData.Clear();
+            string json = File.ReadAllText(Path.Combine(StreamingAssets(), "Library_en.txt"));
+            _GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(json).Init();
+
+            Main main = new GameObject("Main").AddComponent<Main>();
+            main.player = new PlayerModel();
+            main.player.currentData.currency.soft = soft;
+            return main.player;
+        }
+
+        private static void Wire(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        private static Collider Tagged(string tag)
+        {
+            var go = new GameObject(tag, typeof(BoxCollider));
+            go.tag = tag;
+            return go.GetComponent<Collider>();
+        }
+
+        // Job 14: the house steps pass in their order and each brings its part of the HUD.
+        [Fact]
+        public void HouseTutorialStepsPassInOrderAndUnlockTheHud()
+        {
+            PlayerModel player = NewPlayer(0);
+            TutorialManager tutorial = TutorialManager.Instance;
+
+            Assert.True(tutorial.CanShowSoftPanel());
+            Assert.False(tutorial.CanShowMarketButton());
+            tutorial.SaveStep(new ContinuePlayTutorial(1));
+            Assert.Equal(0, player.GetCompletedTutorCount());
+
+            tutorial.SaveStep(new BuildPanelTutorial(1));
+            Assert.True(tutorial.CanShowMarketButton());
+            Assert.True(tutorial.CanShowTaskButton());
+            Assert.False(tutorial.CanShowCameraButton());
+
+            tutorial.SaveStep(new ContinuePlayTutorial(1));
+            Assert.True(tutorial.CanShowCameraButton());
+            tutorial.CameraModeVisited();
+            tutorial.SaveStep(new CameraViewTutorial(1));
+            Assert.False(tutorial.CanShowInstadesignButton());
+            tutorial.SaveStep(new DesignEndButtonTutorial(1));
+            Assert.True(tutorial.CanShowInstadesignButton());
+
+            tutorial.SaveBattleStep();
+            Assert.False(tutorial.CanShowBattleButton());
+            tutorial.TryStartInstadesignTutor();
+            tutorial.SaveBattleStep();
+            Assert.True(tutorial.CanShowBattleButton());
+
+            Assert.Equal(new[] { "BuildPanelTutorial", "ContinuePlayTutorial", "CameraButtonTutorial", "CameraViewTutorial",
+                "DesignEndButtonTutorial", "Instadesign", "BattleButtonTutorial" }, player.currentData.passedTutors);
+        }
+
+        [Fact]
+        public void LevelTryIsDoneAtOnceWithoutAStepAndTutorialsCanBeOff()
+        {
+            NewPlayer(0);
+            TutorialManager tutorial = TutorialManager.Instance;
+            int tries = 0;
+            Action onTry = () => tries++;
+            tutorial.OnTutorialTryDone += onTry;
+
+            tutorial.TryStartLevelTutor(2);
+            SettingsLibrary.Instance.client.tutorialEnabled = false;
+            tutorial.TryStartLevelTutor(1);
+            tutorial.OnTutorialTryDone -= onTry;
+
+            Assert.Equal(2, tries);
+            Assert.False(tutorial.IsStepShowing);
+            Assert.True(tutorial.CanShowMarketButton());
+            Assert.True(tutorial.CanShowBattleButton());
+        }
+
+        // Job 15: a shop item is placed (valid in the room, not in a wall), turned, bought and sold.
+        [Fact]
+        public void DecorItemIsPlacedTurnedBoughtAndSold()
+        {
+            PlayerModel player = NewPlayer(10);
+            DecorLibItem sofa = DecorLibrary.Instance.GetItem(1);
+            WorldView world = new GameObject("World").AddComponent<WorldView>();
+            var item = new GameObject("sofa", typeof(BoxCollider));
+            DecorItemView view = item.AddComponent<DecorItemView>();
+            view.Init(sofa, world);
+            view.StartIntersectionTracking();
+
+            item.SendMessage("OnTriggerEnter", Tagged("room"));
+            view.transform.localPosition = new Vector3(2f, 0f, 3f);
+            view.SetTargetRotation(24);
+            view.FixateCurrentPlacement();
+            Assert.True(view.TestHasValidIntersections());
+
+            item.SendMessage("OnTriggerEnter", Tagged("wall"));
+            view.transform.localPosition = new Vector3(9f, 0f, 9f);
+            view.SetTargetRotation(48);
+            Assert.False(view.TestHasValidIntersections());
+            view.RestoreValidPlacement();
+
+            view.data = player.PurchaseNewHouseDecorItem(sofa, view.GetPosX(), view.GetPosZ(), view.GetRotY());
+            Assert.Equal(10 - sofa.GetSoftPrice(), player.Soft);
+            PlayerData.House.Decor placed = player.GetHouse().decorList.Single();
+            Assert.Equal(new Vector3(2f, 3f, 24f), new Vector3(placed.posX, placed.posZ, placed.rotY));
+
+            player.SellHouseDecorItem(view.data, sofa);
+            Assert.Equal(10, player.Soft);
+            Assert.Empty(player.GetHouse().decorList);
+        }
+
+        [Fact]
+        public void ShopListsACategoryCheapestFirst()
+        {
+            NewPlayer(0);
+            var go = new GameObject("BuildPanel", typeof(RectTransform));
+            var scroll = new GameObject("List", typeof(RectTransform)).AddComponent<LoopVerticalScrollRect>();
+            UI.BuildPanel panel = go.AddComponent<UI.BuildPanel>();
+            Wire(panel, "_scroll", scroll);
+            panel.Load(null);
+
+            panel.Open();
+            Assert.Equal(new[] { 3, 5, 1, 6, 7, 4, 2 }, panel.FilteredDecors.Select(decor => decor.id));
+            panel.Open(DecorCategoryLibrary.Instance.GetItem(1));
+            Assert.Equal(new[] { 1, 2 }, panel.FilteredDecors.Select(decor => decor.id));
+            Assert.Equal(2, scroll.totalCount);
+
+            panel.Close();
+            Assert.False(panel.IsOpened);
+        }
+
+        // Job 16: the house goals are met by buying decor; finishing pays the house drop and moves
+        // the player to the next house.
+        [Fact]
+        public void FinishingTheHousePaysItsDropAndStartsTheNextHouse()
+        {
+            PlayerModel player = NewPlayer(40);
+            var progress = new HouseProgressController();
+            Main.Instance.houseProgressController = progress;
+            progress.Init();
+            Assert.True(progress.IsAllSoftEarned);
+            Assert.False(progress.IsHouseComplete);
+
+            foreach (int id in new[] { 1, 2, 3 })
+            {
+                player.PurchaseNewHouseDecorItem(DecorLibrary.Instance.GetItem(id), 1f, 1f, 0);
+            }
+            Assert.True(progress.IsHouseComplete);
+
+            int hard = player.Hard;
+            player.ApplyDrops(HouseLibrary.Instance.GetItem(1).Drops, true);
+            player.OnHouseCompleted();
+            progress.LoadCurrentHouse();
+
+            Assert.Equal(hard + 20, player.Hard);
+            Assert.Equal(2, player.GetHouse().id);
+            Assert.Empty(player.GetHouse().decorList);
+            Assert.False(progress.IsHouseComplete);
+        }
+
+        // Job 17: the start view is the centre of the house's camera limits at the middle angle.
+        [Fact]
+        public void StartCameraViewIsTheMiddleOfTheHouseLimits()
+        {
+            NewPlayer(0);
+            HouseLibItem.CameraLimiters limits = HouseLibrary.Instance.GetItem(1).camera;
+
+            RenderManager.CameraSettings start = RenderManager.CameraSettings.FromCameraLimiters(limits, 7f, Quaternion.identity);
+
+            Assert.Equal(37.5f, start.FOV);
+            Assert.Equal(new Vector3(10f, 7f, 10f), start.position);
+        }
+
+        // Job 17: the design plan dialogue of house 1 alternates left and right bubbles, a tap
+        // moving it on once the bubble is shown, and reports when it is over.
+        [Fact]
+        public void DesignPlanDialogueRunsReplicaByReplica()
+        {
+            NewPlayer(0);
+            EngineLoop.RegisterResource("DialogueBubble", BubblePrefab());
+            var parent = new GameObject("Canvas", typeof(RectTransform)).transform;
+            HelperController helper = Main.Instance.helperController = new HelperController();
+            helper.Init();
+            bool finished = false;
+            helper.OnDesignPlanDialogueFinished += () => finished = true;
+
+            helper.ShowCurrentHouseDesignPlanDialogue(parent, new Vector2(100f, 500f), new Vector2(900f, 500f));
+            EngineLoop.RunFrame();
+            GameObject left = parent.GetChild(0).gameObject, right = parent.GetChild(1).gameObject;
+            Assert.Equal("Anna", left.transform.Find("header").GetComponent<Text>().text);
+
+            Animate(left, "idle");
+            Tap();
+            Animate(left, "hidden");
+            Assert.Equal("Max", right.transform.Find("header").GetComponent<Text>().text);
+            Assert.False(finished);
+
+            Animate(right, "idle");
+            Tap();
+            Animate(right, "hidden");
+            Assert.True(finished);
+        }
+
+        private static void Animate(GameObject bubble, string state)
+        {
+            bubble.GetComponent<Animator>().Play(state);
+            EngineLoop.RunFrame();
+        }
+
+        private static void Tap()
+        {
+            Input.PressMouseButton(0, Vector3.zero);
+            EngineLoop.RunFrame();
+            Input.ReleaseMouseButton(0, Vector3.zero);
+            EngineLoop.RunFrame();
+        }
+
+        private static GameObject BubblePrefab()
+        {
+            var go = new GameObject("DialogueBubble", typeof(RectTransform));
+            Animator animator = go.AddComponent<Animator>();
+            go.AddComponent<AnimatorStateEvent>().animator = animator;
+            DialogueBubble bubble = go.AddComponent<DialogueBubble>();
+            Wire(bubble, "_animator", animator);
+            foreach (string child in new[] { "header", "text", "background" })
+            {
+                var part = new GameObject(child, typeof(RectTransform));
+                part.transform.SetParent(go.transform, false);
+                if (child == "background")
+                {
+                    Wire(bubble, "_bubbleBackground", part.GetComponent<RectTransform>());
+                }
+                else
+                {
+                    Wire(bubble, "_" + child, part.AddComponent<Text>());
+                }
+            }
+            return go;
+        }
+
+        [Fact]
+        public void TutorialAndDialogueTextsFollowALibraryReload()
+        {
+            NewPlayer(0);
+            Assert.NotNull(TutorialLibrary.Instance.GetItemByLevelID(1));
+            Assert.NotNull(DialogueLibrary.Instance.GetItemByHouseID(1));
+
+            string json = File.ReadAllText(Path.Combine(StreamingAssets(), "Library_en.txt"))
+                .Replace("Line up four bricks", "Four in a row").Replace("This cottage needs", "The cottage wants");
+            LibraryData.Clear();
+            _GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(json).Init();
+
+            Assert.StartsWith("Four in a row", TutorialLibrary.Instance.GetItemByLevelID(1).text);
+            Assert.StartsWith("The cottage wants", DialogueLibrary.Instance.GetItemByHouseID(1).replica[0].text);
+        }
+
+        // Helpers: the back key goes to the newest listener only.
+        [Fact]
+        public void BackKeyGoesToTheNewestListenerOnly()
+        {
+            NewPlayer(0);
+            var input = new GlobalInputController();
+            input.Init();
+            var calls = new List<string>();
+            Action shop = () => calls.Add("shop"), edit = () => calls.Add("edit");
+            input.AddBackCommandListener(shop);
+            input.AddBackCommandListener(edit);
+
+            Input.PressKey(KeyCode.Escape);
+            EngineLoop.RunFrame();
+            Input.ReleaseKey(KeyCode.Escape);
+            input.RemoveBackCommandListener(edit);
+            Input.PressKey(KeyCode.Escape);
+            EngineLoop.RunFrame();
+
+            Assert.Equal(new[] { "edit", "shop" }, calls);
+        }
+    }
+}
