@@ -120,8 +120,12 @@ public class WorldView : MonoBehaviour
 
         LoadFurnitureItemFromLibItem(libItem, loadedDecorItemView =>
         {
-            loadedDecorItemView.data = itemData;
-            loadedDecorItemView.LoadPlacementFromData();
+            // A decor whose bundle gave no object is left out of the room, so Init still ends.
+            if (loadedDecorItemView != null)
+            {
+                loadedDecorItemView.data = itemData;
+                loadedDecorItemView.LoadPlacementFromData();
+            }
             onDone();
         });
     }
