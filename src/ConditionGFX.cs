@@ -48,17 +48,17 @@ public class ConditionGFX : MonoBehaviour
     /// </summary>
     public Sprite GetSprite(int conditionDataType, int colorId = -1)
     {
-        switch ((ConditionDataType) conditionDataType)
+        switch (conditionDataType)
         {
-            case ConditionDataType.Color:
+            case ConditionDataType.COLOR:
                 return GetSimpleColorSprite(colorId);
-            case ConditionDataType.Shell:
+            case ConditionDataType.SHELL:
                 return _shell;
-            case ConditionDataType.InkPot:
+            case ConditionDataType.GUIDE_VERT:
                 return _paintDrop;
-            case ConditionDataType.Treasure:
+            case ConditionDataType.TREASURE:
                 return _treasure;
-            case ConditionDataType.LadyBug:
+            case ConditionDataType.GUIDE_HOR:
                 return _caterpillar;
         }
 

@@ -51,7 +51,7 @@ public class ConditionPanelItem : MonoBehaviour, IConditionItem
         }
         else
         {
-            AudioManager.Instance.PlaySound("Level/goal_complete", volume: 0.05f);
+            AudioManager.Instance.PlaySound("Level/goal_complete", idle: 0.05f);
         }
     }
 

@@ -51,8 +51,8 @@ public class FieldBGView : MonoBehaviour {
     }
 
     /// <summary>
-    /// Walks a fixed grid of 9 rows and 13 columns; GetCell with forced returns null or a cell for
-    /// every position in that grid.
+    /// Walks a fixed grid of 9 rows and 13 columns; GetCell with checkLimits returns null or a cell
+    /// for every position in that grid.
     /// </summary>
     public void Load() {        
         bool hasCellBackground = false;
@@ -94,7 +94,7 @@ public class FieldBGView : MonoBehaviour {
     }
 
     private void TryDrawCellBorder(int row, int col) {        
-        CellData cell = _field.GetCell(row, col, forced: true);
+        CellData cell = _field.GetCell(row, col, checkLimits: true);
         if (cell == null) {
             return;
         }
@@ -257,7 +257,7 @@ public class FieldBGView : MonoBehaviour {
     }
 
     private bool TestFieldHasEnabledCell(int row, int col) {
-        var cell = _field.GetCell(row, col, forced: true);
+        var cell = _field.GetCell(row, col, checkLimits: true);
         // Cells with a transparent body get no background tile, but they still get borders.
         return cell != null && cell.isEnabled && !cell.hasTransparentBody;
     }

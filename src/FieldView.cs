@@ -109,9 +109,10 @@ public class FieldView : BaseFieldView, IEffectsListener {
 			brickCopyByCell[oldCell] = copy;
 		}
 
-		// A shuffle that is still running is finished first, so its bricks end in their final
-		// place before a new one starts.
+		// A shuffle that is still running is finished first and taken off the updater, so its
+		// bricks end in their final place before a new one starts.
 		if (_shuffleAnimation != null) _shuffleAnimation.ForceComplete();
+		if (_shuffleAnimation != null && _shuffleAnimation.IsPlugedIn) animUpdater.Remove(_shuffleAnimation);
 		_shuffleAnimation = new ShuffleAnimation();
 		_shuffleAnimation.Init(_field, cells, realBrickByCell, brickCopyByCell);
 		animUpdater.Push(_shuffleAnimation);

@@ -3,7 +3,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UnityAsync;
 using Client;
 using AssemblyCSharp;
 

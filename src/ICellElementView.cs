@@ -1,6 +1,6 @@
 /// <summary>
 /// The view of a cell element (BaseCellElementData.listener), told when the element's state
-/// changes.
+/// changes; the cell view (CellView) loads, ticks and clears it.
 /// </summary>
 public interface ICellElementView
 {
@@ -15,4 +15,24 @@ public interface ICellElementView
     /// Something around the element changed (a neighbouring trash went away).
     /// </summary>
     void OnUpdate();
+
+    /// <summary>
+    /// Builds the element's drawing in the cell view (CellView.Load and OnCellElementAdded).
+    /// </summary>
+    void Load(CellView cellView, BaseCellElementData element);
+
+    /// <summary>
+    /// Takes the drawing off the board and unhooks it from the element.
+    /// </summary>
+    void Clear();
+
+    /// <summary>
+    /// One step of the board's frame tick, in ms.
+    /// </summary>
+    void Tick(int timePassed);
+
+    /// <summary>
+    /// The view was handed over to another cell view (CellView.TransferCellElementIn).
+    /// </summary>
+    void OnChangeParentCell(CellView newCell);
 }

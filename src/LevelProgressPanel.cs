@@ -170,8 +170,8 @@ public class LevelProgressPanel : MonoBehaviour
 			_fakeTurnCountTween.Kill();
 			_fakeTurnCountTween = null;
 		}
+		_level.restrictionCountChangeHandler -= UpdateTurnCount;
 		_level = null;
-		EndTurnManager.OnTurnEnd -= UpdateTurnCount;
 		SingletonBehavior<LevelScreen>.Instance.OnStartAnimDone -= UpdateTurnCount;
 		_softFlightController.StopAnimation(false);
 		_softFlightController.OnAnimationDone -= OnSoftFlightDone;

@@ -1,5 +1,5 @@
-using LocaleLibrary;
-using LocaleLibrary.UILocale;
+using static LocaleLibrary;
+using static LocaleLibrary.UILocale;
 using UnityEngine;
 using UnityEngine.UI;
 

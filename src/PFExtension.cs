@@ -60,6 +60,14 @@ public static class PFExtension
     }
 
     /// <summary>
+    /// The y of x on the line through (x0, y0) and (x1, y1), e.g. (0, 10, 100, 20, 50) gives 15.
+    /// </summary>
+    public static float LinearInterp(float x0, float y0, float x1, float y1, float x)
+    {
+        return y0 + (y1 - y0) * (x - x0) / (x1 - x0);
+    }
+
+    /// <summary>
     /// round vector floats to corresponding ints, that represent vector pixels coords.
     /// </summary>
     public static Vector3 Round(this Vector3 input)

@@ -104,7 +104,7 @@ public class ShuffleAnimation : BaseFieldAnimation
         base.Update(timePassed);
         time += timePassed;
 
-        foreach (var anim in _animData)
+        foreach (var anim in _animData.ToArray())
         {
             if (anim == null)
             {
@@ -130,8 +130,8 @@ public class ShuffleAnimation : BaseFieldAnimation
                     DoScale(anim.toScale, anim.transform);
                 }
                 
-                // A finished entry is replaced with null rather than removed, so the foreach over
-                // the list stays valid.
+                // A finished entry is replaced with null rather than removed; the loop runs over a
+                // copy of the list, so it is not broken by the change.
                 _animData[_animData.IndexOf(anim)] = null;
                 continue;
             }

@@ -26,7 +26,7 @@ public class TrashCEV : BaseCellElementView {
 
     private void InitNextLevel() {
         var levelAnim = Resources.Load<GameObject>("trash_l" + _shownLevel);
-        var instance = Instantiate(levelAnim);        
+        var instance = Object.Instantiate(levelAnim);        
         _lAnim = instance.GetComponent<Animator>();        
         _lAnim.transform.SetParent(_view.fieldView.trashView, false);
         _lAnim.transform.position = _view.frontLayer.position;
@@ -75,13 +75,14 @@ public class TrashCEV : BaseCellElementView {
         float time = anim.GetCurrentAnimatorStateInfo(0).length;
         yield return new WaitForSeconds(time);
         deathGlow.enabled = false;
-        Destroy(anim.gameObject);
+        Object.Destroy(anim.gameObject);
     }
 
     public override void OnDestroyed() {
         _view.UnlinkCellElementView(this, _element);
-        // Setting the target to zero makes SyncLevel tear down every remaining layer.
-        _shownLevel = 0;
+        // One below the data's level makes SyncLevel blow the shown layer and make no new one, also
+        // after a shovel hit (level 0).
+        _shownLevel = _trashElement.level - 1;
         SyncLevel();
         _trashElement = null;
     }
@@ -91,7 +92,7 @@ public class TrashCEV : BaseCellElementView {
     }
 
     public override void Clear() {
-        Destroy(_lAnim.gameObject);
+        Object.Destroy(_lAnim.gameObject);
         _view = null;
         _trashElement = null;
         base.Clear();

@@ -38,7 +38,7 @@ public sealed class WebCEV : BaseCellElementView {
 
     public override void Clear() {
         _webElement = null;
-        Destroy(_baseAnim);
+        Object.Destroy(_baseAnim);
         base.Clear();
     }
 
@@ -65,7 +65,7 @@ public sealed class WebCEV : BaseCellElementView {
         // Destroys the chains one second after destruction, giving the final transform animation
         // time to play.
         yield return new WaitForSeconds(1f);
-        Destroy(_baseAnim);
+        Object.Destroy(_baseAnim);
     }
 
     public override bool IsStatic {
