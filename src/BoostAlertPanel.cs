@@ -50,8 +50,9 @@ public class BoostAlertPanel : MonoBehaviour
         _okBtn.onClick.AddListener(OnOkBtnClick);
         _cancelBtn.onClick.AddListener(OnCancelBtnClick);
 
+        // The hard panel is hidden (inactive) from LevelScreen.Init on, so inactive children count.
         var panel = LevelScreen.Instance.GetHardPanel();
-        _hardPanelButton = panel.GetComponentInChildren<Button>();
+        _hardPanelButton = panel.GetComponentInChildren<Button>(true);
         // A click on the hard panel button counts as opening the bank, so outside-click closing
         // stays off while it is open.
         _hardPanelButton.onClick.AddListener(OnHardPanelButtonClick);

@@ -28,15 +28,10 @@ public class PFPoolManager
     private Dictionary<string, GameObject> _prefabsByKey;
 
     /// <summary>
-    /// Each field view loads the pools when it wakes; the prefabs are read once.
+    /// Each field view loads the prefabs when it wakes; the pools of prefabs loaded before go on.
     /// </summary>
     public void Load()
     {
-        if (_prefabsByKey != null)
-        {
-            return;
-        }
-
         _prefabsByKey = new Dictionary<string, GameObject>();
         foreach (var prefab in Resources.LoadAll<GameObject>(POOL_RESOURCES_PATH))
         {

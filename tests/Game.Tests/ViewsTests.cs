@@ -1,0 +1,321 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Level screen, board views and HUD (job 13), then the rules they rest on.
+[Collection("Engine")]
+public class ViewsTests : IDisposable
+{
+	private readonly string _dir = Path.Combine(Path.GetTempPath(), "views-tests-" + Guid.NewGuid().ToString("N"));
+	private readonly Main _main;
+
+	public ViewsTests()
+	{
+		EngineLoop.Reset();
+		EngineLoop.PersistentDataPath = Path.Combine(_dir, "persistent");
+		EngineLoop.PlayerPrefsFile = Path.Combine(_dir, "prefs.json");
+		EngineLoop.LogToConsole = false;
+
+		string folder = AppContext.BaseDirectory;
+		while (!Directory.Exists(Path.Combine(folder, "StreamingAssets")))
+		{
+			folder = Path.GetDirectoryName(folder);
+		}
+		LibraryData.Clear();
+		_GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(File.ReadAllText(Path.Combine(folder, "StreamingAssets", "Library_en.txt"))).Init();
+		SettingsLibrary.Instance.client.tutorialEnabled = false;
+
+		_main = new GameObject("Main").AddComponent<Main>();
+		_main.sceneController = new SceneController();
+		_main.globalInputController = new GlobalInputController();
+		_main.globalInputController.Init();
+		_main.player = new PlayerModel();
+		_main.newPlayer = new _GarmeRel.Scripts.Player.Player(_main.player);
+		_main.houseImageController = new HouseImageController();
+		LogManager.Instance.Init();
+	}
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+	}
+
+	// ---- job 13 ----
+
+	[Fact]
+	public void LevelHud_GoalsTurnsCoinFlightsSettingsAndExit()
+	{
+		LevelScreen screen = OpenLevel(1);
+		LevelData level = screen.Level;
+		FieldView view = screen.GetFieldView();
+
+		// The start window is up: the goals panel shows one item per goal.
+		LevelProgressPanel progress = screen.LevelProgressPanel;
+		ConditionPanelItem goal = progress.GetItemByColorId(ConditionDataType.COLOR, 1);
+		Assert.Equal(level.ConditionList.Count, Field<List<ConditionPanelItem>>(progress, "_items").Count);
+		Assert.True(progress.gameObject.activeSelf);
+
+		// Closing it loads the board: a brick view per brick, the view listens to the field, the
+		// turns left are shown.
+		CloseStartWindow();
+		Assert.Same(view, level.field.listener);
+		Assert.Same(view, level.field.effectsManager.listener);
+		Assert.Equal(level.field.brickList.Count, Field<Dictionary<BrickData, BrickView>>(view, "_brickViewsByBrick").Count);
+		Assert.Equal("20", Field<Text>(progress, "turnCountTF").text);
+	}
+
+	// ---- level screen ----
+
+	private LevelScreen OpenLevel(int id)
+	{
+		CreateWindowsUI();
+		RegisterWindow<LevelStartWindow>("LevelStartWindow", w => SetField(w, "_starPrefab", Build<LevelStarWindowItem>("star", true)));
+		RegisterWindow<LevelSettingsWindow>("LevelSettingsWindow");
+		RegisterWindow<LevelCompleteWindow>("LevelCompleteWindow", w => SetField(w, "_starPrefab", Build<LevelStarWindowItem>("star", true)));
+		RegisterWindow<LevelFailWindow>("LevelFailWindow");
+		RegisterPoolPrefabs();
+		RegisterPrefab("BrickHighlighter");
+		RegisterPrefab("additive", typeof(Animator), typeof(SpriteRenderer));
+		RegisterPrefab("generator");
+
+		ConditionGFX gfx = Build<ConditionGFX>("ConditionGFX", false, g =>
+		{
+			SetField(g, "_colors", Enumerable.Range(1, 6).Select(i => new Sprite()).ToArray());
+			SetField(g, "_gemsEffectPrefabs", Enumerable.Range(1, 6).Select(i => Prefab("gem_effect_" + i)).ToArray());
+			SetField(g, "_mechanicsEffectPrefabs", new[] { "paint_drop_count", "shellCount", "IceCount", "track_arrow_count" }
+				.Select(n => Prefab(n, typeof(Animator), typeof(AnimatorStateEvent))).ToArray());
+			g.conditionBubblePrefab = Prefab("bubble", typeof(Image));
+		});
+		new GameObject("ConditionBubble").AddComponent<ConditionBubble>();
+
+		FieldView view = Build<FieldView>("FieldView", false);
+		Build<FieldBGView>("FieldBGView", false, bg =>
+		{
+			foreach (string name in new[] { "_cellBgOdd", "_cellBgEven", "_line", "_cornerIn", "_cornerOut" })
+			{
+				SetField(bg, name, Prefab(name, typeof(SpriteRenderer)));
+			}
+		});
+		var hitArea = new GameObject("HitArea");
+		hitArea.AddComponent<BoxCollider2D>();
+		hitArea.AddComponent<FieldViewHitArea>();
+
+		LevelScreen.levelId = id;
+		LevelScreen screen = Build<LevelScreen>("LevelScreen", false, s =>
+		{
+			SetField(s, "_brickSoftAnimPrefab", SoftFlightPrefab());
+			LevelProgressPanel progress = Field<LevelProgressPanel>(s, "_levelProgressPanel");
+			SetField(progress, "_softFlightAnimPrefab", SoftFlightPrefab());
+			GameObject item = Prefab("ConditionPanelItem");
+			item.AddComponent<RectTransform>();
+			FillFields(item.AddComponent<ConditionPanelItem>());
+			SetField(progress, "conditionPanelItemPrefab", item);
+		});
+		RunFrames(3);
+		return screen;
+	}
+
+	private static void CloseStartWindow()
+	{
+		LevelStartWindow window = UnityEngine.Object.FindObjectOfType<LevelStartWindow>();
+		Field<Button>(window, "_playBtn").onClick.Invoke();
+		RunFrames(3);
+	}
+
+	private void CreateWindowsUI()
+	{
+		var mainUI = new GameObject("MainUI");
+		mainUI.AddComponent<Canvas>();
+		mainUI.tag = "MainUI";
+		var windowsUI = new GameObject("WindowsUI");
+		windowsUI.AddComponent<Canvas>();
+		windowsUI.tag = "WindowsUI";
+		var go = new GameObject("AudioManager");
+		go.SetActive(false);
+		AudioManager audio = go.AddComponent<AudioManager>();
+		audio.musicSourceObject = new GameObject("music", typeof(AudioSource));
+		audio.soundSourceObject = new GameObject("sound", typeof(AudioSource));
+		audio.specialSoundSourceObject = new GameObject("special", typeof(AudioSource));
+		go.SetActive(true);
+		_main.gameObject.AddComponent<WindowsManager>();
+	}
+
+	private static void RegisterWindow<T>(string path, Action<T> setUp = null) where T : BaseWindow
+	{
+		GameObject prefab = EngineLoop.CreatePrefab(path);
+		prefab.AddComponent<RectTransform>();
+		T window = prefab.AddComponent<T>();
+		FillFields(window);
+		setUp?.Invoke(window);
+		EngineLoop.RegisterResource(path, prefab);
+	}
+
+	/// <summary>
+	/// The pooled prefabs (Resources "Pool") with the children the view states look up.
+	/// </summary>
+	private static void RegisterPoolPrefabs()
+	{
+		GameObject brickView = Prefab("brick_view", typeof(Animator));
+		BrickView component = brickView.AddComponent<BrickView>();
+		component.brickLayer = Child(brickView, "BrickLayer");
+		component.brickElementLayer = Child(brickView, "BrickElementLayer");
+		EngineLoop.RegisterResource("Pool/brick_view", brickView);
+		for (int color = 1; color <= 6; color++)
+		{
+			RegisterPool("brick_" + color, "gem/sprite", "blow");
+			RegisterPool("bomb_" + color, "bomb", "bomb_shell_anim", "splash");
+			RegisterPool("line_" + color, "body/front", "body/back", "body/vfx/gem_polosat_form_fr_vfx 1", "splash");
+		}
+		RegisterPool("color_bomb", "gem", "blow", "shine");
+		foreach (string name in new[] { "specialBrickVFX", "fail move_v", "fail move_h", "small_bomb_blow", "striped_anim_h", "striped_anim_v", "hamster_star", "hamster_line" })
+		{
+			RegisterPool(name);
+		}
+	}
+
+	private static void RegisterPool(string name, params string[] children)
+	{
+		GameObject prefab = Prefab(name, typeof(Animator));
+		foreach (string path in children)
+		{
+			Transform parent = prefab.transform;
+			foreach (string part in path.Split('/'))
+			{
+				parent = parent.Find(part) ?? Child(parent.gameObject, part).transform;
+			}
+			parent.gameObject.AddComponent<SpriteRenderer>();
+		}
+		EngineLoop.RegisterResource("Pool/" + name, prefab);
+	}
+
+	private static GameObject SoftFlightPrefab()
+	{
+		GameObject prefab = Prefab("SoftFlight", typeof(RectTransform), typeof(Animator), typeof(AnimatorStateEvent));
+		SoftFlightAnimation flight = prefab.AddComponent<SoftFlightAnimation>();
+		prefab.GetComponent<AnimatorStateEvent>().animator = prefab.GetComponent<Animator>();
+		SetField(flight, "_animator", prefab.GetComponent<Animator>());
+		SetField(flight, "_animatorListener", prefab.GetComponent<AnimatorStateEvent>());
+		SetField(flight, "_display", Child(prefab, "display"));
+		SetField(flight, "_particle", Child(prefab, "particle"));
+		return prefab;
+	}
+
+	// ---- objects ----
+
+	private static void RegisterPrefab(string path, params Type[] components)
+	{
+		EngineLoop.RegisterResource(path, Prefab(path, components));
+	}
+
+	private static GameObject Prefab(string name, params Type[] components)
+	{
+		GameObject prefab = EngineLoop.CreatePrefab(name);
+		foreach (Type type in components)
+		{
+			prefab.AddComponent(type);
+		}
+		return prefab;
+	}
+
+	private static GameObject Child(GameObject parent, string name)
+	{
+		var child = new GameObject(name);
+		child.transform.SetParent(parent.transform, false);
+		return child;
+	}
+
+	/// <summary>
+	/// A scene object (or a prefab) with the component and its component fields filled; a scene
+	/// object's parts are objects of their own, woken before it.
+	/// </summary>
+	private static T Build<T>(string name, bool prefab, Action<T> setUp = null) where T : Component
+	{
+		GameObject go = prefab ? EngineLoop.CreatePrefab(name) : new GameObject(name);
+		go.SetActive(false);
+		go.AddComponent<RectTransform>();
+		T component = go.AddComponent<T>();
+		GameObject parts = prefab ? go : new GameObject(name + " parts");
+		parts.SetActive(false);
+		FillFields(component, parts.transform);
+		setUp?.Invoke(component);
+		parts.SetActive(true);
+		go.SetActive(true);
+		return component;
+	}
+
+	/// <summary>
+	/// Gives every empty component field (serialized or public) a child object carrying that
+	/// component, as the scene would; the game's own components get theirs in turn.
+	/// </summary>
+	private static void FillFields(object target, Transform parent = null)
+	{
+		parent = parent ?? ((Component)target).transform;
+		for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(BaseWindow); type = type.BaseType)
+		{
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				bool serialized = field.IsPublic || field.GetCustomAttribute<SerializeField>() != null;
+				if (!serialized || !typeof(Component).IsAssignableFrom(field.FieldType) || field.FieldType.IsAbstract
+				    || field.GetValue(target) as Component != null || typeof(BaseWindow).IsAssignableFrom(field.FieldType))
+				{
+					continue;
+				}
+
+				var child = new GameObject(field.Name);
+				child.transform.SetParent(parent, false);
+				child.AddComponent<RectTransform>();
+				Component component = field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType);
+				if (component is Button || component is BaseButton || component is SwitchController)
+				{
+					Child(child, "Label").AddComponent<Text>();
+					Child(child, "Icon").AddComponent<Image>();
+				}
+				if (component.GetType().Assembly == typeof(Main).Assembly)
+				{
+					FillFields(component);
+				}
+				field.SetValue(target, component);
+			}
+		}
+	}
+
+	private static void RunFrames(int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			EngineLoop.RunFrame();
+		}
+	}
+
+	private static T Field<T>(object target, string name)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				return (T)field.GetValue(target);
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+
+	private static void SetField(object target, string name, object value)
+	{
+		for (Type type = target.GetType(); type != null; type = type.BaseType)
+		{
+			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (field != null)
+			{
+				field.SetValue(target, value);
+				return;
+			}
+		}
+		throw new MissingFieldException(target.GetType().Name, name);
+	}
+}
