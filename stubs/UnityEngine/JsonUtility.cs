@@ -2,11 +2,13 @@
 // [SerializeField] fields of [Serializable] types, arrays and List<T>; no properties, no dictionaries),
 // handed on to Newtonsoft.Json with a contract resolver. As in Unity: the top level must be a JSON
 // object, FromJson of null/"" gives default(T), lists are replaced (not appended to), null strings,
-// arrays, lists and nested objects are written as "", [] and {...}, and enums are numbers.
+// arrays, lists and nested objects are written as "", [] and {...}, and enums are numbers. Objects are
+// made with their parameterless constructor, or without running any constructor where they have none.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
@@ -104,6 +106,19 @@ namespace UnityEngine
 					return CreateObjectContract(objectType);
 				return base.CreateContract(objectType);
 			}
+
+			protected override JsonObjectContract CreateObjectContract(Type objectType)
+			{
+				JsonObjectContract contract = base.CreateObjectContract(objectType);
+				if (!objectType.IsValueType && !objectType.IsAbstract && !objectType.IsInterface
+					&& objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+				{
+					contract.OverrideCreator = null;
+					contract.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
+					contract.DefaultCreatorNonPublic = false;
+				}
+				return contract;
+			}
 		}
 
 		// Unity writes null strings, collections and nested objects as empty ones.
@@ -126,14 +141,10 @@ namespace UnityEngine
 				if (v != null) return v;
 				if (m_Type == typeof(string)) return string.Empty;
 				if (m_Type.IsArray) return Array.CreateInstance(m_Type.GetElementType(), 0);
-				try
-				{
-					return Activator.CreateInstance(m_Type, true);
-				}
-				catch (MissingMethodException)
-				{
-					return null;
-				}
+				if (m_Type.IsAbstract || m_Type.IsInterface) return null;
+				return m_Type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+					? Activator.CreateInstance(m_Type, true)
+					: RuntimeHelpers.GetUninitializedObject(m_Type);
 			}
 		}
 
