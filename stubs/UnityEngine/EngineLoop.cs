@@ -130,8 +130,21 @@ namespace UnityEngine
 		/// input and time (for tests).</summary>
 		public static void Reset()
 		{
+			// An OnDestroy may bring new objects to life (a lazy singleton touched while shutting down):
+			// those are destroyed in further passes; any still made after that are dropped without messages.
+			for (int pass = 0; pass < 16; pass++)
+			{
+				GameObject[] roots = s_GameObjects.Where(go => !go.m_Destroyed && go.transform.m_Parent == null).ToArray();
+				if (roots.Length == 0) break;
+				foreach (GameObject go in roots)
+					if (!go.m_Destroyed) DestroyNow(go);
+			}
 			foreach (GameObject go in s_GameObjects.ToArray())
-				if (!go.m_Destroyed && go.transform.m_Parent == null) DestroyNow(go);
+			{
+				go.m_ActiveState = false;
+				go.m_Destroyed = true;
+				foreach (Component c in go.m_Components) c.m_Destroyed = true;
+			}
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
 			s_StartQueue.Clear();
