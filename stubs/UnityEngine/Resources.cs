@@ -2,6 +2,7 @@
 // (EngineLoop.RegisterResource), else files under EngineLoop.ResourcesFolder: text files
 // (.txt .json .bytes .xml .csv .html .yaml) as TextAsset, images (.png .jpg) as Texture2D or Sprite.
 // Load gives null where no asset exists. Asking a prefab for a component type gives that component.
+// LoadAll gives every asset of the type at the path or under that folder (and its subfolders).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,6 +40,50 @@ namespace UnityEngine
 			if (s_Registered.TryGetValue(key, out Object asset) && asset) return Fit(asset, systemTypeInstance);
 			return Fit(LoadFile(key, systemTypeInstance), systemTypeInstance);
 		}
+
+		public static T[] LoadAll<T>(string path) where T : Object
+		{
+			Object[] all = LoadAll(path, typeof(T));
+			var result = new T[all.Length];
+			Array.Copy(all, result, all.Length);
+			return result;
+		}
+
+		public static Object[] LoadAll(string path, Type systemTypeInstance)
+		{
+			string key = Normalize(path);
+			var keys = new SortedSet<string>(StringComparer.Ordinal);
+			foreach (var pair in s_Registered)
+				if (InFolder(pair.Key, key) && pair.Value) keys.Add(pair.Key);
+			string folder = EngineLoop.ResourcesFolder;
+			if (!string.IsNullOrEmpty(folder) && Directory.Exists(folder))
+			{
+				string root = Path.GetFullPath(folder);
+				var files = new List<string>();
+				string dir = Path.Combine(root, key);
+				if (Directory.Exists(dir)) files.AddRange(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
+				string parent = Path.GetDirectoryName(dir);
+				if (key.Length > 0 && Directory.Exists(parent))
+					files.AddRange(Directory.GetFiles(parent, Path.GetFileName(dir) + ".*"));
+				foreach (string file in files)
+				{
+					string ext = Path.GetExtension(file).ToLowerInvariant();
+					if (Array.IndexOf(TextExtensions, ext) < 0 && Array.IndexOf(ImageExtensions, ext) < 0) continue;
+					string rel = Path.GetRelativePath(root, file).Replace('\\', '/');
+					keys.Add(rel.Substring(0, rel.Length - ext.Length));
+				}
+			}
+			var result = new List<Object>();
+			foreach (string k in keys)
+			{
+				Object asset = Load(k, systemTypeInstance);
+				if (asset && !result.Contains(asset)) result.Add(asset);
+			}
+			return result.ToArray();
+		}
+
+		private static bool InFolder(string assetKey, string folderKey) =>
+			folderKey.Length == 0 || assetKey == folderKey || assetKey.StartsWith(folderKey + "/", StringComparison.Ordinal);
 
 		private static Object Fit(Object asset, Type type)
 		{
