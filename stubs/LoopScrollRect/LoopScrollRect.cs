@@ -1,17 +1,18 @@
 // Stand-in for the base class of Loop Scroll Rect (qiankanglai's UGUI extension, namespace
 // UnityEngine.UI) that the game's LoopVerticalScrollRect derives from. It shows totalCount cells
 // with only as many cell objects as cover the view: clones of cellPrefab (reused), each told its
-// index by a ScrollCellIndex(int) message. The content moves by drag or scroll wheel and never
-// past the first or last cell; every frame the subclass's UpdateItems adds or removes cells at
-// both ends. Positions along the scroll axis are plain numbers, measured as in the view's space
-// with the view starting at 0 and the content at its anchored position.
+// index by a ScrollCellIndex(int) message. The content moves by a left-button drag (between
+// OnBeginDrag and OnEndDrag) or the scroll wheel and never past the first or last cell; every
+// frame the subclass's UpdateItems adds or removes cells at both ends. Positions along the scroll
+// axis are plain numbers, measured as in the view's space with the view starting at 0 and the
+// content at its anchored position.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class LoopScrollRect : UIBehaviour, IDragHandler, IScrollHandler
+    public abstract class LoopScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         /// <summary>The cell object; cells are clones of it.</summary>
         public GameObject cellPrefab;
@@ -42,6 +43,7 @@ namespace UnityEngine.UI
         private readonly Stack<RectTransform> _pool = new Stack<RectTransform>();
         private readonly List<float> _rowSizes = new List<float>();
         private float _contentLength;
+        private bool _dragging;
 
         /// <summary>Size along the axis of one cell row, spacing included.</summary>
         protected abstract float GetSize(RectTransform item);
@@ -111,9 +113,36 @@ namespace UnityEngine.UI
             ClampContent();
         }
 
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive())
+            {
+                return;
+            }
+            _dragging = true;
+        }
+
         public virtual void OnDrag(PointerEventData eventData)
         {
+            if (!_dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive())
+            {
+                return;
+            }
             MoveContent(GetDimension(eventData.delta));
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left)
+            {
+                return;
+            }
+            _dragging = false;
+        }
+
+        protected override void OnDisable()
+        {
+            _dragging = false;
         }
 
         public virtual void OnScroll(PointerEventData eventData)

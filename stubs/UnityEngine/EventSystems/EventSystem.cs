@@ -48,6 +48,7 @@ namespace UnityEngine.EventSystems
 		public int clickCount { get; set; }
 		public bool dragging { get; set; }
 		public Camera enterEventCamera { get; set; }
+		public Camera pressEventCamera { get; set; }
 	}
 
 	public class EventSystem : UIBehaviour
