@@ -1,5 +1,4 @@
 using DefaultNamespace;
-using DefaultNamespace.Caterpillar;
 using DefaultNamespace.Gameplay.Luck;
 using System;
 using System.Linq;

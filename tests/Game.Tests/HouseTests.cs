@@ -50,7 +50,7 @@ namespace Game.Tests
 
         private static Collider Tagged(string tag)
         {
-            var go = new GameObject(tag, typeof(BoxCollider));
+            var go = new GameObject(tag, typeof(Collider));
             go.tag = tag;
             return go.GetComponent<Collider>();
         }
@@ -117,7 +117,7 @@ namespace Game.Tests
             PlayerModel player = NewPlayer(10);
             DecorLibItem sofa = DecorLibrary.Instance.GetItem(1);
             WorldView world = new GameObject("World").AddComponent<WorldView>();
-            var item = new GameObject("sofa", typeof(BoxCollider));
+            var item = new GameObject("sofa", typeof(Collider));
             DecorItemView view = item.AddComponent<DecorItemView>();
             view.Init(sofa, world);
             view.StartIntersectionTracking();
