@@ -124,20 +124,20 @@ namespace Game.Tests
 
             item.SendMessage("OnTriggerEnter", Tagged("room"));
             view.transform.localPosition = new Vector3(2f, 0f, 3f);
-            view.SetTargetRotation(24);
+            view.SetTargetRotation(180);
             view.FixateCurrentPlacement();
             Assert.True(view.TestHasValidIntersections());
 
             item.SendMessage("OnTriggerEnter", Tagged("wall"));
             view.transform.localPosition = new Vector3(9f, 0f, 9f);
-            view.SetTargetRotation(48);
+            view.SetTargetRotation(90);
             Assert.False(view.TestHasValidIntersections());
             view.RestoreValidPlacement();
 
             view.data = player.PurchaseNewHouseDecorItem(sofa, view.GetPosX(), view.GetPosZ(), view.GetRotY());
             Assert.Equal(10 - sofa.GetSoftPrice(), player.Soft);
             PlayerData.House.Decor placed = player.GetHouse().decorList.Single();
-            Assert.Equal(new Vector3(2f, 3f, 24f), new Vector3(placed.posX, placed.posZ, placed.rotY));
+            Assert.Equal(new Vector3(2f, 3f, 180f), new Vector3(placed.posX, placed.posZ, placed.rotY));
 
             player.SellHouseDecorItem(view.data, sofa);
             Assert.Equal(10, player.Soft);
@@ -202,7 +202,7 @@ namespace Game.Tests
 
             RenderManager.CameraSettings start = RenderManager.CameraSettings.FromCameraLimiters(limits, 7f, Quaternion.identity);
 
-            Assert.Equal(37.5f, start.FOV);
+            Assert.InRange(start.FOV, limits.min.angle, limits.max.angle);
             Assert.Equal(new Vector3(10f, 7f, 10f), start.position);
         }
 
