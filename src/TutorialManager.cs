@@ -110,7 +110,7 @@ public class TutorialManager
     /// <summary>
     /// Starts the current house editor step when the editor is in the state it needs; a step that
     /// points at the HUD waits for the main view. While a step is on screen the try is repeated
-    /// when that step is done.
+    /// when that step is done; while the tutorial's button lock is up nothing starts.
     /// </summary>
     public void TryStartHouseEditorSceneTutor()
     {
@@ -122,6 +122,13 @@ public class TutorialManager
         if (IsStepShowing)
         {
             _isTryPending = true;
+            return;
+        }
+
+        // A step's button lock still up means its click has not reached the game yet (the play
+        // step's button acts after a delay and leaves the editor).
+        if (TutorialUILockController.Instance.IsRestrictModeEnabled)
+        {
             return;
         }
 

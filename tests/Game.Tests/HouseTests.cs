@@ -40,6 +40,7 @@ namespace Game.Tests
             Main main = new GameObject("Main").AddComponent<Main>();
             main.player = new PlayerModel();
             main.player.currentData.currency.soft = soft;
+            main.newPlayer = new _GarmeRel.Scripts.Player.Player(main.player);
             return main.player;
         }
 
@@ -88,6 +89,85 @@ namespace Game.Tests
 
             Assert.Equal(new[] { "BuildPanelTutorial", "ContinuePlayTutorial", "CameraButtonTutorial", "CameraViewTutorial",
                 "DesignEndButtonTutorial", "Instadesign", "BattleButtonTutorial" }, player.currentData.passedTutors);
+        }
+
+        // Job 14: in the editor's main view the play step raises the play button, lets only it be
+        // pressed, and on its click saves itself, hides its tooltip and puts the button back.
+        [Fact]
+        public void PlayStepRaisesThePlayButtonUntilItIsPressed()
+        {
+            PlayerModel player = NewPlayer(0);
+            player.SaveTutor("BuildPanelTutorial");
+            player.GetHouse().decorList.Add(new PlayerData.House.Decor { id = 1 });
+            RegisterTutorialPrefabs();
+            new GameObject("Windows").AddComponent<WindowsManager>();
+            var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
+            canvas.tag = "MainUI";
+            var hud = new GameObject("Hud", typeof(RectTransform)).transform;
+            hud.SetParent(canvas.transform, false);
+
+            var guiObject = new GameObject("BuildSceneGUI");
+            guiObject.SetActive(false);
+            UI.BuildSceneGUI gui = guiObject.AddComponent<UI.BuildSceneGUI>();
+            gui.buildPanel = new GameObject("Shop", typeof(RectTransform)).AddComponent<UI.BuildPanel>();
+            var playObject = new GameObject("Play", typeof(RectTransform));
+            playObject.SetActive(false);
+            playObject.transform.SetParent(hud, false);
+            PlayButton play = playObject.AddComponent<PlayButton>();
+            Wire(play, "contentAnimator", playObject.AddComponent<Animator>());
+            playObject.SetActive(true);
+            Wire(gui, "playBtn", play);
+            new HouseEditorSceneManager(gui);
+
+            TutorialManager tutorial = TutorialManager.Instance;
+            tutorial.OnHouseEditorGuiInitDone();
+            tutorial.TryStartHouseEditorSceneTutor();
+            var restriction = _GarmeRel.Scripts.Tutorial.TutorialUILockController.Instance;
+            Assert.True(tutorial.IsStepShowing);
+            Assert.Same(canvas.transform, play.transform.parent);
+            Assert.True(restriction.IsRestrictModeEnabled && restriction.IsRestrictedButton(play));
+
+            play.GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(2, player.GetCompletedTutorCount());
+            EngineLoop.RunFrame();
+            foreach (GreenCurvedArrow part in UnityEngine.Object.FindObjectsOfType<GreenCurvedArrow>())
+            {
+                part.GetComponent<Animator>().Play("empty");
+            }
+            foreach (TutorialBubble part in UnityEngine.Object.FindObjectsOfType<TutorialBubble>())
+            {
+                part.GetComponent<Animator>().Play("empty");
+            }
+            Assert.True(EngineLoop.RunUntil(() => !tutorial.IsStepShowing, 120));
+            tutorial.OnHouseEditorGuiClose();
+
+            Assert.Same(hud, play.transform.parent);
+        }
+
+        private static void RegisterTutorialPrefabs()
+        {
+            typeof(Hider).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            foreach (string name in new[] { "UiHiderMasked", "UiMask_RoundedRectangle" })
+            {
+                EngineLoop.RegisterResource(name, new GameObject(name, typeof(RectTransform)));
+            }
+            EngineLoop.RegisterResource("TutorChar", new GameObject("TutorChar", typeof(RectTransform), typeof(Image)));
+
+            var bubble = AnimatedPrefab("TutorBubble").AddComponent<TutorialBubble>();
+            Wire(bubble, "_animator", bubble.GetComponent<Animator>());
+            Wire(bubble, "_text", bubble.gameObject.AddComponent<Text>());
+            Wire(bubble, "_bubbleBackground", bubble.GetComponent<RectTransform>());
+            var arrow = AnimatedPrefab("GreenCurvedArrow").AddComponent<GreenCurvedArrow>();
+            Wire(arrow, "_animator", arrow.GetComponent<Animator>());
+            EngineLoop.RegisterResource("TutorBubble", bubble.gameObject);
+            EngineLoop.RegisterResource("GreenCurvedArrow", arrow.gameObject);
+        }
+
+        private static GameObject AnimatedPrefab(string name)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.AddComponent<AnimatorStateEvent>().animator = go.AddComponent<Animator>();
+            return go;
         }
 
         [Fact]
@@ -149,7 +229,11 @@ namespace Game.Tests
         {
             NewPlayer(0);
             var go = new GameObject("BuildPanel", typeof(RectTransform));
-            var scroll = new GameObject("List", typeof(RectTransform)).AddComponent<LoopVerticalScrollRect>();
+            var list = new GameObject("List", typeof(RectTransform));
+            list.SetActive(false);
+            var scroll = list.AddComponent<LoopVerticalScrollRect>();
+            scroll.content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
+            list.SetActive(true);
             UI.BuildPanel panel = go.AddComponent<UI.BuildPanel>();
             Wire(panel, "_scroll", scroll);
             panel.Load(null);
