@@ -290,6 +290,32 @@ namespace Game.Tests
             Assert.Equal(new Vector3(10f, 7f, 10f), start.position);
         }
 
+        // Job 17: a horizontal swipe over the photo view turns to the next or previous camera,
+        // within the cameras there are; a short move does nothing.
+        [Fact]
+        public void PhotoViewSwipesThroughTheCameras()
+        {
+            NewPlayer(0);
+            var go = new GameObject("Pager", typeof(RectTransform));
+            SwipePager pager = go.AddComponent<SwipePager>();
+            Wire(pager, "_hBox", go.GetComponent<RectTransform>());
+            Wire(pager, "_pointPrefab", new GameObject("Point", typeof(RectTransform)).AddComponent<Image>());
+            var pages = new List<int>();
+            pager.OnSwipeToPage += pages.Add;
+            pager.UpdateCamerasCount(3);
+            pager.Show();
+
+            foreach (float dx in new[] { -500f, -500f, -500f, 20f, 500f })
+            {
+                var press = new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(540f, 900f) };
+                pager.OnPointerDown(press);
+                pager.OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null) { position = new Vector2(540f + dx, 900f) });
+            }
+
+            Assert.Equal(new[] { 1, 2, 1 }, pages);
+            Assert.Equal(3, pager.HBox.childCount);
+        }
+
         // Job 17: the design plan dialogue of house 1 alternates left and right bubbles, a tap
         // moving it on once the bubble is shown, and reports when it is over.
         [Fact]
