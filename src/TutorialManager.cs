@@ -93,6 +93,8 @@ public class TutorialManager
             HouseEditorSceneManager.instance.GetBuildPanelForTutorial().OnOpening += TryStartHouseEditorSceneTutor;
         }
 
+        // Removed first, so an editor left without closing its GUI does not leave a second one.
+        Main.Instance.player.OnDecorPurchased -= OnDecorPurchased;
         Main.Instance.player.OnDecorPurchased += OnDecorPurchased;
     }
 
