@@ -64,8 +64,8 @@ public class ContenstantArea
         }
         likeButton.Show();
         LoadBattlePhoto();
-        // Listeners are added on every Load and removed only in HideButton, so calling Load twice
-        // without HideButton registers OnButtonClick twice.
+        // Removed first: a battle that ended without a pick (no HideButton) left it registered.
+        likeButton.RemoveListener(OnButtonClick);
         likeButton.AddListener(OnButtonClick);
     }
 

@@ -144,25 +144,29 @@ namespace _GarmeRel.Scripts.Player.Instadesign.Likes
 			return photo.UserId + "_" + photo.HouseId + "_" + photo.Index;
 		}
 
+		/// <summary>
+		/// The count is asked for first, so the history stored with it holds at least the likes
+		/// counted.
+		/// </summary>
 		private void UpdateLikes()
 		{
 			_isUpdating = true;
-			RequestInstadesignLikesHistory.Send(Settings.playerLikesCount, history =>
+			RequestInstadesignLikesCount.Send(_model.id, -1, -1, counts =>
 			{
-				var list = new List<PlayerLikeItemData>();
-				if (history != null)
+				int total = counts != null && counts.Length > 0 ? counts[0].count : 0;
+				RequestInstadesignLikesHistory.Send(Settings.playerLikesCount, history =>
 				{
-					foreach (var item in history)
+					var list = new List<PlayerLikeItemData>();
+					if (history != null)
 					{
-						list.Add(new PlayerLikeItemData(item));
+						foreach (var item in history)
+						{
+							list.Add(new PlayerLikeItemData(item));
+						}
 					}
-				}
-				PlayerLikesHistory = list;
-
-				RequestInstadesignLikesCount.Send(_model.id, -1, -1, counts =>
-				{
-					int total = counts != null && counts.Length > 0 ? counts[0].count : 0;
+					PlayerLikesHistory = list;
 					FinishUpdate(Settings.playerLikesUpdateDelay);
+
 					if (total != _totalLikesCount)
 					{
 						_totalLikesCount = total;
