@@ -170,7 +170,7 @@ namespace _GarmeRel.Scripts.Server.Base
 		/// </summary>
 		private static T Parse<T>(string text)
 		{
-			if (string.IsNullOrEmpty(text) || text.Trim().Length == 0)
+			if (string.IsNullOrWhiteSpace(text))
 			{
 				return default(T);
 			}
