@@ -190,8 +190,9 @@ public class PlayerTests : IDisposable
 	[Fact]
 	public void Instadesign_FeedsShowOthersDesigns()
 	{
-		Other anna = new Other(this, "Anna", "en");
-		Other boris = new Other(this, "Boris", "ru");
+		string locale = SettingsManager.GetLanguage();
+		Other anna = new Other(this, "Anna", locale);
+		Other boris = new Other(this, "Boris", locale + "x");
 		anna.Publish(1, "Sunny", 2);
 		boris.Publish(1, "Dark", 1);
 		boris.Like(anna, 1, 1);
