@@ -107,15 +107,34 @@ namespace GameServer
 
         public JObject Register(string locale)
         {
+            var player = AddPlayer(Guid.NewGuid().ToString("N"), locale);
+            return new JObject { ["platformId"] = player.platformId };
+        }
+
+        /// <summary>
+        /// The player of that id. The stand-in keeps nothing between its runs, so an id it has not
+        /// seen (kept by the game from an earlier run) is taken in as a player again.
+        /// </summary>
+        public PlayerRecord FindOrAddPlayer(string platformId, string locale)
+        {
+            if (string.IsNullOrEmpty(platformId))
+            {
+                return null;
+            }
+            return FindPlayer(platformId) ?? AddPlayer(platformId, locale);
+        }
+
+        private PlayerRecord AddPlayer(string platformId, string locale)
+        {
             var player = new PlayerRecord
             {
                 id = _nextPlayerId++,
-                platformId = Guid.NewGuid().ToString("N"),
+                platformId = platformId,
                 locale = locale ?? string.Empty,
                 creation = Now()
             };
             _players[player.platformId] = player;
-            return new JObject { ["platformId"] = player.platformId };
+            return player;
         }
 
         /// <summary>

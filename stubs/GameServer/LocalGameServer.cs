@@ -15,8 +15,8 @@ namespace GameServer
 {
     /// <summary>
     /// Urls: &lt;base&gt;/design-&lt;platform&gt;/[&lt;hostId&gt;/]&lt;method&gt; for the api, &lt;base&gt;/static/&lt;path&gt;
-    /// for files. Requests name their player by "authvars" (platformId); register makes one.
-    /// Unknown players get 403, bad arguments 400, unknown methods and files 404.
+    /// for files. Requests name their player by "authvars" (platformId); register makes one. A
+    /// request with no player id gets 403, bad arguments 400, unknown methods and files 404.
     /// </summary>
     public class LocalGameServer
     {
@@ -232,10 +232,10 @@ namespace GameServer
                     return "{}";
             }
 
-            var player = State.FindPlayer(args.PlatformId);
+            var player = State.FindOrAddPlayer(args.PlatformId, args.Locale);
             if (player == null)
             {
-                throw new ForbiddenException("unknown player");
+                throw new ForbiddenException("no player id");
             }
 
             switch (method)
