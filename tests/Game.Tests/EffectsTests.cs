@@ -252,30 +252,41 @@ namespace Game.Tests
             Assert.Equal(1, EffectsBoard.Count(level, c => c.hasFly));
         }
 
-        // Job 11: a level boost (lantern) hits the row and the column of the cell and counts as a
-        // boost; a super buff on a bomb (double tap) blasts the 5x5 square around it.
+        // Job 11: a level boost (lantern) chosen on the level screen and tapped on a cell hits its
+        // row and column and counts as a boost; a double tap on a bomb offers the super bomb buff,
+        // which once confirmed blasts the 5x5 square around it.
         [Fact]
-        public void Job11_LanternAndSuperBombBuff()
+        public void Job11_LanternBoostAndSuperBombBuffThroughTheLevelScreen()
         {
-            LevelData level = EffectsBoard.Load(EffectsBoard.OneMoveRows());
+            var play = new ModelLevel(1);
             RecordingEffectsListener view = new RecordingEffectsListener();
-            level.field.effectsManager.listener = view;
+            play.level.field.effectsManager.listener = view;
+            List<BrickData> cross = EffectsBoard.Bricks(play.level, c => c.row == 4 || c.col == 5);
 
-            List<BrickData> cross = EffectsBoard.Bricks(level, c => c.row == 4 || c.col == 5);
-            Assert.True(level.boostManager.TryProcessLantern(level.field.GetCell(4, 5)));
-            EffectsBoard.Settle(level);
+            play.screen.ProcessBoostItemClick(BoostLibrary.Instance.GetItem(BoostLibrary.ID_LANTERN));
+            play.hitArea.mouseUpDelegate(5 * 1.1f, 4 * 1.1f);
+            play.Settle();
             Assert.All(cross, b => Assert.True(EffectsBoard.IsGone(b)));
-            Assert.Equal(1, level.endTurnManager.boostsUsed);
+            Assert.Equal(1, play.level.endTurnManager.boostsUsed);
 
-            CellData center = level.field.GetCell(4, 5);
-            EffectsBoard.Put(level, 4, 5, BrickLibrary.ID_BOMB);
-            List<BrickData> square = EffectsBoard.Bricks(level, c => Math.Abs(c.row - 4) <= 2 && Math.Abs(c.col - 5) <= 2);
-            BoostLibItem buff = level.boostManager.TryShowCellBuff(center);
-            Assert.Equal(BoostLibrary.ID_SUPER_BOMB_HIT, buff.id);
-            level.boostManager.ProcessSuperBoost(center);
-            EffectsBoard.Settle(level);
+            EffectsBoard.Put(play.level, 4, 5, BrickLibrary.ID_BOMB);
+            play.Settle();
+            List<BrickData> square = EffectsBoard.Bricks(play.level, c => Math.Abs(c.row - 4) <= 2 && Math.Abs(c.col - 5) <= 2);
+            for (int tap = 0; tap < 2; tap++)
+            {
+                play.hitArea.mouseDownDelegate(5 * 1.1f, 4 * 1.1f);
+                play.hitArea.mouseUpDelegate(5 * 1.1f, 4 * 1.1f);
+            }
+            BoostAlertPanel alert = play.screen.boostConfirm;
+            Assert.True(alert.isShowing);
+            alert.LockByTutorial();
+            alert.OkBtn.onClick.Invoke();
+            play.Settle();
+
             Assert.All(square, b => Assert.True(EffectsBoard.IsGone(b)));
+            Assert.Contains("BuffShow " + BoostLibrary.ID_SUPER_BOMB_HIT, view.calls);
             Assert.Contains("SuperBombHit", view.calls);
+            Assert.Contains("BuffEnd", view.calls);
         }
 
         // Job 12: a boost used on a board without moves ends the turn with a reshuffle that leaves
