@@ -289,8 +289,8 @@ namespace Game.Tests
             Assert.Contains("BuffEnd", view.calls);
         }
 
-        // Job 12: a boost used on a board without moves ends the turn with a reshuffle that leaves
-        // the same bricks, no match and a move.
+        // Job 12: a boost (fan) used on a board without moves ends the turn with a reshuffle that
+        // leaves the same bricks, no match and a move.
         [Fact]
         public void Job12_DeadBoardIsReshuffledAfterABoost()
         {
