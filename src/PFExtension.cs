@@ -60,6 +60,14 @@ public static class PFExtension
     }
 
     /// <summary>
+    /// The y of x on the line through (x0, y0) and (x1, y1), e.g. (0, 10, 100, 20, 50) gives 15.
+    /// </summary>
+    public static float LinearInterp(float x0, float y0, float x1, float y1, float x)
+    {
+        return y0 + (y1 - y0) * (x - x0) / (x1 - x0);
+    }
+
+    /// <summary>
     /// round vector floats to corresponding ints, that represent vector pixels coords.
     /// </summary>
     public static Vector3 Round(this Vector3 input)
@@ -377,6 +385,33 @@ public static class PFExtension
             dateTime += string.Format("{00:00}", time.Seconds);
         
         return dateTime.TrimEnd(':');
+    }
+
+    /// <summary>
+    /// Seconds to time string with whole days in front when showDays is set, e.g. "1:02:03:04".
+    /// </summary>
+    public static string SecondsToTime(int seconds, bool showDays, bool showHours, bool showMinutes, bool showSeconds)
+    {
+        TimeSpan time = TimeSpan.FromSeconds(seconds);
+        var dateTime = showDays ? time.Days + ":" : string.Empty;
+        return (dateTime + SecondsToTime(seconds, showHours, showMinutes, showSeconds)).TrimEnd(':');
+    }
+
+    /// <summary>
+    /// Local date and time of a UTC timestamp in seconds.
+    /// </summary>
+    public static DateTime TimestampToDateTime(int timestamp)
+    {
+        return GetUtcDateTime(timestamp).ToLocalTime();
+    }
+
+    /// <summary>
+    /// Moves a delay in seconds from now so that it does not end at night (see ShiftToNextDay).
+    /// </summary>
+    public static void MissNightTime(ref int interval)
+    {
+        int now = GetTimestamp();
+        interval = ShiftToNextDay(now + interval) - now;
     }
 
     public static string GetDateFormat(long stamp, bool milliseconds = false)

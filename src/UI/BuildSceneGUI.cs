@@ -1,14 +1,7 @@
 using System;
 using _GarmeRel.Scripts;
 using DG.Tweening;
-using Content;
-using Localization;
-using Localization.Scripts;
-using PassKit;
-using Garmerel.Analytics;
 using Garmerel.Native.Crossplatform;
-using Remote;
-using UI.Scripts.Level.MoneyWalk;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
