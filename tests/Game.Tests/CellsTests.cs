@@ -32,6 +32,17 @@ namespace Game.Tests
         /// </summary>
         private static LevelData Level(int id)
         {
+            if (AudioManager.Instance == null)
+            {
+                // The scene-0 object the landing bricks play their sound on.
+                var audio = new GameObject("AudioManager");
+                audio.SetActive(false);
+                AudioManager manager = audio.AddComponent<AudioManager>();
+                manager.musicSourceObject = new GameObject("music", typeof(AudioSource));
+                manager.soundSourceObject = new GameObject("sound", typeof(AudioSource));
+                manager.specialSoundSourceObject = new GameObject("special", typeof(AudioSource));
+                audio.SetActive(true);
+            }
             LibraryData.Clear();
             string json = File.ReadAllText(Path.Combine(StreamingAssets(), "Library_en.txt"));
             _GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(json).Init();
