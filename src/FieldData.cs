@@ -1234,9 +1234,15 @@ public sealed class FieldData
 		catManager.Clear ();
 		belkaManager = null;
 		whaleManager.Clear ();
+		// Roads are chained again before the bricks come back, so a caterpillar sees its road.
+		List<CaterpillarRoadCED> roads = new List<CaterpillarRoadCED> ();
 		for (int i = 0; i < file.elements.Count; i++) {
-			SpawnCellElement (GetCell ((int)file.elementCells [i].x, (int)file.elementCells [i].y), file.elements [i]);
+			CaterpillarRoadCED road = SpawnCellElement (GetCell ((int)file.elementCells [i].x, (int)file.elementCells [i].y), file.elements [i]) as CaterpillarRoadCED;
+			if (road != null) {
+				roads.Add (road);
+			}
 		}
+		LinkCaterpillarRoads (roads);
 		fallManager.dontTriggerFalls = false;
 		for (int i = 0; i < file.bricks.Count; i++) {
 			SpawnBrick (GetCell ((int)file.brickCells [i].x, (int)file.brickCells [i].y), file.bricks [i]);

@@ -77,9 +77,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HamsterRoadLeadsFromTheHamsterToItsReceiver()
+        public void HamsterRoadLeadsFromTheHamsterToItsReceiverAlsoAfterARewind()
         {
             LevelData level = Level(9);
+            level.field.LoadFromObject(level.field.SaveToObject());
             CellData cell = level.field.GetCell(7, 1);
             int steps = 0;
 
