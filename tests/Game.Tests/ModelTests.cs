@@ -51,6 +51,7 @@ namespace Game.Tests
             UnityEngine.Random.InitState(seed);
             LoadLibraries();
             BaseFieldView.fieldScale = 1f;
+            AddAudioManager();
             screen = BuildLevelScreen();
 
             level = new LevelData();
@@ -90,6 +91,24 @@ namespace Game.Tests
             Localization.Instance.Init(libs.locale);
             LuckLibrary.Instance.Init(libs.luck);
             BrickData.Init();
+        }
+
+        /// <summary>
+        /// The scene-0 object the landing bricks play their sound on.
+        /// </summary>
+        private static void AddAudioManager()
+        {
+            if (AudioManager.Instance != null)
+            {
+                return;
+            }
+            var audio = new GameObject("AudioManager");
+            audio.SetActive(false);
+            AudioManager manager = audio.AddComponent<AudioManager>();
+            manager.musicSourceObject = new GameObject("music", typeof(AudioSource));
+            manager.soundSourceObject = new GameObject("sound", typeof(AudioSource));
+            manager.specialSoundSourceObject = new GameObject("special", typeof(AudioSource));
+            audio.SetActive(true);
         }
 
         /// <summary>
