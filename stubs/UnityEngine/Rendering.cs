@@ -1,5 +1,6 @@
 // Stand-in for Unity's rendering components and assets (Unity engine): Renderer, SpriteRenderer,
-// MeshRenderer, TrailRenderer, Material, Light, ParticleSystem. Nothing is drawn: members keep their state.
+// MeshRenderer, TrailRenderer, Material, Shader, Light, ParticleSystem. Nothing is drawn: members keep their
+// state. Shader.Find gives a shader of any name (the engine's shaders are not rebuilt), one per name.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -51,13 +52,22 @@ namespace UnityEngine
 		private readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 		private readonly Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
 
+		public Material(Shader shader)
+		{
+			this.shader = shader;
+			name = shader != null ? shader.name : string.Empty;
+		}
+
 		public Material(Material source)
 		{
 			name = source.name;
+			shader = source.shader;
 			foreach (var p in source.m_Colors) m_Colors[p.Key] = p.Value;
 			foreach (var p in source.m_Textures) m_Textures[p.Key] = p.Value;
 			foreach (var p in source.m_Offsets) m_Offsets[p.Key] = p.Value;
 		}
+
+		public Shader shader { get; set; }
 
 		public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
 
@@ -67,6 +77,24 @@ namespace UnityEngine
 		public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out Texture t) ? t : null;
 		public void SetTextureOffset(string name, Vector2 value) => m_Offsets[name] = value;
 		public Vector2 GetTextureOffset(string name) => m_Offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
+	}
+
+	public sealed class Shader : Object
+	{
+		private static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
+
+		private Shader() { }
+
+		public static Shader Find(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return null;
+			lock (s_Shaders)
+			{
+				if (!s_Shaders.TryGetValue(name, out Shader shader) || !shader)
+					s_Shaders[name] = shader = new Shader { name = name };
+				return shader;
+			}
+		}
 	}
 
 	public sealed class Light : Behaviour
