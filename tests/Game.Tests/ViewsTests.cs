@@ -20,6 +20,9 @@ public class ViewsTests : IDisposable
 		EngineLoop.PersistentDataPath = Path.Combine(_dir, "persistent");
 		EngineLoop.PlayerPrefsFile = Path.Combine(_dir, "prefs.json");
 		EngineLoop.LogToConsole = false;
+		// The game runs in landscape (BaseFieldView keeps full scale from 1.6 wide to 1 high).
+		EngineLoop.ScreenWidth = 1920;
+		EngineLoop.ScreenHeight = 1080;
 
 		string folder = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(folder, "StreamingAssets")))
@@ -43,30 +46,56 @@ public class ViewsTests : IDisposable
 	public void Dispose()
 	{
 		EngineLoop.Reset();
+		EngineLoop.ScreenWidth = 1080;
+		EngineLoop.ScreenHeight = 1920;
 	}
 
 	// ---- job 13 ----
 
 	[Fact]
-	public void LevelHud_GoalsTurnsCoinFlightsSettingsAndExit()
+	public void LevelHud_GoalsTurnsCoinFlightsAndLeaving()
 	{
 		LevelScreen screen = OpenLevel(1);
 		LevelData level = screen.Level;
 		FieldView view = screen.GetFieldView();
-
-		// The start window is up: the goals panel shows one item per goal.
 		LevelProgressPanel progress = screen.LevelProgressPanel;
 		ConditionPanelItem goal = progress.GetItemByColorId(ConditionDataType.COLOR, 1);
-		Assert.Equal(level.ConditionList.Count, Field<List<ConditionPanelItem>>(progress, "_items").Count);
-		Assert.True(progress.gameObject.activeSelf);
+		Text turns = Field<Text>(progress, "turnCountTF");
 
-		// Closing it loads the board: a brick view per brick, the view listens to the field, the
-		// turns left are shown.
+		// The start window is up with the goals panel; closing it loads the board: a brick view
+		// per brick, the view listens to the field.
+		Assert.True(progress.gameObject.activeSelf);
+		Assert.Equal(level.ConditionList.Count, Field<List<ConditionPanelItem>>(progress, "_items").Count);
 		CloseStartWindow();
 		Assert.Same(view, level.field.listener);
 		Assert.Same(view, level.field.effectsManager.listener);
 		Assert.Equal(level.field.brickList.Count, Field<Dictionary<BrickData, BrickView>>(view, "_brickViewsByBrick").Count);
-		Assert.Equal("20", Field<Text>(progress, "turnCountTF").text);
+		Assert.Equal("20", turns.text);
+
+		// A swap by the hit area: the turn counter and the goal's count follow.
+		PlayMove(screen);
+		Assert.Equal("19", turns.text);
+		Assert.Equal((goal.ConditionData.TargetCount - goal.ConditionData.currentCount).ToString(), Field<Text>(goal, "countTF").text);
+
+		// Played to the goal: the goal is checked, coins fly to the soft counter for the turns left
+		// and the special bricks the last turns made; the result waits for the flights.
+		while (!level.isMainConditionsComplete)
+		{
+			PlayMove(screen);
+		}
+		Assert.True(Field<Image>(goal, "checkMark").gameObject.activeSelf);
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelCompleteWindow>() != null, 3000));
+		Assert.False(screen.HasActiveSoftFlightAnimations());
+		Assert.InRange(_main.player.FakeSoftCount, level.leftTurnBeforeEffects + 1, level.leftTurnBeforeEffects + level.fxBrickCount);
+		Assert.Equal(_main.player.FakeSoftCount.ToString(), Field<Text>(Field<SoftPanel>(screen, "_softPanel"), "text").text);
+
+		// Leaving: the board views are taken down and the house editor is asked for.
+		Field<Button>(UnityEngine.Object.FindObjectOfType<LevelCompleteWindow>(), "_okBtn").onClick.Invoke();
+		RunFrames(3);
+		Assert.Null(level.field.listener);
+		Assert.Empty(Field<Dictionary<BrickData, BrickView>>(view, "_brickViewsByBrick"));
+		Assert.False(progress.gameObject.activeSelf);
+		Assert.True(_main.sceneController.isLoadingNow);
 	}
 
 	// ---- level screen ----
@@ -118,6 +147,26 @@ public class ViewsTests : IDisposable
 		});
 		RunFrames(3);
 		return screen;
+	}
+
+	/// <summary>
+	/// A move of colour 1 (the goal of level 1) if the board offers one, swiped on the hit area as a finger would, played until the
+	/// board is still.
+	/// </summary>
+	private static void PlayMove(LevelScreen screen)
+	{
+		LevelData level = screen.Level;
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+		List<MoveData> moves = level.field.swapManager.swapSearchManager.AvailableMoves;
+		MoveData move = moves.FirstOrDefault(m => m.cells.Count(c => c.fixedBrick != null && c.fixedBrick.color != null && c.fixedBrick.color.id == 1) >= 2) ?? moves[0];
+		FieldViewHitArea hitArea = screen.GetFieldHitArea();
+		float cell = BaseFieldView.CELL_SIZE * BaseFieldView.fieldScale;
+		hitArea.mouseDownDelegate(move.primarySwapCell.col * cell, move.primarySwapCell.row * cell);
+		hitArea.mouseDragDelegate(move.secondarySwapCell.col * cell, move.secondarySwapCell.row * cell);
+		hitArea.mouseUpDelegate(move.secondarySwapCell.col * cell, move.secondarySwapCell.row * cell);
+		RunFrames(5);
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+		RunFrames(90);
 	}
 
 	private static void CloseStartWindow()
