@@ -13,6 +13,7 @@ public class ViewsTests : IDisposable
 {
 	private readonly string _dir = Path.Combine(Path.GetTempPath(), "views-tests-" + Guid.NewGuid().ToString("N"));
 	private readonly Main _main;
+	private readonly GameServer.LocalGameServer _server = new GameServer.LocalGameServer();
 
 	public ViewsTests()
 	{
@@ -33,6 +34,10 @@ public class ViewsTests : IDisposable
 		_GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(File.ReadAllText(Path.Combine(folder, "StreamingAssets", "Library_en.txt"))).Init();
 		SettingsLibrary.Instance.client.tutorialEnabled = false;
 
+		// A won level syncs with the server: the stand-in on this machine answers.
+		Main.initialUrl = _server.Start();
+		Main.apiUrl = null;
+
 		_main = new GameObject("Main").AddComponent<Main>();
 		_main.sceneController = new SceneController();
 		_main.globalInputController = new GlobalInputController();
@@ -45,7 +50,14 @@ public class ViewsTests : IDisposable
 
 	public void Dispose()
 	{
+		// The round flow is one for the whole game: a level left unfinished here must not reach
+		// the next test.
+		foreach (string name in new[] { "_mainLogic", "OnStartWindowShown", "OnPlayStarted", "OnConditionsCompleted", "OnPlayDone", "OnClear" })
+		{
+			SetField(LevelRoundFlow.Instance, name, null);
+		}
 		EngineLoop.Reset();
+		_server.Stop();
 		EngineLoop.ScreenWidth = 1080;
 		EngineLoop.ScreenHeight = 1920;
 	}
@@ -72,10 +84,12 @@ public class ViewsTests : IDisposable
 		Assert.Equal(level.field.brickList.Count, Field<Dictionary<BrickData, BrickView>>(view, "_brickViewsByBrick").Count);
 		Assert.Equal("20", turns.text);
 
-		// A swap by the hit area: the turn counter and the goal's count follow.
+		// A swap by the hit area: the turn counter and the goal's count follow, the blown bricks'
+		// views are gone.
 		PlayMove(screen);
 		Assert.Equal("19", turns.text);
 		Assert.Equal((goal.ConditionData.TargetCount - goal.ConditionData.currentCount).ToString(), Field<Text>(goal, "countTF").text);
+		Assert.Equal(level.field.brickList.Count, Field<LinkedList<BrickView>>(view, "_brickViewList").Count);
 
 		// Played to the goal: the goal is checked, coins fly to the soft counter for the turns left
 		// and the special bricks the last turns made; the result waits for the flights.
@@ -96,6 +110,115 @@ public class ViewsTests : IDisposable
 		Assert.Empty(Field<Dictionary<BrickData, BrickView>>(view, "_brickViewsByBrick"));
 		Assert.False(progress.gameObject.activeSelf);
 		Assert.True(_main.sceneController.isLoadingNow);
+		level.AddTurnsCount(1);
+	}
+
+	// ---- branches of the HUD ----
+
+	[Fact]
+	public void LevelSettings_SwitchSoundThenExitEndsTheLevelFailed()
+	{
+		LevelScreen screen = OpenLevel(1);
+		CloseStartWindow();
+		bool soundWasOn = SettingsManager.IsSoundEnable();
+
+		Click(Field<BaseButton>(screen, "settingsBtn"));
+		LevelSettingsWindow window = UnityEngine.Object.FindObjectOfType<LevelSettingsWindow>();
+		Field<Button>(Field<SwitchController>(window, "_soundSwitch"), "_button").onClick.Invoke();
+		Assert.Equal(!soundWasOn, SettingsManager.IsSoundEnable());
+
+		Field<Button>(window, "_exitButton").onClick.Invoke();
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelFailWindow>() != null, 600));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<LevelSettingsWindow>());
+	}
+
+	[Fact]
+	public void BoostAlert_OkBuysForHardCoinsCancelAnswersNo()
+	{
+		LevelScreen screen = OpenLevel(1);
+		CloseStartWindow();
+		_main.player.ChangeHardForDebug(100, false);
+		BoostLibItem boost = BoostLibrary.Instance.GetItem(4);
+		var answers = new List<bool>();
+
+		screen.ShowBoostAlert(boost, answers.Add);
+		Field<Button>(screen.boostConfirm, "_okBtn").onClick.Invoke();
+		screen.ShowBoostAlert(boost, answers.Add);
+		Field<Button>(screen.boostConfirm, "_cancelBtn").onClick.Invoke();
+
+		Assert.Equal(new[] { true, false }, answers);
+		Assert.Equal((100 - boost.Price.GetHard()).ToString(), Field<Text>(screen.GetHardPanel(), "countTF").text);
+	}
+
+	// ---- board views ----
+
+	[Fact]
+	public void CellElementViews_FollowTheirElementsAndAShovelBlowsTheTrash()
+	{
+		RegisterPrefab("trash_l1", typeof(Animator), typeof(SpriteRenderer));
+		RegisterPrefab("trash_l2", typeof(Animator), typeof(SpriteRenderer));
+		RegisterPool("IceCaviar2");
+		LevelScreen screen = OpenLevel(5);
+		CloseStartWindow();
+		LevelData level = screen.Level;
+		FieldView view = screen.GetFieldView();
+		CellData trashCell = level.field.GetCell(6, 2);
+		Dictionary<BaseCellElementData, ICellElementView> trashViews = view.GetCellView(trashCell).GetElementsViews();
+		TrashCEV trash = Assert.IsType<TrashCEV>(trashViews[trashCell.GetElementData(typeof(TrashCED))]);
+		Assert.IsType<TreasureCEV>(view.GetCellView(level.field.GetCell(6, 5)).GetElementsViews().Values.Single());
+		Assert.IsType<GeneratorCEV>(view.GetCellView(level.field.GetCell(0, 0)).GetElementsViews().Values.Single());
+
+		// The shovel digs the trash out at level 0: its shown layer is blown and its view leaves
+		// the cell.
+		Animator layer = Field<Animator>(trash, "_lAnim");
+		level.field.effectsManager.Shovel();
+		Assert.True(layer.IsTriggerSet("blow"));
+		Assert.DoesNotContain(trash, trashViews.Values);
+	}
+
+	[Fact]
+	public void BrickView_FollowsHintColourAndSpecialTransform()
+	{
+		LevelScreen screen = OpenLevel(2);
+		CloseStartWindow();
+		LevelData level = screen.Level;
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+		BrickData brick = level.field.GetCell(4, 4).fixedBrick;
+		BrickView view = screen.GetFieldView().GetBrickView(brick);
+
+		brick.ShowHint(HintType.Blink);
+		Assert.True(view.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("blink"));
+
+		// A new colour shows the gem of that colour a moment later.
+		ColorLibItem color = ColorLibrary.Instance.GetItem(brick.color.id % 5 + 1);
+		brick.ChangeColor(color);
+		RunFrames(20);
+		Assert.Equal("brick_" + color.id, view.GetCurrentBrick().name.Replace("(Clone)", ""));
+
+		// A brick made a line brick is drawn as one after the transform delay.
+		((SimpleBrickState)brick.State).TransformToVerLine();
+		RunFrames(40);
+		Assert.IsType<LineBrickViewState>(Field<IBrickViewState>(view, "_state"));
+		Assert.Equal("line_" + color.id, view.GetCurrentBrick().name.Replace("(Clone)", ""));
+	}
+
+	[Fact]
+	public void Shuffle_OverARunningOneEndsWithEveryBrickInPlace()
+	{
+		LevelScreen screen = OpenLevel(2);
+		CloseStartWindow();
+		LevelData level = screen.Level;
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+
+		level.field.effectsManager.Shuffle();
+		RunFrames(5);
+		level.field.effectsManager.Shuffle();
+		RunFrames(120);
+
+		BrickView[] bricks = UnityEngine.Object.FindObjectsOfType<BrickView>();
+		Assert.Equal(level.field.brickList.Count, bricks.Length);
+		Assert.All(bricks, b => Assert.Equal(Vector3.one, b.transform.Find("BrickLayer").localScale));
+		Assert.All(bricks, b => Assert.True(b.GetComponent<Animator>().enabled));
 	}
 
 	// ---- level screen ----
@@ -167,6 +290,15 @@ public class ViewsTests : IDisposable
 		RunFrames(5);
 		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
 		RunFrames(90);
+	}
+
+	/// <summary>
+	/// A tap on a BaseButton: the Button it made is clicked.
+	/// </summary>
+	private static void Click(BaseButton button)
+	{
+		button.GetComponent<Button>().onClick.Invoke();
+		RunFrames(2);
 	}
 
 	private static void CloseStartWindow()
