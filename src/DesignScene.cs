@@ -1,5 +1,4 @@
 using System;
-using GarmeRel;
 using UI;
 using UnityEngine;
 using UnityEngine.Events;

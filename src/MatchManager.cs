@@ -149,6 +149,7 @@ public class MatchManager
             _field.listener.OnMatchBlow(match);
         }
         _field.level.conditionManager.CountByMatchBlow(match);
+        _field.level.ChangeScore(GetMatchScore(match));
         if (match.IsSquare)
         {
             FeedWhale(match);
@@ -192,8 +193,37 @@ public class MatchManager
             if (target.fixedBrick == special)
             {
                 MakeSpecialBrick(special, match);
+                if (_field.effectsManager.listener != null)
+                {
+                    _field.effectsManager.listener.OnSpecialBrickCreate(target, target);
+                }
             }
         }
+    }
+
+    /// <summary>
+    /// Bonus of the match shape from the client settings, on top of the points of its bricks.
+    /// </summary>
+    private static int GetMatchScore(BaseMatchData match)
+    {
+        ControlLibrary.ControlClient client = SettingsLibrary.Instance.client;
+        if (client == null)
+        {
+            return 0;
+        }
+        if (match is FiveMatchData)
+        {
+            return client.fiveMatchScore;
+        }
+        if (match is FourMatchData)
+        {
+            return client.fourMatchScore;
+        }
+        if (match.IsSquare)
+        {
+            return client.squareMatchScore;
+        }
+        return match.SpecialBrickId == BrickLibrary.ID_BOMB ? client.typeTLMatchScore : 0;
     }
 
     /// <summary>
