@@ -281,7 +281,7 @@ public class ViewsTests : IDisposable
 		LevelData level = screen.Level;
 		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
 		List<MoveData> moves = level.field.swapManager.swapSearchManager.AvailableMoves;
-		MoveData move = moves.FirstOrDefault(m => m.cells.Count(c => c.fixedBrick != null && c.fixedBrick.color != null && c.fixedBrick.color.id == 1) >= 2) ?? moves[0];
+		MoveData move = moves.FirstOrDefault(m => m.cells.Count(c => c != null && c.fixedBrick != null && c.fixedBrick.color != null && c.fixedBrick.color.id == 1) >= 2) ?? moves[0];
 		FieldViewHitArea hitArea = screen.GetFieldHitArea();
 		float cell = BaseFieldView.CELL_SIZE * BaseFieldView.fieldScale;
 		hitArea.mouseDownDelegate(move.primarySwapCell.col * cell, move.primarySwapCell.row * cell);
