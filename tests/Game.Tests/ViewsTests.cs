@@ -353,10 +353,19 @@ public class ViewsTests : IDisposable
 			RegisterPool("line_" + color, "body/front", "body/back", "body/vfx/gem_polosat_form_fr_vfx 1", "splash");
 		}
 		RegisterPool("color_bomb", "gem", "blow", "shine");
-		foreach (string name in new[] { "specialBrickVFX", "fail move_v", "fail move_h", "small_bomb_blow", "striped_anim_h", "striped_anim_v", "hamster_star", "hamster_line" })
+		foreach (string name in new[] { "specialBrickVFX", "fail move_v", "fail move_h", "small_bomb_blow", "striped_anim_h", "striped_anim_v", "hamster_star", "hamster_line", "DonatBomb" })
 		{
 			RegisterPool(name);
 		}
+		GameObject superLine = Prefab("super_striped");
+		FillFields(superLine.AddComponent<SuperStrippedView>());
+		EngineLoop.RegisterResource("Pool/super_striped", Painted(superLine));
+
+		// The effects of special bricks and combos a played board may make.
+		RegisterPrefab("color_bomb_hit", typeof(MeshRenderer));
+		RegisterPrefab("color_bomb_gem_glow", typeof(ParticleSystemRenderer));
+		RegisterPrefab("color_bomb_combo");
+		RegisterPrefab("vfx_items_super_hit");
 	}
 
 	private static void RegisterPool(string name, params string[] children)
@@ -371,7 +380,7 @@ public class ViewsTests : IDisposable
 			}
 			parent.gameObject.AddComponent<SpriteRenderer>();
 		}
-		EngineLoop.RegisterResource("Pool/" + name, prefab);
+		EngineLoop.RegisterResource("Pool/" + name, Painted(prefab));
 	}
 
 	private static GameObject SoftFlightPrefab()
@@ -390,7 +399,19 @@ public class ViewsTests : IDisposable
 
 	private static void RegisterPrefab(string path, params Type[] components)
 	{
-		EngineLoop.RegisterResource(path, Prefab(path, components));
+		EngineLoop.RegisterResource(path, Painted(Prefab(path, components)));
+	}
+
+	/// <summary>
+	/// Gives the prefab's renderers a material, as the art has.
+	/// </summary>
+	private static GameObject Painted(GameObject prefab)
+	{
+		foreach (Renderer renderer in prefab.GetComponentsInChildren<Renderer>(true))
+		{
+			renderer.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+		}
+		return prefab;
 	}
 
 	private static GameObject Prefab(string name, params Type[] components)
