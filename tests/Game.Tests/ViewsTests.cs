@@ -110,7 +110,8 @@ public class ViewsTests : IDisposable
 		Assert.Empty(Field<Dictionary<BrickData, BrickView>>(view, "_brickViewsByBrick"));
 		Assert.False(progress.gameObject.activeSelf);
 		Assert.True(_main.sceneController.isLoadingNow);
-		level.AddTurnsCount(1);
+		level.AddTurnsCount(1); // the torn down HUD no longer follows the level
+
 	}
 
 	// ---- branches of the HUD ----
@@ -133,7 +134,7 @@ public class ViewsTests : IDisposable
 	}
 
 	[Fact]
-	public void BoostAlert_OkBuysForHardCoinsCancelAnswersNo()
+	public void BoostAlert_OkBuysForHardCoinsAClickOutsideAnswersNo()
 	{
 		LevelScreen screen = OpenLevel(1);
 		CloseStartWindow();
@@ -144,7 +145,9 @@ public class ViewsTests : IDisposable
 		screen.ShowBoostAlert(boost, answers.Add);
 		Field<Button>(screen.boostConfirm, "_okBtn").onClick.Invoke();
 		screen.ShowBoostAlert(boost, answers.Add);
-		Field<Button>(screen.boostConfirm, "_cancelBtn").onClick.Invoke();
+		Input.PressMouseButton(0, new Vector3(-500f, -500f));
+		EngineLoop.RunFrame();
+		Input.ReleaseMouseButton(0, new Vector3(-500f, -500f));
 
 		Assert.Equal(new[] { true, false }, answers);
 		Assert.Equal((100 - boost.Price.GetHard()).ToString(), Field<Text>(screen.GetHardPanel(), "countTF").text);
@@ -235,7 +238,7 @@ public class ViewsTests : IDisposable
 		RegisterPrefab("additive", typeof(Animator), typeof(SpriteRenderer));
 		RegisterPrefab("generator");
 
-		ConditionGFX gfx = Build<ConditionGFX>("ConditionGFX", false, g =>
+		Build<ConditionGFX>("ConditionGFX", false, g =>
 		{
 			SetField(g, "_colors", Enumerable.Range(1, 6).Select(i => new Sprite()).ToArray());
 			SetField(g, "_gemsEffectPrefabs", Enumerable.Range(1, 6).Select(i => Prefab("gem_effect_" + i)).ToArray());
