@@ -302,6 +302,8 @@ public class PowerAreaAnimation
         
         _anim1.SetActive(false);
         _anim2.SetActive(false);
+        _colorBombAnim1.SetActive(false);
+        _colorBombAnim2.SetActive(false);
     }
     
     /// <summary>

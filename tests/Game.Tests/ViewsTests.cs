@@ -206,6 +206,28 @@ public class ViewsTests : IDisposable
 	}
 
 	[Fact]
+	public void SuperColorBombBuff_AreaMarkersGoWhenTheBuffEnds()
+	{
+		RegisterPrefab("powerVFX");
+		RegisterPrefab("colorBombPowerVFX");
+		RegisterPrefab("under_item_wave", typeof(ParticleSystem));
+		LevelScreen screen = OpenLevel(2);
+		CloseStartWindow();
+		LevelData level = screen.Level;
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+		CellData cell = level.field.GetCell(4, 4);
+		((SimpleBrickState)cell.fixedBrick.State).TransformToColorBomb();
+		RunFrames(40);
+
+		Assert.Equal(BoostLibrary.ID_SUPER_COLOR_BOMB_HIT, level.boostManager.TryShowCellBuff(cell).id);
+		PowerAreaAnimation area = Field<PowerAreaAnimation>(screen.GetFieldView(), "_powerAreaAnim");
+		Assert.True(Field<GameObject>(area, "_colorBombAnim1").activeSelf);
+		level.boostManager.ClearSuperBoost();
+		Assert.False(Field<GameObject>(area, "_colorBombAnim1").activeSelf);
+		Assert.False(Field<GameObject>(area, "_colorBombAnim2").activeSelf);
+	}
+
+	[Fact]
 	public void Shuffle_OverARunningOneEndsWithEveryBrickInPlace()
 	{
 		LevelScreen screen = OpenLevel(2);
