@@ -13,6 +13,7 @@ public class ViewsTests : IDisposable
 {
 	private readonly string _dir = Path.Combine(Path.GetTempPath(), "views-tests-" + Guid.NewGuid().ToString("N"));
 	private readonly Main _main;
+	private readonly GameServer.LocalGameServer _server = new GameServer.LocalGameServer();
 
 	public ViewsTests()
 	{
@@ -20,6 +21,9 @@ public class ViewsTests : IDisposable
 		EngineLoop.PersistentDataPath = Path.Combine(_dir, "persistent");
 		EngineLoop.PlayerPrefsFile = Path.Combine(_dir, "prefs.json");
 		EngineLoop.LogToConsole = false;
+		// The game runs in landscape (BaseFieldView keeps full scale from 1.6 wide to 1 high).
+		EngineLoop.ScreenWidth = 1920;
+		EngineLoop.ScreenHeight = 1080;
 
 		string folder = AppContext.BaseDirectory;
 		while (!Directory.Exists(Path.Combine(folder, "StreamingAssets")))
@@ -29,6 +33,10 @@ public class ViewsTests : IDisposable
 		LibraryData.Clear();
 		_GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(File.ReadAllText(Path.Combine(folder, "StreamingAssets", "Library_en.txt"))).Init();
 		SettingsLibrary.Instance.client.tutorialEnabled = false;
+
+		// A won level syncs with the server: the stand-in on this machine answers.
+		Main.initialUrl = _server.Start();
+		Main.apiUrl = null;
 
 		_main = new GameObject("Main").AddComponent<Main>();
 		_main.sceneController = new SceneController();
@@ -42,31 +50,200 @@ public class ViewsTests : IDisposable
 
 	public void Dispose()
 	{
+		// The round flow is one for the whole game: a level left unfinished here must not reach
+		// the next test.
+		foreach (string name in new[] { "_mainLogic", "OnStartWindowShown", "OnPlayStarted", "OnConditionsCompleted", "OnPlayDone", "OnClear" })
+		{
+			SetField(LevelRoundFlow.Instance, name, null);
+		}
 		EngineLoop.Reset();
+		_server.Stop();
+		EngineLoop.ScreenWidth = 1080;
+		EngineLoop.ScreenHeight = 1920;
 	}
 
 	// ---- job 13 ----
 
 	[Fact]
-	public void LevelHud_GoalsTurnsCoinFlightsSettingsAndExit()
+	public void LevelHud_GoalsTurnsCoinFlightsAndLeaving()
 	{
 		LevelScreen screen = OpenLevel(1);
 		LevelData level = screen.Level;
 		FieldView view = screen.GetFieldView();
-
-		// The start window is up: the goals panel shows one item per goal.
 		LevelProgressPanel progress = screen.LevelProgressPanel;
 		ConditionPanelItem goal = progress.GetItemByColorId(ConditionDataType.COLOR, 1);
-		Assert.Equal(level.ConditionList.Count, Field<List<ConditionPanelItem>>(progress, "_items").Count);
-		Assert.True(progress.gameObject.activeSelf);
+		Text turns = Field<Text>(progress, "turnCountTF");
 
-		// Closing it loads the board: a brick view per brick, the view listens to the field, the
-		// turns left are shown.
+		// The start window is up with the goals panel; closing it loads the board: a brick view
+		// per brick, the view listens to the field.
+		Assert.True(progress.gameObject.activeSelf);
+		Assert.Equal(level.ConditionList.Count, Field<List<ConditionPanelItem>>(progress, "_items").Count);
 		CloseStartWindow();
 		Assert.Same(view, level.field.listener);
 		Assert.Same(view, level.field.effectsManager.listener);
 		Assert.Equal(level.field.brickList.Count, Field<Dictionary<BrickData, BrickView>>(view, "_brickViewsByBrick").Count);
-		Assert.Equal("20", Field<Text>(progress, "turnCountTF").text);
+		Assert.Equal("20", turns.text);
+
+		// A swap by the hit area: the turn counter and the goal's count follow, the blown bricks'
+		// views are gone.
+		PlayMove(screen);
+		Assert.Equal("19", turns.text);
+		Assert.Equal((goal.ConditionData.TargetCount - goal.ConditionData.currentCount).ToString(), Field<Text>(goal, "countTF").text);
+		Assert.Equal(level.field.brickList.Count, Field<LinkedList<BrickView>>(view, "_brickViewList").Count);
+
+		// Played to the goal: the goal is checked, coins fly to the soft counter for the turns left
+		// and the special bricks the last turns made; the result waits for the flights.
+		while (!level.isMainConditionsComplete)
+		{
+			PlayMove(screen);
+		}
+		Assert.True(Field<Image>(goal, "checkMark").gameObject.activeSelf);
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelCompleteWindow>() != null, 3000));
+		Assert.False(screen.HasActiveSoftFlightAnimations());
+		Assert.InRange(_main.player.FakeSoftCount, level.leftTurnBeforeEffects + 1, level.leftTurnBeforeEffects + level.fxBrickCount);
+		Assert.Equal(_main.player.FakeSoftCount.ToString(), Field<Text>(Field<SoftPanel>(screen, "_softPanel"), "text").text);
+
+		// Leaving: the board views are taken down and the house editor is asked for.
+		Field<Button>(UnityEngine.Object.FindObjectOfType<LevelCompleteWindow>(), "_okBtn").onClick.Invoke();
+		RunFrames(3);
+		Assert.Null(level.field.listener);
+		Assert.Empty(Field<Dictionary<BrickData, BrickView>>(view, "_brickViewsByBrick"));
+		Assert.False(progress.gameObject.activeSelf);
+		Assert.True(_main.sceneController.isLoadingNow);
+		level.AddTurnsCount(1); // the torn down HUD no longer follows the level
+
+	}
+
+	// ---- branches of the HUD ----
+
+	[Fact]
+	public void LevelSettings_SwitchSoundThenExitEndsTheLevelFailed()
+	{
+		LevelScreen screen = OpenLevel(1);
+		CloseStartWindow();
+		bool soundWasOn = SettingsManager.IsSoundEnable();
+
+		Click(Field<BaseButton>(screen, "settingsBtn"));
+		LevelSettingsWindow window = UnityEngine.Object.FindObjectOfType<LevelSettingsWindow>();
+		Field<Button>(Field<SwitchController>(window, "_soundSwitch"), "_button").onClick.Invoke();
+		Assert.Equal(!soundWasOn, SettingsManager.IsSoundEnable());
+
+		Field<Button>(window, "_exitButton").onClick.Invoke();
+		Assert.True(EngineLoop.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelFailWindow>() != null, 600));
+		Assert.Null(UnityEngine.Object.FindObjectOfType<LevelSettingsWindow>());
+	}
+
+	[Fact]
+	public void BoostAlert_OkBuysForHardCoinsAClickOutsideAnswersNo()
+	{
+		LevelScreen screen = OpenLevel(1);
+		CloseStartWindow();
+		_main.player.ChangeHardForDebug(100, false);
+		BoostLibItem boost = BoostLibrary.Instance.GetItem(4);
+		var answers = new List<bool>();
+
+		screen.ShowBoostAlert(boost, answers.Add);
+		Field<Button>(screen.boostConfirm, "_okBtn").onClick.Invoke();
+		screen.ShowBoostAlert(boost, answers.Add);
+		Input.PressMouseButton(0, new Vector3(-500f, -500f));
+		EngineLoop.RunFrame();
+		Input.ReleaseMouseButton(0, new Vector3(-500f, -500f));
+
+		Assert.Equal(new[] { true, false }, answers);
+		Assert.Equal((100 - boost.Price.GetHard()).ToString(), Field<Text>(screen.GetHardPanel(), "countTF").text);
+	}
+
+	// ---- board views ----
+
+	[Fact]
+	public void CellElementViews_FollowTheirElementsAndAShovelBlowsTheTrash()
+	{
+		RegisterPrefab("trash_l1", typeof(Animator), typeof(SpriteRenderer));
+		RegisterPrefab("trash_l2", typeof(Animator), typeof(SpriteRenderer));
+		RegisterPool("IceCaviar2");
+		LevelScreen screen = OpenLevel(5);
+		CloseStartWindow();
+		LevelData level = screen.Level;
+		FieldView view = screen.GetFieldView();
+		CellData trashCell = level.field.GetCell(6, 2);
+		Dictionary<BaseCellElementData, ICellElementView> trashViews = view.GetCellView(trashCell).GetElementsViews();
+		TrashCEV trash = Assert.IsType<TrashCEV>(trashViews[trashCell.GetElementData(typeof(TrashCED))]);
+		Assert.IsType<TreasureCEV>(view.GetCellView(level.field.GetCell(6, 5)).GetElementsViews().Values.Single());
+		Assert.IsType<GeneratorCEV>(view.GetCellView(level.field.GetCell(0, 0)).GetElementsViews().Values.Single());
+
+		// The shovel digs the trash out at level 0: its shown layer is blown and its view leaves
+		// the cell.
+		Animator layer = Field<Animator>(trash, "_lAnim");
+		level.field.effectsManager.Shovel();
+		Assert.True(layer.IsTriggerSet("blow"));
+		Assert.DoesNotContain(trash, trashViews.Values);
+	}
+
+	[Fact]
+	public void BrickView_FollowsHintColourAndSpecialTransform()
+	{
+		LevelScreen screen = OpenLevel(2);
+		CloseStartWindow();
+		LevelData level = screen.Level;
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+		BrickData brick = level.field.GetCell(4, 4).fixedBrick;
+		BrickView view = screen.GetFieldView().GetBrickView(brick);
+
+		brick.ShowHint(HintType.Blink);
+		Assert.True(view.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("blink"));
+
+		// A new colour shows the gem of that colour a moment later.
+		ColorLibItem color = ColorLibrary.Instance.GetItem(brick.color.id % 5 + 1);
+		brick.ChangeColor(color);
+		RunFrames(20);
+		Assert.Equal("brick_" + color.id, view.GetCurrentBrick().name.Replace("(Clone)", ""));
+
+		// A brick made a line brick is drawn as one after the transform delay.
+		((SimpleBrickState)brick.State).TransformToVerLine();
+		RunFrames(40);
+		Assert.IsType<LineBrickViewState>(Field<IBrickViewState>(view, "_state"));
+		Assert.Equal("line_" + color.id, view.GetCurrentBrick().name.Replace("(Clone)", ""));
+	}
+
+	[Fact]
+	public void SuperColorBombBuff_AreaMarkersGoWhenTheBuffEnds()
+	{
+		RegisterPrefab("powerVFX");
+		RegisterPrefab("colorBombPowerVFX");
+		RegisterPrefab("under_item_wave", typeof(ParticleSystem));
+		LevelScreen screen = OpenLevel(2);
+		CloseStartWindow();
+		LevelData level = screen.Level;
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+		CellData cell = level.field.GetCell(4, 4);
+		((SimpleBrickState)cell.fixedBrick.State).TransformToColorBomb();
+		RunFrames(40);
+
+		Assert.Equal(BoostLibrary.ID_SUPER_COLOR_BOMB_HIT, level.boostManager.TryShowCellBuff(cell).id);
+		PowerAreaAnimation area = Field<PowerAreaAnimation>(screen.GetFieldView(), "_powerAreaAnim");
+		Assert.True(Field<GameObject>(area, "_colorBombAnim1").activeSelf);
+		level.boostManager.ClearSuperBoost();
+		Assert.False(Field<GameObject>(area, "_colorBombAnim1").activeSelf);
+		Assert.False(Field<GameObject>(area, "_colorBombAnim2").activeSelf);
+	}
+
+	[Fact]
+	public void Shuffle_OverARunningOneEndsWithEveryBrickInPlace()
+	{
+		LevelScreen screen = OpenLevel(2);
+		CloseStartWindow();
+		LevelData level = screen.Level;
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+
+		level.field.effectsManager.Shuffle();
+		RunFrames(5);
+		level.field.effectsManager.Shuffle();
+		RunFrames(120);
+
+		BrickView[] bricks = UnityEngine.Object.FindObjectsOfType<BrickView>();
+		Assert.Equal(level.field.brickList.Count, bricks.Length);
+		Assert.All(bricks, b => Assert.Equal(Vector3.one, b.transform.Find("BrickLayer").localScale));
+		Assert.All(bricks, b => Assert.True(b.GetComponent<Animator>().enabled));
 	}
 
 	// ---- level screen ----
@@ -83,7 +260,7 @@ public class ViewsTests : IDisposable
 		RegisterPrefab("additive", typeof(Animator), typeof(SpriteRenderer));
 		RegisterPrefab("generator");
 
-		ConditionGFX gfx = Build<ConditionGFX>("ConditionGFX", false, g =>
+		Build<ConditionGFX>("ConditionGFX", false, g =>
 		{
 			SetField(g, "_colors", Enumerable.Range(1, 6).Select(i => new Sprite()).ToArray());
 			SetField(g, "_gemsEffectPrefabs", Enumerable.Range(1, 6).Select(i => Prefab("gem_effect_" + i)).ToArray());
@@ -118,6 +295,35 @@ public class ViewsTests : IDisposable
 		});
 		RunFrames(3);
 		return screen;
+	}
+
+	/// <summary>
+	/// A move of colour 1 (the goal of level 1) if the board offers one, swiped on the hit area as a finger would, played until the
+	/// board is still.
+	/// </summary>
+	private static void PlayMove(LevelScreen screen)
+	{
+		LevelData level = screen.Level;
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+		List<MoveData> moves = level.field.swapManager.swapSearchManager.AvailableMoves;
+		MoveData move = moves.FirstOrDefault(m => m.cells.Count(c => c != null && c.fixedBrick != null && c.fixedBrick.color != null && c.fixedBrick.color.id == 1) >= 2) ?? moves[0];
+		FieldViewHitArea hitArea = screen.GetFieldHitArea();
+		float cell = BaseFieldView.CELL_SIZE * BaseFieldView.fieldScale;
+		hitArea.mouseDownDelegate(move.primarySwapCell.col * cell, move.primarySwapCell.row * cell);
+		hitArea.mouseDragDelegate(move.secondarySwapCell.col * cell, move.secondarySwapCell.row * cell);
+		hitArea.mouseUpDelegate(move.secondarySwapCell.col * cell, move.secondarySwapCell.row * cell);
+		RunFrames(5);
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+		RunFrames(90);
+	}
+
+	/// <summary>
+	/// A tap on a BaseButton: the Button it made is clicked.
+	/// </summary>
+	private static void Click(BaseButton button)
+	{
+		button.GetComponent<Button>().onClick.Invoke();
+		RunFrames(2);
 	}
 
 	private static void CloseStartWindow()
@@ -172,10 +378,19 @@ public class ViewsTests : IDisposable
 			RegisterPool("line_" + color, "body/front", "body/back", "body/vfx/gem_polosat_form_fr_vfx 1", "splash");
 		}
 		RegisterPool("color_bomb", "gem", "blow", "shine");
-		foreach (string name in new[] { "specialBrickVFX", "fail move_v", "fail move_h", "small_bomb_blow", "striped_anim_h", "striped_anim_v", "hamster_star", "hamster_line" })
+		foreach (string name in new[] { "specialBrickVFX", "fail move_v", "fail move_h", "small_bomb_blow", "striped_anim_h", "striped_anim_v", "hamster_star", "hamster_line", "DonatBomb" })
 		{
 			RegisterPool(name);
 		}
+		GameObject superLine = Prefab("super_striped");
+		FillFields(superLine.AddComponent<SuperStrippedView>());
+		EngineLoop.RegisterResource("Pool/super_striped", Painted(superLine));
+
+		// The effects of special bricks and combos a played board may make.
+		RegisterPrefab("color_bomb_hit", typeof(MeshRenderer));
+		RegisterPrefab("color_bomb_gem_glow", typeof(ParticleSystemRenderer));
+		RegisterPrefab("color_bomb_combo");
+		RegisterPrefab("vfx_items_super_hit");
 	}
 
 	private static void RegisterPool(string name, params string[] children)
@@ -190,7 +405,7 @@ public class ViewsTests : IDisposable
 			}
 			parent.gameObject.AddComponent<SpriteRenderer>();
 		}
-		EngineLoop.RegisterResource("Pool/" + name, prefab);
+		EngineLoop.RegisterResource("Pool/" + name, Painted(prefab));
 	}
 
 	private static GameObject SoftFlightPrefab()
@@ -209,7 +424,19 @@ public class ViewsTests : IDisposable
 
 	private static void RegisterPrefab(string path, params Type[] components)
 	{
-		EngineLoop.RegisterResource(path, Prefab(path, components));
+		EngineLoop.RegisterResource(path, Painted(Prefab(path, components)));
+	}
+
+	/// <summary>
+	/// Gives the prefab's renderers a material, as the art has.
+	/// </summary>
+	private static GameObject Painted(GameObject prefab)
+	{
+		foreach (Renderer renderer in prefab.GetComponentsInChildren<Renderer>(true))
+		{
+			renderer.sharedMaterial = new Material(Shader.Find("Sprites/Default"));
+		}
+		return prefab;
 	}
 
 	private static GameObject Prefab(string name, params Type[] components)
