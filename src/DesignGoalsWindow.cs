@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The design plan of the current house: one row per goal, marked done or not, and the star goal.
+/// The design plan of the current house: one row per goal, marked done or not, and the star goal,
+/// with the house's people and, the first time, the house's design plan dialogue.
 /// </summary>
 public class DesignGoalsWindow : BaseWindow
 {
@@ -14,6 +15,11 @@ public class DesignGoalsWindow : BaseWindow
 	[SerializeField] private RectTransform _goalsContainer;
 	[SerializeField] private Color _goalDoneColor = Color.green;
 	[SerializeField] private BaseButton _closeBtn;
+	[SerializeField] private RectTransform _peopleContainer;
+	[SerializeField] private Vector2 _leftBubblePosition;
+	[SerializeField] private Vector2 _rightBubblePosition;
+
+	private bool _isDialogueShowing;
 
 	/// <summary>
 	/// options[0]: Action run after closing, may be null.
@@ -50,5 +56,56 @@ public class DesignGoalsWindow : BaseWindow
 		}
 
 		_closeBtn.AddListener(Close);
+
+		Main.Instance.houseImageController.GetPeopleForGoalsWindow(OnPeopleLoaded);
+
+		// The house's design plan dialogue plays the first time its plan is opened.
+		if (player.NeedShowDialogueForCurrentHouse)
+		{
+			_isDialogueShowing = true;
+			Main.Instance.helperController.OnDesignPlanDialogueFinished += OnDesignPlanDialogueFinished;
+			Main.Instance.helperController.ShowCurrentHouseDesignPlanDialogue(_peopleContainer, _leftBubblePosition, _rightBubblePosition);
+		}
+	}
+
+	/// <summary>
+	/// Closing stops a dialogue still running; it then counts as shown.
+	/// </summary>
+	public override void Close()
+	{
+		if (_isDialogueShowing)
+		{
+			Main.Instance.helperController.StopDialogue();
+		}
+
+		base.Close();
+	}
+
+	private void OnDesignPlanDialogueFinished()
+	{
+		_isDialogueShowing = false;
+		Main.Instance.helperController.OnDesignPlanDialogueFinished -= OnDesignPlanDialogueFinished;
+		Main.Instance.player.SaveDialogueForCurrentHouse();
+	}
+
+	/// <summary>
+	/// The people are a fresh instance this window owns; they go under the dialogue bubbles. They
+	/// may come after the window has gone, or not at all when the house has no picture bundle.
+	/// </summary>
+	private void OnPeopleLoaded(GameObject people)
+	{
+		if (people == null)
+		{
+			return;
+		}
+
+		if (this == null)
+		{
+			Destroy(people);
+			return;
+		}
+
+		people.transform.SetParent(_peopleContainer, false);
+		people.transform.SetAsFirstSibling();
 	}
 }

@@ -11,6 +11,7 @@ public class HouseStartWindow : BaseWindow
 	[SerializeField] private Text _description;
 	[SerializeField] private Button _startBtn;
 	[SerializeField] private Text _startBtnText;
+	[SerializeField] private RectTransform _peopleContainer;
 
 	/// <summary>
 	/// options[0]: Action run after closing, may be null.
@@ -31,5 +32,27 @@ public class HouseStartWindow : BaseWindow
 		_startBtnText.text = locale.button;
 
 		_startBtn.onClick.AddListener(Close);
+
+		Main.Instance.houseImageController.GetPeopleForStartWindow(OnPeopleLoaded);
+	}
+
+	/// <summary>
+	/// The people are a fresh instance this window owns. They may come after the window has gone,
+	/// or not at all when the house has no picture bundle.
+	/// </summary>
+	private void OnPeopleLoaded(GameObject people)
+	{
+		if (people == null)
+		{
+			return;
+		}
+
+		if (this == null)
+		{
+			Destroy(people);
+			return;
+		}
+
+		people.transform.SetParent(_peopleContainer, false);
 	}
 }

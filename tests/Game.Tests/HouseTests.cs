@@ -127,6 +127,7 @@ namespace Game.Tests
             Assert.Same(canvas.transform, play.transform.parent);
             Assert.True(restriction.IsRestrictModeEnabled && restriction.IsRestrictedButton(play));
 
+            EngineLoop.RunFrame();
             play.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(2, player.GetCompletedTutorCount());
             EngineLoop.RunFrame();
@@ -139,9 +140,13 @@ namespace Game.Tests
                 part.GetComponent<Animator>().Play("empty");
             }
             Assert.True(EngineLoop.RunUntil(() => !tutorial.IsStepShowing, 120));
-            tutorial.OnHouseEditorGuiClose();
-
             Assert.Same(hud, play.transform.parent);
+            // The click reaches the game after the button's delay and lifts the lock.
+            Assert.True(EngineLoop.RunUntil(() => !restriction.IsRestrictModeEnabled, 60));
+            Assert.False(tutorial.IsStepShowing);
+
+            tutorial.OnHouseEditorGuiClose();
+            typeof(Hider).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         }
 
         private static void RegisterTutorialPrefabs()
@@ -204,20 +209,20 @@ namespace Game.Tests
 
             item.SendMessage("OnTriggerEnter", Tagged("room"));
             view.transform.localPosition = new Vector3(2f, 0f, 3f);
-            view.SetTargetRotation(180);
+            view.SetTargetRotation(24);
             view.FixateCurrentPlacement();
             Assert.True(view.TestHasValidIntersections());
 
             item.SendMessage("OnTriggerEnter", Tagged("wall"));
             view.transform.localPosition = new Vector3(9f, 0f, 9f);
-            view.SetTargetRotation(90);
+            view.SetTargetRotation(48);
             Assert.False(view.TestHasValidIntersections());
             view.RestoreValidPlacement();
 
             view.data = player.PurchaseNewHouseDecorItem(sofa, view.GetPosX(), view.GetPosZ(), view.GetRotY());
             Assert.Equal(10 - sofa.GetSoftPrice(), player.Soft);
             PlayerData.House.Decor placed = player.GetHouse().decorList.Single();
-            Assert.Equal(new Vector3(2f, 3f, 180f), new Vector3(placed.posX, placed.posZ, placed.rotY));
+            Assert.Equal(new Vector3(2f, 3f, 24f), new Vector3(placed.posX, placed.posZ, placed.rotY));
 
             player.SellHouseDecorItem(view.data, sofa);
             Assert.Equal(10, player.Soft);
@@ -316,20 +321,28 @@ namespace Game.Tests
             Assert.Equal(3, pager.HBox.childCount);
         }
 
-        // Job 17: the design plan dialogue of house 1 alternates left and right bubbles, a tap
-        // moving it on once the bubble is shown, and reports when it is over.
+        // Job 17: opening the plan of house 1 the first time runs its dialogue, left and right
+        // bubbles by turns, a tap moving it on once the bubble is shown; then it counts as shown.
         [Fact]
         public void DesignPlanDialogueRunsReplicaByReplica()
         {
-            NewPlayer(0);
+            PlayerModel player = NewPlayer(0);
             EngineLoop.RegisterResource("DialogueBubble", BubblePrefab());
-            var parent = new GameObject("Canvas", typeof(RectTransform)).transform;
+            new GameObject("Windows").AddComponent<WindowsManager>();
+            Main.Instance.houseImageController = new HouseImageController();
             HelperController helper = Main.Instance.helperController = new HelperController();
             helper.Init();
-            bool finished = false;
-            helper.OnDesignPlanDialogueFinished += () => finished = true;
+            var parent = new GameObject("People", typeof(RectTransform)).transform;
+            DesignGoalsWindow window = new GameObject("DesignGoalsWindow", typeof(RectTransform)).AddComponent<DesignGoalsWindow>();
+            foreach (string field in new[] { "_title", "_subTitle", "_starGoal", "_goalItemPrefab" })
+            {
+                Wire(window, field, new GameObject(field, typeof(RectTransform)).AddComponent<Text>());
+            }
+            Wire(window, "_goalsContainer", new GameObject("Goals", typeof(RectTransform)).GetComponent<RectTransform>());
+            Wire(window, "_closeBtn", new GameObject("Close", typeof(RectTransform)).AddComponent<BaseButton>());
+            Wire(window, "_peopleContainer", parent);
 
-            helper.ShowCurrentHouseDesignPlanDialogue(parent, new Vector2(100f, 500f), new Vector2(900f, 500f));
+            window.Load((object)null);
             EngineLoop.RunFrame();
             GameObject left = parent.GetChild(0).gameObject, right = parent.GetChild(1).gameObject;
             Assert.Equal("Anna", left.transform.Find("header").GetComponent<Text>().text);
@@ -338,12 +351,12 @@ namespace Game.Tests
             Tap();
             Animate(left, "hidden");
             Assert.Equal("Max", right.transform.Find("header").GetComponent<Text>().text);
-            Assert.False(finished);
+            Assert.True(player.NeedShowDialogueForCurrentHouse);
 
             Animate(right, "idle");
             Tap();
             Animate(right, "hidden");
-            Assert.True(finished);
+            Assert.False(player.NeedShowDialogueForCurrentHouse);
         }
 
         private static void Animate(GameObject bubble, string state)
