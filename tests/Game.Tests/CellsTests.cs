@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 namespace Game.Tests
 {
@@ -13,19 +14,6 @@ namespace Game.Tests
     [Collection("Engine")]
     public class CellsTests
     {
-        private static string StreamingAssets()
-        {
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                string path = Path.Combine(dir.FullName, "StreamingAssets");
-                if (Directory.Exists(path))
-                {
-                    return path;
-                }
-            }
-            throw new DirectoryNotFoundException("StreamingAssets");
-        }
-
         /// <summary>
         /// Level ids equal their orders in the shipped data. By id, since GetItemByOrder keeps the
         /// items of the first load.
@@ -35,22 +23,10 @@ namespace Game.Tests
             if (AudioManager.Instance == null)
             {
                 // The scene-0 object the landing bricks play their sound on.
-                var audio = new GameObject("AudioManager");
-                audio.SetActive(false);
-                AudioManager manager = audio.AddComponent<AudioManager>();
-                manager.musicSourceObject = new GameObject("music", typeof(AudioSource));
-                manager.soundSourceObject = new GameObject("sound", typeof(AudioSource));
-                manager.specialSoundSourceObject = new GameObject("special", typeof(AudioSource));
-                audio.SetActive(true);
+                CreateAudioManager();
             }
-            LibraryData.Clear();
-            string json = File.ReadAllText(Path.Combine(StreamingAssets(), "Library_en.txt"));
-            _GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(json).Init();
-            var level = new LevelData();
-            level.Init();
-            level.Preload(LevelLibrary.Instance.GetItem(id));
-            level.Load();
-            return level;
+            LoadLibrary();
+            return LoadLevel(id);
         }
 
         [Theory]

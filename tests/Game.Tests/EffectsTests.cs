@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 namespace Game.Tests
 {
@@ -15,44 +15,6 @@ namespace Game.Tests
     /// </summary>
     internal static class EffectsBoard
     {
-        [Serializable]
-        private class Libraries
-        {
-            public BrickLibItem[] gem;
-            public CellElementLibItem[] element;
-            public SpecialGeneratorLibItem[] generator;
-            public BoostLibItem[] boost;
-            public ColorLibItem[] color;
-            public LuckLibItem[] luck;
-            public ControlLibrary control;
-        }
-
-        /// <summary>
-        /// Afresh for every level, as other tests load other library data.
-        /// </summary>
-        private static void LoadLibraries()
-        {
-            string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "StreamingAssets", "Library_en.txt")))
-            {
-                dir = Path.GetDirectoryName(dir);
-            }
-            Libraries libs = JsonUtility.FromJson<Libraries>(File.ReadAllText(Path.Combine(dir, "StreamingAssets", "Library_en.txt")));
-            BaseLibrary[] libraries = { SpecialGeneratorLibrary.Instance, BrickLibrary.Instance, CellElementLibrary.Instance, BoostLibrary.Instance, ColorLibrary.Instance, LuckLibrary.Instance };
-            foreach (BaseLibrary library in libraries)
-            {
-                library.Clear();
-            }
-            SpecialGeneratorLibrary.Instance.Init(libs.generator);
-            BrickLibrary.Instance.Init(libs.gem);
-            CellElementLibrary.Instance.Init(libs.element);
-            BoostLibrary.Instance.Init(libs.boost);
-            ColorLibrary.Instance.Init(libs.color);
-            LuckLibrary.Instance.Init(libs.luck);
-            SettingsLibrary.Instance.Init(libs.control);
-            BrickData.Init();
-        }
-
         /// <summary>
         /// No match and no move anywhere: colour (col + 2 row) % 5.
         /// </summary>

@@ -6,6 +6,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestSupport;
 
 namespace Game.Tests
 {
@@ -16,37 +17,17 @@ namespace Game.Tests
     [Collection("Engine")]
     public class HouseTests
     {
-        private static string StreamingAssets()
-        {
-            for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-            {
-                string path = Path.Combine(dir.FullName, "StreamingAssets");
-                if (Directory.Exists(path))
-                {
-                    return path;
-                }
-            }
-            throw new DirectoryNotFoundException("StreamingAssets");
-        }
-
         private static PlayerModel NewPlayer(int soft)
         {
             EngineLoop.Reset();
             EngineLoop.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), "house-tests-" + Guid.NewGuid() + ".json");
-            LibraryData.Clear();
-            string json = File.ReadAllText(Path.Combine(StreamingAssets(), "Library_en.txt"));
-            _GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(json).Init();
+            LoadLibrary();
 
             Main main = new GameObject("Main").AddComponent<Main>();
             main.player = new PlayerModel();
             main.player.currentData.currency.soft = soft;
             main.newPlayer = new _GarmeRel.Scripts.Player.Player(main.player);
             return main.player;
-        }
-
-        private static void Wire(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         private static Collider Tagged(string tag)
@@ -114,9 +95,9 @@ namespace Game.Tests
             playObject.SetActive(false);
             playObject.transform.SetParent(hud, false);
             PlayButton play = playObject.AddComponent<PlayButton>();
-            Wire(play, "contentAnimator", playObject.AddComponent<Animator>());
+            SetField(play, "contentAnimator", playObject.AddComponent<Animator>());
             playObject.SetActive(true);
-            Wire(gui, "playBtn", play);
+            SetField(gui, "playBtn", play);
             new HouseEditorSceneManager(gui);
 
             TutorialManager tutorial = TutorialManager.Instance;
@@ -159,11 +140,11 @@ namespace Game.Tests
             EngineLoop.RegisterResource("TutorChar", new GameObject("TutorChar", typeof(RectTransform), typeof(Image)));
 
             var bubble = AnimatedPrefab("TutorBubble").AddComponent<TutorialBubble>();
-            Wire(bubble, "_animator", bubble.GetComponent<Animator>());
-            Wire(bubble, "_text", bubble.gameObject.AddComponent<Text>());
-            Wire(bubble, "_bubbleBackground", bubble.GetComponent<RectTransform>());
+            SetField(bubble, "_animator", bubble.GetComponent<Animator>());
+            SetField(bubble, "_text", bubble.gameObject.AddComponent<Text>());
+            SetField(bubble, "_bubbleBackground", bubble.GetComponent<RectTransform>());
             var arrow = AnimatedPrefab("GreenCurvedArrow").AddComponent<GreenCurvedArrow>();
-            Wire(arrow, "_animator", arrow.GetComponent<Animator>());
+            SetField(arrow, "_animator", arrow.GetComponent<Animator>());
             EngineLoop.RegisterResource("TutorBubble", bubble.gameObject);
             EngineLoop.RegisterResource("GreenCurvedArrow", arrow.gameObject);
         }
@@ -240,7 +221,7 @@ namespace Game.Tests
             scroll.content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
             list.SetActive(true);
             UI.BuildPanel panel = go.AddComponent<UI.BuildPanel>();
-            Wire(panel, "_scroll", scroll);
+            SetField(panel, "_scroll", scroll);
             panel.Load(null);
 
             panel.Open();
@@ -303,8 +284,8 @@ namespace Game.Tests
             NewPlayer(0);
             var go = new GameObject("Pager", typeof(RectTransform));
             SwipePager pager = go.AddComponent<SwipePager>();
-            Wire(pager, "_hBox", go.GetComponent<RectTransform>());
-            Wire(pager, "_pointPrefab", new GameObject("Point", typeof(RectTransform)).AddComponent<Image>());
+            SetField(pager, "_hBox", go.GetComponent<RectTransform>());
+            SetField(pager, "_pointPrefab", new GameObject("Point", typeof(RectTransform)).AddComponent<Image>());
             var pages = new List<int>();
             pager.OnSwipeToPage += pages.Add;
             pager.UpdateCamerasCount(3);
@@ -336,11 +317,11 @@ namespace Game.Tests
             DesignGoalsWindow window = new GameObject("DesignGoalsWindow", typeof(RectTransform)).AddComponent<DesignGoalsWindow>();
             foreach (string field in new[] { "_title", "_subTitle", "_starGoal", "_goalItemPrefab" })
             {
-                Wire(window, field, new GameObject(field, typeof(RectTransform)).AddComponent<Text>());
+                SetField(window, field, new GameObject(field, typeof(RectTransform)).AddComponent<Text>());
             }
-            Wire(window, "_goalsContainer", new GameObject("Goals", typeof(RectTransform)).GetComponent<RectTransform>());
-            Wire(window, "_closeBtn", new GameObject("Close", typeof(RectTransform)).AddComponent<BaseButton>());
-            Wire(window, "_peopleContainer", parent);
+            SetField(window, "_goalsContainer", new GameObject("Goals", typeof(RectTransform)).GetComponent<RectTransform>());
+            SetField(window, "_closeBtn", new GameObject("Close", typeof(RectTransform)).AddComponent<BaseButton>());
+            SetField(window, "_peopleContainer", parent);
 
             window.Load((object)null);
             EngineLoop.RunFrame();
@@ -379,18 +360,18 @@ namespace Game.Tests
             Animator animator = go.AddComponent<Animator>();
             go.AddComponent<AnimatorStateEvent>().animator = animator;
             DialogueBubble bubble = go.AddComponent<DialogueBubble>();
-            Wire(bubble, "_animator", animator);
+            SetField(bubble, "_animator", animator);
             foreach (string child in new[] { "header", "text", "background" })
             {
                 var part = new GameObject(child, typeof(RectTransform));
                 part.transform.SetParent(go.transform, false);
                 if (child == "background")
                 {
-                    Wire(bubble, "_bubbleBackground", part.GetComponent<RectTransform>());
+                    SetField(bubble, "_bubbleBackground", part.GetComponent<RectTransform>());
                 }
                 else
                 {
-                    Wire(bubble, "_" + child, part.AddComponent<Text>());
+                    SetField(bubble, "_" + child, part.AddComponent<Text>());
                 }
             }
             return go;

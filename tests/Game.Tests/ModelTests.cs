@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestSupport;
 
 namespace Game.Tests
 {
@@ -16,20 +16,6 @@ namespace Game.Tests
     /// </summary>
     internal class ModelLevel
     {
-        [Serializable]
-        private class Libraries
-        {
-            public LevelLibItem[] level;
-            public BrickLibItem[] gem;
-            public CellElementLibItem[] element;
-            public SpecialGeneratorLibItem[] generator;
-            public BoostLibItem[] boost;
-            public ColorLibItem[] color;
-            public LuckLibItem[] luck;
-            public ControlLibrary control;
-            public LocaleLibrary locale;
-        }
-
         public readonly LevelData level;
         public readonly MainLogic main;
         public readonly FieldViewHitArea hitArea;
@@ -51,7 +37,11 @@ namespace Game.Tests
             UnityEngine.Random.InitState(seed);
             LoadLibraries();
             BaseFieldView.fieldScale = 1f;
-            AddAudioManager();
+            if (AudioManager.Instance == null)
+            {
+                // The scene-0 object the landing bricks play their sound on.
+                CreateAudioManager();
+            }
             screen = BuildLevelScreen();
 
             level = new LevelData();
@@ -66,49 +56,6 @@ namespace Game.Tests
             main.SetLogic(new UserInputLogic(main, level, hitArea, null, new NoHighlighter()), new UserDecisionLogic(main), new BoostLogic(level, main, hitArea));
             main.Start();
             Settle();
-        }
-
-        private static void LoadLibraries()
-        {
-            string dir = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "StreamingAssets", "Library_en.txt")))
-            {
-                dir = Path.GetDirectoryName(dir);
-            }
-            Libraries libs = JsonUtility.FromJson<Libraries>(File.ReadAllText(Path.Combine(dir, "StreamingAssets", "Library_en.txt")));
-            BaseLibrary[] libraries = { SpecialGeneratorLibrary.Instance, LevelLibrary.Instance, BrickLibrary.Instance, CellElementLibrary.Instance, BoostLibrary.Instance, ColorLibrary.Instance, LuckLibrary.Instance };
-            foreach (BaseLibrary library in libraries)
-            {
-                library.Clear();
-            }
-            SpecialGeneratorLibrary.Instance.Init(libs.generator);
-            LevelLibrary.Instance.Init(libs.level);
-            BrickLibrary.Instance.Init(libs.gem);
-            CellElementLibrary.Instance.Init(libs.element);
-            BoostLibrary.Instance.Init(libs.boost);
-            ColorLibrary.Instance.Init(libs.color);
-            SettingsLibrary.Instance.Init(libs.control);
-            Localization.Instance.Init(libs.locale);
-            LuckLibrary.Instance.Init(libs.luck);
-            BrickData.Init();
-        }
-
-        /// <summary>
-        /// The scene-0 object the landing bricks play their sound on.
-        /// </summary>
-        private static void AddAudioManager()
-        {
-            if (AudioManager.Instance != null)
-            {
-                return;
-            }
-            var audio = new GameObject("AudioManager");
-            audio.SetActive(false);
-            AudioManager manager = audio.AddComponent<AudioManager>();
-            manager.musicSourceObject = new GameObject("music", typeof(AudioSource));
-            manager.soundSourceObject = new GameObject("sound", typeof(AudioSource));
-            manager.specialSoundSourceObject = new GameObject("special", typeof(AudioSource));
-            audio.SetActive(true);
         }
 
         /// <summary>
@@ -135,11 +82,6 @@ namespace Game.Tests
             SetField(screen, "_boostAlertPanel", alert);
             alert.Init();
             return screen;
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         }
 
         public void Tick(int ms = 20)

@@ -16,6 +16,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
+using static TestSupport;
 
 // Player, server, design battles, likes, bank and lives, run headless against the game-server
 // stand-in: the loading steps that make the player (register, canvas, library, player, sync).
@@ -32,7 +33,7 @@ public class PlayerTests : IDisposable
 		EngineLoop.Reset();
 		EngineLoop.PersistentDataPath = Path.Combine(_dir, "persistent");
 		EngineLoop.PlayerPrefsFile = Path.Combine(_dir, "prefs.json");
-		EngineLoop.StreamingAssetsPath = FindStreamingAssets();
+		EngineLoop.StreamingAssetsPath = StreamingAssets();
 		EngineLoop.LogToConsole = false;
 		Main.initialUrl = _server.Start();
 		Main.apiUrl = null;
@@ -492,57 +493,12 @@ public class PlayerTests : IDisposable
 		EngineLoop.RunFrame();
 	}
 
-	private static T Field<T>(object target, string name)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return (T)field.GetValue(target);
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-	}
-
-	private static void RunFrames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			EngineLoop.RunFrame();
-		}
-	}
-
 	/// <summary>
 	/// Runs frames until the condition holds, giving the server stand-in real time to answer.
 	/// </summary>
 	private static void Pump(Func<bool> condition)
 	{
-		var timer = System.Diagnostics.Stopwatch.StartNew();
-		while (!condition())
-		{
-			Assert.True(timer.ElapsedMilliseconds < 10000, "timed out");
-			EngineLoop.RunFrame();
-			System.Threading.Thread.Sleep(1);
-		}
-	}
-
-	private static string FindStreamingAssets()
-	{
-		for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-		{
-			string path = Path.Combine(dir.FullName, "StreamingAssets");
-			if (Directory.Exists(path))
-			{
-				return path;
-			}
-		}
-		throw new DirectoryNotFoundException("StreamingAssets");
+		Assert.True(WaitFor(condition), "timed out");
 	}
 
 	/// <summary>

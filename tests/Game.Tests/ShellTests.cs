@@ -13,6 +13,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static TestSupport;
 
 // App shell: scenes, windows, settings, audio, error reports and statistics, debug console.
 [Collection("Engine")]
@@ -69,7 +70,7 @@ public class ShellTests : IDisposable
 	[Fact]
 	public void Windows_OpenStackCloseAndBackKeyClosesTheTop()
 	{
-		WindowsManager manager = CreateWindowsUI();
+		WindowsManager manager = CreateWindowsUI(_main);
 		RegisterWindow<AlertWindow>("AlertWindow");
 		var results = new List<string>();
 
@@ -98,7 +99,7 @@ public class ShellTests : IDisposable
 	public void Settings_SwitchesPersistAndReachAudioAndTheLanguageChoiceGoesOut()
 	{
 		AudioManager audio = CreateAudioManager();
-		WindowsManager manager = CreateWindowsUI();
+		WindowsManager manager = CreateWindowsUI(_main);
 		RegisterWindow<MainSettingsWindow>("MainSettingsWindow");
 		RegisterLocaleSettingsWindow();
 		bool musicWasOn = SettingsManager.IsMusicEnable();
@@ -127,7 +128,7 @@ public class ShellTests : IDisposable
 	public void Settings_RenameIsValidatedAndSaved()
 	{
 		CreateAudioManager();
-		WindowsManager manager = CreateWindowsUI();
+		WindowsManager manager = CreateWindowsUI(_main);
 		RegisterWindow<PlayerRenameWindow>("PlayerRenameWindow");
 		_main.player.SaveName("Old");
 		int closed = 0;
@@ -236,7 +237,7 @@ public class ShellTests : IDisposable
 	public void DebugConsole_LevelCommandsReachTheRunningLevel()
 	{
 		LevelData level = StartLevel(9);
-		WindowsManager manager = CreateWindowsUI();
+		WindowsManager manager = CreateWindowsUI(_main);
 		RegisterWindow<LevelCompleteWindow>("LevelCompleteWindow");
 		LogManager.Instance.Init();
 		HUDDelegate hud = HUDDelegate.Instance;
@@ -268,7 +269,7 @@ public class ShellTests : IDisposable
 	[Fact]
 	public void CloseImmediately_TakesTheWindowOffItsStack()
 	{
-		WindowsManager manager = CreateWindowsUI();
+		WindowsManager manager = CreateWindowsUI(_main);
 		RegisterWindow<AlertWindow>("AlertWindow");
 		RegisterWindow<InfoAlertWindow>("InfoAlertWindow", w => w.windowType = WindowsManager.WindowType.Popup);
 		int closed = 0;
@@ -450,17 +451,8 @@ public class ShellTests : IDisposable
 	/// </summary>
 	private static LevelData StartLevel(int id)
 	{
-		string folder = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(folder, "StreamingAssets")))
-		{
-			folder = Path.GetDirectoryName(folder);
-		}
-		LibraryData.Clear();
-		_GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(File.ReadAllText(Path.Combine(folder, "StreamingAssets", "Library_en.txt"))).Init();
-		var level = new LevelData();
-		level.Init();
-		level.Preload(LevelLibrary.Instance.GetItem(id));
-		level.Load();
+		LoadLibrary();
+		LevelData level = LoadLevel(id);
 		SetField(LevelRoundFlow.Instance, "_levelData", level);
 		SetField(LevelRoundFlow.Instance, "_levelLibItem", LevelLibrary.Instance.GetItem(id));
 
@@ -506,48 +498,11 @@ public class ShellTests : IDisposable
 		RunFrames(5);
 	}
 
-	private WindowsManager CreateWindowsUI()
-	{
-		var mainUI = new GameObject("MainUI");
-		mainUI.AddComponent<Canvas>();
-		mainUI.tag = "MainUI";
-		var windowsUI = new GameObject("WindowsUI");
-		windowsUI.AddComponent<Canvas>();
-		windowsUI.tag = "WindowsUI";
-		if (AudioManager.Instance == null)
-		{
-			CreateAudioManager();
-		}
-		return _main.gameObject.AddComponent<WindowsManager>();
-	}
-
-	private static AudioManager CreateAudioManager()
-	{
-		var go = new GameObject("AudioManager");
-		go.SetActive(false);
-		AudioManager audio = go.AddComponent<AudioManager>();
-		audio.musicSourceObject = new GameObject("music", typeof(AudioSource));
-		audio.soundSourceObject = new GameObject("sound", typeof(AudioSource));
-		audio.specialSoundSourceObject = new GameObject("special", typeof(AudioSource));
-		go.SetActive(true);
-		return audio;
-	}
-
 	private static AudioClip RegisterClip(string path)
 	{
 		AudioClip clip = AudioClip.Create(path, 44100 * 60, 1, 44100, false);
 		EngineLoop.RegisterResource(path, clip);
 		return clip;
-	}
-
-	private static void RegisterWindow<T>(string path, Action<T> setUp = null) where T : BaseWindow
-	{
-		GameObject prefab = EngineLoop.CreatePrefab(path);
-		prefab.AddComponent<RectTransform>();
-		T window = prefab.AddComponent<T>();
-		FillFields(window);
-		setUp?.Invoke(window);
-		EngineLoop.RegisterResource(path, prefab);
 	}
 
 	private void RegisterLocaleSettingsWindow()
@@ -588,72 +543,6 @@ public class ShellTests : IDisposable
 		return component;
 	}
 
-	/// <summary>
-	/// Gives every empty component field (serialized or public) a child object carrying that
-	/// component, as the prefab would; buttons get a label and an "Icon" image.
-	/// </summary>
-	private static void FillFields(object target, Transform parent = null)
-	{
-		parent = parent ?? ((Component)target).transform;
-		for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(BaseWindow); type = type.BaseType)
-		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				bool serialized = field.IsPublic || field.GetCustomAttribute<SerializeField>() != null;
-				if (!serialized || !typeof(Component).IsAssignableFrom(field.FieldType) || field.FieldType.IsAbstract
-				    || field.GetValue(target) as Component != null || typeof(BaseWindow).IsAssignableFrom(field.FieldType))
-				{
-					continue;
-				}
-
-				var child = new GameObject(field.Name);
-				child.transform.SetParent(parent, false);
-				child.AddComponent<RectTransform>();
-				Component component = child.AddComponent(field.FieldType);
-				if (component is Button || component is BaseButton || component is SwitchController)
-				{
-					var label = new GameObject("Label");
-					label.transform.SetParent(child.transform, false);
-					label.AddComponent<Text>();
-					var icon = new GameObject("Icon");
-					icon.transform.SetParent(child.transform, false);
-					icon.AddComponent<Image>();
-				}
-				if (component is InputField || component.GetType().Assembly == typeof(Main).Assembly)
-				{
-					FillFields(component);
-				}
-				field.SetValue(target, component);
-			}
-		}
-	}
-
-	/// <summary>
-	/// Runs frames until the condition holds, giving the server stand-in real time to answer.
-	/// </summary>
-	private static bool WaitFor(Func<bool> condition)
-	{
-		var timer = System.Diagnostics.Stopwatch.StartNew();
-		while (!condition())
-		{
-			if (timer.ElapsedMilliseconds > 10000)
-			{
-				return false;
-			}
-			EngineLoop.RunFrame();
-			System.Threading.Thread.Sleep(2);
-		}
-		return true;
-	}
-
-	private static void RunFrames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			EngineLoop.RunFrame();
-		}
-	}
-
 	private void PressBack()
 	{
 		Input.PressKey(KeyCode.Escape);
@@ -673,32 +562,5 @@ public class ShellTests : IDisposable
 			target.onClick.Invoke();
 		}
 		EngineLoop.RunFrame();
-	}
-
-	private static T Field<T>(object target, string name)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return (T)field.GetValue(target);
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				field.SetValue(target, value);
-				return;
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
 	}
 }

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestSupport;
 
 // Level screen, board views and HUD (job 13), then the rules they rest on.
 [Collection("Engine")]
@@ -25,13 +25,7 @@ public class ViewsTests : IDisposable
 		EngineLoop.ScreenWidth = 1920;
 		EngineLoop.ScreenHeight = 1080;
 
-		string folder = AppContext.BaseDirectory;
-		while (!Directory.Exists(Path.Combine(folder, "StreamingAssets")))
-		{
-			folder = Path.GetDirectoryName(folder);
-		}
-		LibraryData.Clear();
-		_GarmeRel.Scripts.Tools.JsonUtility.FromJson<LibraryData>(File.ReadAllText(Path.Combine(folder, "StreamingAssets", "Library_en.txt"))).Init();
+		LoadLibrary();
 		SettingsLibrary.Instance.client.tutorialEnabled = false;
 
 		// A won level syncs with the server: the stand-in on this machine answers.
@@ -250,7 +244,7 @@ public class ViewsTests : IDisposable
 
 	private LevelScreen OpenLevel(int id)
 	{
-		CreateWindowsUI();
+		CreateWindowsUI(_main);
 		RegisterWindow<LevelStartWindow>("LevelStartWindow", w => SetField(w, "_starPrefab", Build<LevelStarWindowItem>("star", true)));
 		RegisterWindow<LevelSettingsWindow>("LevelSettingsWindow");
 		RegisterWindow<LevelCompleteWindow>("LevelCompleteWindow", w => SetField(w, "_starPrefab", Build<LevelStarWindowItem>("star", true)));
@@ -331,34 +325,6 @@ public class ViewsTests : IDisposable
 		LevelStartWindow window = UnityEngine.Object.FindObjectOfType<LevelStartWindow>();
 		Field<Button>(window, "_playBtn").onClick.Invoke();
 		RunFrames(3);
-	}
-
-	private void CreateWindowsUI()
-	{
-		var mainUI = new GameObject("MainUI");
-		mainUI.AddComponent<Canvas>();
-		mainUI.tag = "MainUI";
-		var windowsUI = new GameObject("WindowsUI");
-		windowsUI.AddComponent<Canvas>();
-		windowsUI.tag = "WindowsUI";
-		var go = new GameObject("AudioManager");
-		go.SetActive(false);
-		AudioManager audio = go.AddComponent<AudioManager>();
-		audio.musicSourceObject = new GameObject("music", typeof(AudioSource));
-		audio.soundSourceObject = new GameObject("sound", typeof(AudioSource));
-		audio.specialSoundSourceObject = new GameObject("special", typeof(AudioSource));
-		go.SetActive(true);
-		_main.gameObject.AddComponent<WindowsManager>();
-	}
-
-	private static void RegisterWindow<T>(string path, Action<T> setUp = null) where T : BaseWindow
-	{
-		GameObject prefab = EngineLoop.CreatePrefab(path);
-		prefab.AddComponent<RectTransform>();
-		T window = prefab.AddComponent<T>();
-		FillFields(window);
-		setUp?.Invoke(window);
-		EngineLoop.RegisterResource(path, prefab);
 	}
 
 	/// <summary>
@@ -449,13 +415,6 @@ public class ViewsTests : IDisposable
 		return prefab;
 	}
 
-	private static GameObject Child(GameObject parent, string name)
-	{
-		var child = new GameObject(name);
-		child.transform.SetParent(parent.transform, false);
-		return child;
-	}
-
 	/// <summary>
 	/// A scene object (or a prefab) with the component and its component fields filled; a scene
 	/// object's parts are objects of their own, woken before it.
@@ -473,76 +432,5 @@ public class ViewsTests : IDisposable
 		parts.SetActive(true);
 		go.SetActive(true);
 		return component;
-	}
-
-	/// <summary>
-	/// Gives every empty component field (serialized or public) a child object carrying that
-	/// component, as the scene would; the game's own components get theirs in turn.
-	/// </summary>
-	private static void FillFields(object target, Transform parent = null)
-	{
-		parent = parent ?? ((Component)target).transform;
-		for (Type type = target.GetType(); type != null && type != typeof(MonoBehaviour) && type != typeof(BaseWindow); type = type.BaseType)
-		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				bool serialized = field.IsPublic || field.GetCustomAttribute<SerializeField>() != null;
-				if (!serialized || !typeof(Component).IsAssignableFrom(field.FieldType) || field.FieldType.IsAbstract
-				    || field.GetValue(target) as Component != null || typeof(BaseWindow).IsAssignableFrom(field.FieldType))
-				{
-					continue;
-				}
-
-				var child = new GameObject(field.Name);
-				child.transform.SetParent(parent, false);
-				child.AddComponent<RectTransform>();
-				Component component = field.FieldType == typeof(Transform) ? child.transform : child.AddComponent(field.FieldType);
-				if (component is Button || component is BaseButton || component is SwitchController)
-				{
-					Child(child, "Label").AddComponent<Text>();
-					Child(child, "Icon").AddComponent<Image>();
-				}
-				if (component.GetType().Assembly == typeof(Main).Assembly)
-				{
-					FillFields(component);
-				}
-				field.SetValue(target, component);
-			}
-		}
-	}
-
-	private static void RunFrames(int count)
-	{
-		for (int i = 0; i < count; i++)
-		{
-			EngineLoop.RunFrame();
-		}
-	}
-
-	private static T Field<T>(object target, string name)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				return (T)field.GetValue(target);
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
-	}
-
-	private static void SetField(object target, string name, object value)
-	{
-		for (Type type = target.GetType(); type != null; type = type.BaseType)
-		{
-			FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-			if (field != null)
-			{
-				field.SetValue(target, value);
-				return;
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, name);
 	}
 }
