@@ -18,7 +18,16 @@ public abstract class BaseBrickState : IBrickState
     {
     }
 
-    public abstract void TakeHit(int hitType, ColorLibItem hitColor, BaseMatchData fromMatch);
+    /// <summary>
+    /// An ordinary brick blows on a destroying hit.
+    /// </summary>
+    public virtual void TakeHit(int hitType, ColorLibItem hitColor, BaseMatchData fromMatch)
+    {
+        if (IsDestroyingHit(hitType))
+        {
+            Blow();
+        }
+    }
 
     /// <summary>
     /// Bricks that play each turn leave their actor manager here.

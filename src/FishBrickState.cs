@@ -5,12 +5,4 @@
 public class FishBrickState : BaseBrickState
 {
     public IFishListener fishListener;
-
-    public override void TakeHit(int hitType, ColorLibItem hitColor, BaseMatchData fromMatch)
-    {
-        if (IsDestroyingHit(hitType))
-        {
-            Blow();
-        }
-    }
 }

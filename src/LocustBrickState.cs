@@ -80,14 +80,6 @@ public class LocustBrickState : BaseBrickState, IActor
         return false;
     }
 
-    public override void TakeHit(int hitType, ColorLibItem hitColor, BaseMatchData fromMatch)
-    {
-        if (IsDestroyingHit(hitType))
-        {
-            Blow();
-        }
-    }
-
     public override void Clear()
     {
         if (Manager != null)

@@ -47,14 +47,6 @@ public class TimerBombBrickState : BaseBrickState, IActor
         }
     }
 
-    public override void TakeHit(int hitType, ColorLibItem hitColor, BaseMatchData fromMatch)
-    {
-        if (IsDestroyingHit(hitType))
-        {
-            Blow();
-        }
-    }
-
     public override void Clear()
     {
         if (Manager != null)
