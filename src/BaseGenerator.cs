@@ -90,7 +90,7 @@ public class BaseGenerator
             return level.GetRandomColor(null);
         }
 
-        return ColorLibrary.Instance.GetItem(_colorIds[UnityEngine.Random.Range(0, _colorIds.Count)]);
+        return ColorLibrary.Instance.GetItem(_colorIds.GetRandomElement());
     }
 
     public virtual GeneratorSaveData SaveToObject()

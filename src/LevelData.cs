@@ -310,7 +310,7 @@ public class LevelData
         {
             return banned;
         }
-        return colors[UnityEngine.Random.Range(0, colors.Count)];
+        return colors.GetRandomElement();
     }
 
     /// <summary>
@@ -627,7 +627,7 @@ public class LevelData
                 cells.Add(cell);
             }
         }
-        return cells.Count > 0 ? cells[UnityEngine.Random.Range(0, cells.Count)] : null;
+        return cells.GetRandomElement();
     }
 
     private static bool IsFinalEffectBrick(BrickData brick)
