@@ -737,7 +737,7 @@ public class EffectsManager
                 continue;
             }
             affected.Add(target);
-            timings.Add((Math.Abs(target.row - cell.row) + Math.Abs(target.col - cell.col)) * CELL_STEP_TIME);
+            timings.Add(Distance(target, cell) * CELL_STEP_TIME);
         }
 
         if (affected.Count == 0)
