@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Message with a confirm and a cancel button; onDone gets true for confirm and false for cancel
-/// or any other close, after the window has closed.
+/// or any other close, as the window starts to close and is still on the windows stack.
 /// </summary>
 public class AlertWindow : BaseWindow
 {
@@ -29,7 +29,6 @@ public class AlertWindow : BaseWindow
 		_title.text = (string)options[0];
 		_description.text = (string)options[1];
 		_onDone = (Action<bool>)options[2];
-		OnCloseDone += DispatchDone;
 
 		LocaleLibrary.UILocale.AlertsLocale alerts = Localization.Instance.locale.UI.alerts;
 		_okBtnText.text = alerts.ok;
@@ -43,6 +42,20 @@ public class AlertWindow : BaseWindow
 		});
 		_cancelBtn.onClick.AddListener(Close);
 		_closeBtn.AddListener(Close);
+	}
+
+	/// <summary>
+	/// Answers before the window leaves the stack, so a listener of OnAllWindowsClose that the
+	/// answer adds hears it go; a second Close does not answer again.
+	/// </summary>
+	public override void Close()
+	{
+		if (!_isClosed)
+		{
+			DispatchDone();
+		}
+
+		base.Close();
 	}
 
 	private void DispatchDone()

@@ -68,7 +68,8 @@ public class BankWindow : BaseWindow
     public override void Load(params object[] options)
     {
         base.Load();
-        _items = new List<BankItem>(_itemsGrid.GetComponentsInChildren<BankItem>());
+        // The window is still inactive here (WindowsManager opens it inactive), so inactive items count.
+        _items = new List<BankItem>(_itemsGrid.GetComponentsInChildren<BankItem>(true));
         SettingItems();
         _title.text = Localization.Instance.locale.UI.bank.title;
 

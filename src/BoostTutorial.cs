@@ -7,7 +7,7 @@ using _GarmeRel.Scripts.Tutorial;
 /// <summary>
 /// Level step for a cell boost: only _cell takes input, it is cut out of the dimming and pointed
 /// at, and the boost alert is free. When the alert for _boost shows, the arrow moves to its OK
-/// button; after OK the step completes at the end of that turn. Subclasses set _cell and _boost
+/// button; the step completes with that OK (a buff ends no turn). Subclasses set _cell and _boost
 /// before calling base.Init().
 /// </summary>
 public class BoostTutorial : TutorialStep
@@ -76,7 +76,7 @@ public class BoostTutorial : TutorialStep
     private void OnBoostConfirmed()
     {
         DestroyPointer();
-        utility.WaitForTurnEnd(Complete);
+        Complete();
     }
 
     private void DestroyPointer()

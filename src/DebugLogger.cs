@@ -272,24 +272,13 @@ public class DebugLogger : MonoBehaviour
 
 	private void AttachLogListener()
 	{
+		// Unity's log callback fires in every build, so HandleLog alone keeps each line once.
 		Application.logMessageReceived += HandleLog;
-
-		// The extra log hook is attached only outside debug builds.
-		if (Debug.isDebugBuild == false)
-			Application.logMessageReceived += OnLogMessageAdded;
 	}
 
 	private void DetachLogListener()
 	{
 		Application.logMessageReceived -= HandleLog;
-
-		if (Debug.isDebugBuild == false)
-			Application.logMessageReceived -= OnLogMessageAdded;
-	}
-
-	private void OnLogMessageAdded(string logMessage, string stackTrace, LogType type)
-	{
-		ProcessAddMessageLog(logMessage);
 	}
 
 	private void HandleLog(string logString, string stackTrace, LogType type)

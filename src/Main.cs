@@ -80,13 +80,17 @@ public class Main : MonoBehaviour
             helperController.Update();
     }
 
-    // Lives and retention notifications are scheduled while the game is in the background.
+    // Lives and retention notifications are scheduled while the game is in the background, where
+    // the session also ends and is saved for the next start to count on from.
     private void OnApplicationPause(bool pauseStatus)
     {
         if (!isLoadingDone)
             return;
         if (pauseStatus)
+        {
+            session.EndSession();
             LocalNotificationManager.CreateAll();
+        }
         else
             LocalNotificationManager.CancelAllSent();
     }

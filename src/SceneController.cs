@@ -287,9 +287,9 @@ public class SceneController {
 	}
 
 	private static System.Collections.IEnumerator LoadLoaderEnumerator(Action action, bool needUnloadResources = true) {
-		// If a loader is already present the action is never run.
-		if (LoaderIsEnable()) {
-			yield break;
+		// A loader still unloading from the last switch is waited for.
+		while (LoaderIsEnable()) {
+			yield return null;
 		}
 		yield return new WaitForEndOfFrame();
 

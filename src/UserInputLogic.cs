@@ -335,12 +335,12 @@ public class UserInputLogic : IInputLogic
     }
 
     /// <summary>
-    /// Cells are 1.1 units times fieldScale wide, and the 0.55 offset centres the first cell on
-    /// zero. Negative input maps to -1000 so it never lands on a real cell.
+    /// Cells are 1.1 units times fieldScale wide, and the half-cell offset (0.55 times fieldScale)
+    /// centres the first cell on zero. Negative input maps to -1000 so it never lands on a real cell.
     /// </summary>
     protected int PixToCell(float pix)
     {
-        pix += 0.55f;
+        pix += 0.55f * BaseFieldView.fieldScale;
         return pix < 0 ? -1000 : Mathf.FloorToInt(pix / (1.1f * BaseFieldView.fieldScale));
     }
 

@@ -107,8 +107,13 @@ namespace UnityEngine
 			return condition();
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to every live behaviour.</summary>
-		public static void ApplicationPause(bool paused) => Broadcast("OnApplicationPause", paused);
+		/// <summary>Sends OnApplicationPause(paused) to every live behaviour; going to the background then writes
+		/// PlayerPrefs, as Unity does on mobile.</summary>
+		public static void ApplicationPause(bool paused)
+		{
+			Broadcast("OnApplicationPause", paused);
+			if (paused) PlayerPrefs.Save();
+		}
 
 		/// <summary>Sends OnApplicationFocus(focused) to every live behaviour.</summary>
 		public static void ApplicationFocus(bool focused) => Broadcast("OnApplicationFocus", focused);

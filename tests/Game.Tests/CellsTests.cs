@@ -29,19 +29,29 @@ namespace Game.Tests
             return LoadLevel(id);
         }
 
+        // Job 4 as well: the language chosen in the settings reloads the library in it (offline:
+        // the bundled copy).
         [Theory]
-        [InlineData("en")]
-        [InlineData("ru")]
-        public void ShippedLibraryLoadsThroughLibraryManager(string language)
+        [InlineData("en", "Cancel")]
+        [InlineData("ru", "Отмена")]
+        public void ShippedLibraryLoadsThroughLibraryManagerAndReloadsInTheChosenLanguage(string language, string cancel)
         {
             EngineLoop.Reset();
             EngineLoop.StreamingAssetsPath = StreamingAssets();
             EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "cells-tests-" + Guid.NewGuid());
-            SettingsManager.SetLanguage(language);
+            Main.initialUrl = ClosedLoopbackUrl();
+            Main.apiUrl = null;
+            SettingsManager.SetLanguage("en");
             bool? loaded = null;
+            bool? reloaded = null;
 
             LibraryManager.Instance.CreateLibrary(ok => loaded = ok);
             EngineLoop.RunUntil(() => loaded != null);
+            SettingsManager.SetLanguage(language);
+            LibraryManager.Instance.LoadLanguage(ok => reloaded = ok);
+            WaitFor(() => reloaded != null);
+            // The language is cached for the whole run: the other tests play in English.
+            SettingsManager.SetLanguage("en");
 
             Assert.True(loaded);
             Assert.True(File.Exists(Path.Combine(EngineLoop.PersistentDataPath, "Library", "Library.txt")));
@@ -50,6 +60,9 @@ namespace Game.Tests
             Assert.NotNull(HouseLibrary.Instance.GetItem(1));
             Assert.Contains(language, SettingsLibrary.Instance.locale.available);
             Assert.False(string.IsNullOrEmpty(Localization.Instance.locale.UI.level.win.title));
+            Assert.True(reloaded);
+            Assert.Equal(cancel, Localization.Instance.locale.UI.alerts.cancel);
+            DeleteFolder(EngineLoop.PersistentDataPath);
         }
 
         [Fact]

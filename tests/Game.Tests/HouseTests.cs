@@ -21,6 +21,8 @@ namespace Game.Tests
         {
             EngineLoop.Reset();
             EngineLoop.PlayerPrefsFile = Path.Combine(Path.GetTempPath(), "house-tests-" + Guid.NewGuid() + ".json");
+            // The player syncs (CoreSync): not towards the game's own address.
+            Main.initialUrl = ClosedLoopbackUrl();
             LoadLibrary();
 
             Main main = new GameObject("Main").AddComponent<Main>();
@@ -128,32 +130,6 @@ namespace Game.Tests
 
             tutorial.OnHouseEditorGuiClose();
             typeof(Hider).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        }
-
-        private static void RegisterTutorialPrefabs()
-        {
-            typeof(Hider).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            foreach (string name in new[] { "UiHiderMasked", "UiMask_RoundedRectangle" })
-            {
-                EngineLoop.RegisterResource(name, new GameObject(name, typeof(RectTransform)));
-            }
-            EngineLoop.RegisterResource("TutorChar", new GameObject("TutorChar", typeof(RectTransform), typeof(Image)));
-
-            var bubble = AnimatedPrefab("TutorBubble").AddComponent<TutorialBubble>();
-            SetField(bubble, "_animator", bubble.GetComponent<Animator>());
-            SetField(bubble, "_text", bubble.gameObject.AddComponent<Text>());
-            SetField(bubble, "_bubbleBackground", bubble.GetComponent<RectTransform>());
-            var arrow = AnimatedPrefab("GreenCurvedArrow").AddComponent<GreenCurvedArrow>();
-            SetField(arrow, "_animator", arrow.GetComponent<Animator>());
-            EngineLoop.RegisterResource("TutorBubble", bubble.gameObject);
-            EngineLoop.RegisterResource("GreenCurvedArrow", arrow.gameObject);
-        }
-
-        private static GameObject AnimatedPrefab(string name)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            go.AddComponent<AnimatorStateEvent>().animator = go.AddComponent<Animator>();
-            return go;
         }
 
         [Fact]

@@ -129,9 +129,10 @@ namespace Game.Tests
         /// </summary>
         public void Press(int row, int col, int toRow, int toCol)
         {
-            hitArea.mouseDownDelegate(col * 1.1f, row * 1.1f);
-            hitArea.mouseDragDelegate(toCol * 1.1f, toRow * 1.1f);
-            hitArea.mouseUpDelegate(toCol * 1.1f, toRow * 1.1f);
+            float cell = 1.1f * BaseFieldView.fieldScale;
+            hitArea.mouseDownDelegate(col * cell, row * cell);
+            hitArea.mouseDragDelegate(toCol * cell, toRow * cell);
+            hitArea.mouseUpDelegate(toCol * cell, toRow * cell);
             for (int t = 0; t <= SwapManager.SWAP_TIME; t += 20)
             {
                 Tick();
@@ -265,17 +266,32 @@ namespace Game.Tests
             Assert.True(play.level.field.cells.Count(c => c.fixedBrick != null && c.fixedBrick.State.GetType() == special) == 1);
         }
 
+        // Cells shrink with fieldScale below a 1.6 aspect ratio (0.31 at 1080x1920), their half-cell offset too.
+        [Fact]
+        public void DragOnANarrowScreenReadsTheCellUnderTheFinger()
+        {
+            var play = new ModelLevel(1);
+            play.Paint(null, null, null, null, null, null, "-------a----", "-----aa-a---");
+            BaseFieldView.fieldScale = 0.31f;
+
+            play.Press(6, 7, 7, 7);
+
+            Assert.IsType<LineBrickState>(play.Cell(7, 7).fixedBrick.State);
+        }
+
         [Fact]
         public void Job12_IdleBoardShowsAHintAndRewindTakesBackTheTurn()
         {
             var play = new ModelLevel(1);
             var listeners = play.level.field.cells.Where(c => c.fixedBrick != null).Select(c => { var listener = new HintListener(); c.fixedBrick.listener = listener; return listener; }).ToList();
+            int gameHintDelay = UserInputLogic.hintDelay;
             UserInputLogic.hintDelay = 1000;
             play.main.UserInputLogic.NotifyUserIsActive();
             for (int t = 0; t < 1200; t += 20)
             {
                 play.Tick();
             }
+            UserInputLogic.hintDelay = gameHintDelay;
             Assert.Contains(listeners, l => l.hints.Count > 0);
 
             List<Color32> before = play.Colours();

@@ -42,6 +42,8 @@ public class PlayerTests : IDisposable
 		Main.isLoadingDone = false;
 
 		Main main = new GameObject("Main").AddComponent<Main>();
+		main.globalInputController = new GlobalInputController();
+		main.globalInputController.Init();
 		SharedPrefs.Init();
 		bool done = false;
 		SharedPrefs.GenerateUniqueId(string.Empty, () => done = true);
@@ -85,6 +87,7 @@ public class PlayerTests : IDisposable
 		EngineLoop.Reset();
 		_server.Stop();
 		_http.Dispose();
+		DeleteFolder(_dir);
 	}
 
 	private GameState.PlayerRecord ServerPlayer
@@ -282,7 +285,7 @@ public class PlayerTests : IDisposable
 	{
 		IAPManager.Instance.InitializePurchasing();
 		Pump(() => IAPManager.Instance.IsInitialized());
-		BankWindow window = CreateBankWindow();
+		BankWindow window = OpenBankWindow();
 		int hard = _model.Hard;
 		var results = new List<PurchaseResult>();
 		IAPManager.Instance.OnPurchaseProcessed += (id, r) => results.Add(r);
@@ -302,6 +305,46 @@ public class PlayerTests : IDisposable
 		Assert.Equal(hard, _model.Hard);
 		Assert.Empty(_server.State.Billing);
 		Pump(() => ServerPlayer.billingPlace == SceneManagerActiveName());
+	}
+
+	[Fact]
+	public void Bank_FirstPaymentOfferCreditsItsCoinsOnce()
+	{
+		RegisterWindow<ActionWindow>("ActionWindow");
+		new ActionController().TryStartAction();
+		CreateWindowsUI(Main.Instance).ShowActionWindow();
+		BankLibItem offer = BankLibrary.Instance.GetFirstPaymentActionItem();
+		int hard = _model.Hard;
+
+		// A paid purchase as the store would report it; the billing stand-in never does.
+		IAPManager.Instance.OnPurchaseProcessed(offer.StoreIdentifier, PurchaseResult.success);
+
+		Assert.Equal(hard + offer.amount, _model.Hard);
+	}
+
+	[Fact]
+	public void Lives_NoLivesAlertWithTooFewCoinsOpensTheBankOnceTheAlertHasGone()
+	{
+		RegisterBankWindow();
+		RegisterWindow<AlertWindow>("AlertWindow");
+		_model.ChangeLives(-SettingsLibrary.Instance.client.health.max);
+		_model.ChangeHard(1 - _model.Hard);
+		var gui = new GameObject("BuildSceneGUI");
+		gui.SetActive(false);
+		UI.BuildSceneGUI buildGui = gui.AddComponent<UI.BuildSceneGUI>();
+		SetField(buildGui, "_playerModel", _model);
+		SetField(buildGui, "_sceneController", new SceneController());
+		WindowsManager manager = CreateWindowsUI(Main.Instance);
+
+		typeof(UI.BuildSceneGUI).GetMethod("TryStartLevel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(buildGui, null);
+		RunFrames(2);
+		Field<Button>(UnityEngine.Object.FindObjectOfType<AlertWindow>(), "_okBtn").onClick.Invoke();
+		RunFrames(2);
+
+		Assert.Equal(0, Player.Instance.Lives.GetCount());
+		Assert.Null(UnityEngine.Object.FindObjectOfType<AlertWindow>());
+		Assert.True(UnityEngine.Object.FindObjectOfType<BankWindow>().gameObject.activeSelf);
+		Assert.Equal(1, manager.GetOpenWindowsCount());
 	}
 
 	// ---- rules ----
@@ -439,52 +482,31 @@ public class PlayerTests : IDisposable
 		return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 	}
 
-	private BankWindow CreateBankWindow()
+	/// <summary>
+	/// The bank as the game opens it (WindowsManager.ShowBankWindow), from a prefab with two item slots.
+	/// </summary>
+	private static BankWindow OpenBankWindow()
 	{
-		var go = new GameObject("BankWindow");
-		go.SetActive(false);
-		go.AddComponent<RectTransform>();
-		BankWindow window = go.AddComponent<BankWindow>();
-		Fill(window);
-		GameObject grid = Field<GameObject>(window, "_itemsGrid") ?? new GameObject("grid");
-		grid.transform.SetParent(go.transform, false);
-		SetField(window, "_itemsGrid", grid);
-		for (int i = 0; i < 2; i++)
-		{
-			var item = new GameObject("item" + i);
-			item.transform.SetParent(grid.transform, false);
-			Fill(item.AddComponent<BankItem>());
-		}
-		go.SetActive(true);
-		window.Load(new object[] { null });
+		RegisterBankWindow();
+		CreateWindowsUI(Main.Instance).ShowBankWindow();
 		EngineLoop.RunFrame();
-		return window;
+		return UnityEngine.Object.FindObjectOfType<BankWindow>();
 	}
 
 	/// <summary>
-	/// Gives every empty serialized component field a child carrying that component.
+	/// The bank prefab, with two item slots.
 	/// </summary>
-	private static void Fill(Component target)
+	private static void RegisterBankWindow()
 	{
-		for (Type type = target.GetType(); type != typeof(MonoBehaviour) && type != typeof(BaseWindow); type = type.BaseType)
+		RegisterWindow<BankWindow>("BankWindow", window =>
 		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+			GameObject grid = Child(window.gameObject, "grid");
+			SetField(window, "_itemsGrid", grid);
+			for (int i = 0; i < 2; i++)
 			{
-				if (field.GetCustomAttribute<SerializeField>() == null || !typeof(Component).IsAssignableFrom(field.FieldType) || field.GetValue(target) as Component != null)
-				{
-					continue;
-				}
-				var child = new GameObject(field.Name);
-				child.transform.SetParent(target.transform, false);
-				child.AddComponent<RectTransform>();
-				Component component = child.AddComponent(field.FieldType);
-				if (component is BaseButton)
-				{
-					new GameObject("Label").transform.SetParent(child.transform, false);
-				}
-				field.SetValue(target, component);
+				FillFields(Child(grid, "item" + i).AddComponent<BankItem>());
 			}
-		}
+		});
 	}
 
 	private static void Click(Component owner, string buttonField)

@@ -46,6 +46,7 @@ public class ShellTests : IDisposable
 	{
 		EngineLoop.Reset();
 		_server.Stop();
+		DeleteFolder(_dir);
 	}
 
 	// ---- jobs ----
@@ -65,6 +66,28 @@ public class ShellTests : IDisposable
 		Assert.Equal(SceneController.INSTADESIGN_SCENE_NAME, SceneManager.GetActiveScene().name);
 		Assert.False(SceneManager.GetSceneByName(SceneController.LOADER_SCENE_NAME).isLoaded);
 		Assert.Equal(new List<object> { 7 }, controller.paramsList);
+	}
+
+	[Fact]
+	public void SceneSwitch_AskedWhileTheOldLoaderUnloadsWaitsForItAndCompletes()
+	{
+		RegisterLoaderScene();
+		EngineLoop.RegisterScene(SceneController.INSTADESIGN_SCENE_NAME, scene => new GameObject("InstadesignRoot"));
+		SceneController controller = _main.sceneController;
+		Action<bool> again = null;
+		again = loading =>
+		{
+			controller.OnIsLoadingChanged -= again;
+			controller.LoadInstadesignScene(new List<object> { 8 });
+		};
+
+		controller.LoadInstadesignScene(new List<object> { 7 });
+		controller.OnIsLoadingChanged += again;
+		PlayLoaderAnimation();
+		PlayLoaderAnimation();
+
+		Assert.False(controller.isLoadingNow);
+		Assert.Equal(new List<object> { 8 }, controller.paramsList);
 	}
 
 	[Fact]
@@ -182,10 +205,16 @@ public class ShellTests : IDisposable
 	[Fact]
 	public void ErrorReport_IsStoredAndSentToTheServerOnTheNextStart()
 	{
+		// A release build: each line enters the report once.
+		EngineLoop.IsDebugBuild = false;
 		DebugLogger logger = new GameObject("DebugLogger").AddComponent<DebugLogger>();
 		logger.Load();
+		Debug.Log("entered level 3");
 		Debug.LogError("boom in level 3");
-		Assert.Contains("boom in level 3", PlayerPrefs.GetString("error.log"));
+		EngineLoop.IsDebugBuild = true;
+		string report = PlayerPrefs.GetString("error.log");
+		Assert.Contains("boom in level 3", report);
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(report, "entered level 3"));
 		UnityEngine.Object.DestroyImmediate(logger.gameObject);
 
 		DebugLogger nextStart = new GameObject("DebugLogger").AddComponent<DebugLogger>();

@@ -1,11 +1,10 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Garmerel.Native.Crossplatform;
 using GameServer;
 using UnityEngine;
 using Xunit;
+using static TestSupport;
 
 // Job 1: the start, as the host runs scene 0.
 [Collection("Engine")]
@@ -30,6 +29,7 @@ public class StartTests : IDisposable
 		{
 			_server.Stop();
 		}
+		DeleteFolder(_dir);
 	}
 
 	private static int RunSceneZero()
@@ -47,6 +47,8 @@ public class StartTests : IDisposable
 		Main.initialUrl = _server.Start();
 
 		Assert.Equal(0, RunSceneZero());
+		int session = Main.Instance.session.counter;
+		EngineLoop.ApplicationPause(true);
 		int id = Main.Instance.player.id;
 		string uniqueId = SharedPrefs.UniqueId;
 		Assert.NotNull(_server.State.FindPlayer(uniqueId));
@@ -57,15 +59,13 @@ public class StartTests : IDisposable
 		Assert.Equal(0, RunSceneZero());
 		Assert.Equal(id, Main.Instance.player.id);
 		Assert.Equal(uniqueId, SharedPrefs.UniqueId);
+		Assert.Equal(session + 1, Main.Instance.session.counter);
 	}
 
 	[Fact]
 	public void WithoutAServerTheFatalNetworkErrorWindowQuits()
 	{
-		var closed = new TcpListener(IPAddress.Loopback, 0);
-		closed.Start();
-		Main.initialUrl = "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port + "/design";
-		closed.Stop();
+		Main.initialUrl = ClosedLoopbackUrl();
 
 		Assert.Equal(1, RunSceneZero());
 		Assert.True(EngineLoop.QuitRequested);

@@ -54,6 +54,7 @@ public class ViewsTests : IDisposable
 		_server.Stop();
 		EngineLoop.ScreenWidth = 1080;
 		EngineLoop.ScreenHeight = 1920;
+		DeleteFolder(_dir);
 	}
 
 	// ---- job 13 ----
@@ -238,6 +239,62 @@ public class ViewsTests : IDisposable
 		Assert.Equal(level.field.brickList.Count, bricks.Length);
 		Assert.All(bricks, b => Assert.Equal(Vector3.one, b.transform.Find("BrickLayer").localScale));
 		Assert.All(bricks, b => Assert.True(b.GetComponent<Animator>().enabled));
+	}
+
+	// Job 14: each level step of the shipped library starts when its level is played and ends with
+	// its move: the swap its cells allow, which makes the step's special brick, or the double tap
+	// on the bomb of the super bomb step and the free alert's OK.
+	[Theory]
+	[InlineData(1, 2, 7, 3, 7, typeof(BombBrickState))]
+	[InlineData(2, 2, 7, 3, 7, typeof(LineBrickState))]
+	[InlineData(3, 5, 2, 4, 2, typeof(ColorBombBrickState))]
+	[InlineData(4, 4, 6, 4, 6, typeof(BombBrickState))]
+	public void LevelTutorial_StartsOnItsLevelAndEndsWithItsMove(int id, int row, int col, int toRow, int toCol, Type made)
+	{
+		SettingsLibrary.Instance.client.tutorialEnabled = true;
+		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+		// The views of the trash of level 5 and of the buff's area.
+		RegisterPrefab("trash_l1", typeof(Animator), typeof(SpriteRenderer));
+		RegisterPrefab("trash_l2", typeof(Animator), typeof(SpriteRenderer));
+		RegisterPool("IceCaviar2");
+		RegisterPrefab("powerVFX");
+		RegisterPrefab("colorBombPowerVFX");
+		// The tutorial's art: the house tests' character, bubble and dimming, the cell cut-out and the
+		// pointer.
+		RegisterTutorialPrefabs();
+		RegisterPrefab("UiMask_Rectangle", typeof(RectTransform));
+		GameObject pointer = Prefab("Tutorial ui pointer", typeof(RectTransform), typeof(UiPointerController));
+		Child(pointer, "arrow").AddComponent<RectTransform>();
+		EngineLoop.RegisterResource("Tutorial ui pointer", pointer);
+		LevelScreen screen = OpenLevel(TutorialLibrary.Instance.GetItem(id).level);
+		Field<Text>(screen.boostConfirm, "_price").gameObject.AddComponent<ContentSizeFitter>();
+		CloseStartWindow();
+		LevelData level = screen.Level;
+		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
+		TutorialManager tutorial = TutorialManager.Instance;
+		Assert.True(tutorial.IsStepShowing);
+
+		CellData target = level.field.GetCell(toRow, toCol);
+		IBrickState state = target.fixedBrick.State;
+		Action onSwap = () => state = target.fixedBrick.State;
+		EndTurnManager.OnSwapMade += onSwap;
+		FieldViewHitArea hitArea = screen.GetFieldHitArea();
+		float cell = BaseFieldView.CELL_SIZE * BaseFieldView.fieldScale;
+		for (int tap = 0; tap < (id == 4 ? 2 : 1); tap++)
+		{
+			hitArea.mouseDownDelegate(col * cell, row * cell);
+			hitArea.mouseDragDelegate(toCol * cell, toRow * cell);
+			hitArea.mouseUpDelegate(toCol * cell, toRow * cell);
+		}
+		if (id == 4)
+		{
+			Assert.True(tutorial.IsStepShowing);
+			screen.boostConfirm.OkBtn.onClick.Invoke();
+		}
+
+		Assert.True(EngineLoop.RunUntil(() => !tutorial.IsStepShowing, 2000));
+		EndTurnManager.OnSwapMade -= onSwap;
+		Assert.IsType(made, state);
 	}
 
 	// ---- level screen ----
