@@ -39,6 +39,7 @@ namespace Game.Tests
             EngineLoop.Reset();
             EngineLoop.StreamingAssetsPath = StreamingAssets();
             EngineLoop.PersistentDataPath = Path.Combine(Path.GetTempPath(), "cells-tests-" + Guid.NewGuid());
+            EngineLoop.PlayerPrefsFile = Path.Combine(EngineLoop.PersistentDataPath, "prefs.json");
             Main.initialUrl = ClosedLoopbackUrl();
             Main.apiUrl = null;
             SettingsManager.SetLanguage("en");

@@ -15,8 +15,14 @@ namespace Game.Tests
     /// editor's screens, on the shipped library with a fresh player (no scene or prefab needed).
     /// </summary>
     [Collection("Engine")]
-    public class HouseTests
+    public class HouseTests : IDisposable
     {
+        public void Dispose()
+        {
+            // The prefs file each test's NewPlayer made.
+            File.Delete(EngineLoop.PlayerPrefsFile);
+        }
+
         private static PlayerModel NewPlayer(int soft)
         {
             EngineLoop.Reset();
