@@ -129,10 +129,7 @@ namespace Game.Tests
         /// </summary>
         public void Press(int row, int col, int toRow, int toCol)
         {
-            float cell = 1.1f * BaseFieldView.fieldScale;
-            hitArea.mouseDownDelegate(col * cell, row * cell);
-            hitArea.mouseDragDelegate(toCol * cell, toRow * cell);
-            hitArea.mouseUpDelegate(toCol * cell, toRow * cell);
+            Swipe(hitArea, row, col, toRow, toCol);
             for (int t = 0; t <= SwapManager.SWAP_TIME; t += 20)
             {
                 Tick();

@@ -278,13 +278,9 @@ public class ViewsTests : IDisposable
 		IBrickState state = target.fixedBrick.State;
 		Action onSwap = () => state = target.fixedBrick.State;
 		EndTurnManager.OnSwapMade += onSwap;
-		FieldViewHitArea hitArea = screen.GetFieldHitArea();
-		float cell = BaseFieldView.CELL_SIZE * BaseFieldView.fieldScale;
 		for (int tap = 0; tap < (id == 4 ? 2 : 1); tap++)
 		{
-			hitArea.mouseDownDelegate(col * cell, row * cell);
-			hitArea.mouseDragDelegate(toCol * cell, toRow * cell);
-			hitArea.mouseUpDelegate(toCol * cell, toRow * cell);
+			Swipe(screen.GetFieldHitArea(), row, col, toRow, toCol);
 		}
 		if (id == 4)
 		{
@@ -358,11 +354,7 @@ public class ViewsTests : IDisposable
 		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
 		List<MoveData> moves = level.field.swapManager.swapSearchManager.AvailableMoves;
 		MoveData move = moves.FirstOrDefault(m => m.cells.Count(c => c != null && c.fixedBrick != null && c.fixedBrick.color != null && c.fixedBrick.color.id == 1) >= 2) ?? moves[0];
-		FieldViewHitArea hitArea = screen.GetFieldHitArea();
-		float cell = BaseFieldView.CELL_SIZE * BaseFieldView.fieldScale;
-		hitArea.mouseDownDelegate(move.primarySwapCell.col * cell, move.primarySwapCell.row * cell);
-		hitArea.mouseDragDelegate(move.secondarySwapCell.col * cell, move.secondarySwapCell.row * cell);
-		hitArea.mouseUpDelegate(move.secondarySwapCell.col * cell, move.secondarySwapCell.row * cell);
+		Swipe(screen.GetFieldHitArea(), move.primarySwapCell.row, move.primarySwapCell.col, move.secondarySwapCell.row, move.secondarySwapCell.col);
 		RunFrames(5);
 		Assert.True(EngineLoop.RunUntil(() => level.field.IsStable && level.timeLineManager.IsStable, 2000));
 		RunFrames(90);
