@@ -60,7 +60,7 @@ public class ActorCollection
 
         // Keeps the cursor on the same next actor when an earlier or already-played one is
         // removed.
-        if (index <= _nextToUpdateIndex && _nextToUpdateIndex > 0)
+        if (index < _nextToUpdateIndex && _nextToUpdateIndex > 0)
         {
             _nextToUpdateIndex--;
         }
