@@ -165,6 +165,7 @@ public class AudioManager : MonoBehaviour
         audioSource.playOnAwake = false;
         AudioClip _clip = GetAudioClip(audioName);
         audioSource.clip = _clip;
+        ClearCustomSound(audioName);
         _customSources.Add(audioName, audioSource);
             
         if (isLooped)
