@@ -44,7 +44,7 @@ public abstract class BaseLibrary {
 		foreach (var pair in itemsDict) {
 			if (pair.Value == null) continue;
 			if (pair.Value is T)
-				items.Add((T)Convert.ChangeType(pair.Value, typeof(T)));
+				items.Add((T)(object)pair.Value);
 		}
 
 		return items;
