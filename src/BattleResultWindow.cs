@@ -29,6 +29,7 @@ public class BattleResultWindow : BaseWindow, IPointerClickHandler
 	private BattleResultData _battleResult;
 	private bool _canBeClosedByClick;
 	private System.Action _callback;
+	private Coroutine _closeRoutine;
 
 	public override void Load(params object[] options)
 	{
@@ -48,9 +49,8 @@ public class BattleResultWindow : BaseWindow, IPointerClickHandler
 		rightContent.Load(_rightContestant, _battleResult.HardDropCount, _battleResult.RightUserLikes);
 		
 		_canBeClosedByClick = false;
-		// Runs on MainBehavior, so the timer keeps going after this window is destroyed. It then
-		// calls Close again 4 s after the tap-close point.
-		MainBehavior.Instance.StartCoroutine(CloseRoutine());
+		// Runs on MainBehavior, so the timer would outlive this window; Close stops it.
+		_closeRoutine = MainBehavior.Instance.StartCoroutine(CloseRoutine());
 
 		leftWinState.tapeText.text = Localization.Instance.locale.UI.design.battle.bestDesign;
 		rightWinState.tapeText.text = Localization.Instance.locale.UI.design.battle.bestDesign;
@@ -69,6 +69,7 @@ public class BattleResultWindow : BaseWindow, IPointerClickHandler
 		_canBeClosedByClick = true;
 		// Waits 5 - 1 = 4 s more, so the auto-close comes 5 s after Load.
 		yield return new WaitForSeconds(AUTO_CLOSE_TIMEOUT - CLICK_CLOSE_START_TIME);
+		_closeRoutine = null;
 		Close();
 	}
 	
@@ -114,7 +115,12 @@ public class BattleResultWindow : BaseWindow, IPointerClickHandler
 	public override void Close()
 	{
 		_canBeClosedByClick = false;
-		// The callback fires on every Close call, including the repeated call from the timer.
+		if (_closeRoutine != null)
+		{
+			MainBehavior.Instance.StopCoroutine(_closeRoutine);
+			_closeRoutine = null;
+		}
+		// The callback fires on every Close call.
 		_callback?.Invoke();
 		
 		base.Close();
