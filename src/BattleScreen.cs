@@ -99,6 +99,7 @@ public class BattleScreen : MonoBehaviour {
     
     void OnBattleEnded(BattleData endedBattle)
     {
+        _battleController.OnBattleEnded -= OnBattleEnded;
         Clear();
         DispatchClosed();
     }
