@@ -153,6 +153,7 @@ public class BombBrickViewState : BaseBrickViewState, ISpecialBrickViewState
 	public override void OnColorChanged()
 	{
         DespawnBomb();
+        ColorId = _brick.color.id;
         AddIdleState(_view);
 	}
 }

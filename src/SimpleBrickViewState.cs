@@ -185,6 +185,7 @@ public class SimpleBrickViewState : BaseBrickViewState, ITransformableBrickListe
     public override void OnColorChanged()
     {
         DespawnStateObject();
+        ColorId = _brick.color.id;
 
         // Respawns after 0.2 s so that the pooled prefab of the new colour is used.
         MainBehavior.Instance.Invoke(0.2f, SpawnBrick, _view);
