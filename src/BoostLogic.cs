@@ -334,7 +334,7 @@ public class BoostLogic : IBoostLogic
     {
         if (_secondCell == null || _secondCell == _firstCell)
         {
-            _fieldSpace.mouseDragDelegate -= OnGloveFieldMouseUp;
+            ClearActives();
         }
         else
         {
