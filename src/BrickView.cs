@@ -254,7 +254,7 @@ public sealed class BrickView : MonoBehaviour, IBrickDataListener
     public void OnImpact(Vector2 source, float strength)
     {
         // Caterpillars, locusts and pieces in a covering cell do not get pushed by impacts.
-        if (_brick.isCaterpillar || _brick.isLocust || _brick.FixedCell.coversBricks)
+        if (_brick.isCaterpillar || _brick.isLocust || (_brick.FixedCell != null && _brick.FixedCell.coversBricks))
         {
             return;
         }
