@@ -82,7 +82,7 @@ public class CarouselControl
 
         _carouselPointContent.localPosition = new Vector3(0, _settings.pointsVerticalOffset);
 
-        _lastCarouselPoint = _carouselPoints[0];
+        if (_carouselPoints.Count > 0) _lastCarouselPoint = _carouselPoints[0];
     }
 
     public void SetActiveImage(int index)
