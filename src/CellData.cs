@@ -58,7 +58,8 @@ public sealed class CellData
     public bool hasJug;
 
     /// <summary>
-    /// Mirrors _brickBlockers &gt; 0, which AddElement and RemoveElement keep up to date.
+    /// Mirrors _brickBlockers &gt; 0, which AddElement, RemoveElement and OnElementTransferedOut keep up
+    /// to date.
     /// </summary>
     public bool blocksBricks;
     public bool coversBricks;
@@ -526,6 +527,15 @@ public sealed class CellData
     /// </summary>
     public void OnElementTransferedOut(BaseCellElementData element)
     {
+        if (element.blocksBricks)
+        {
+            _brickBlockers--;
+            if (_brickBlockers == 0)
+            {
+                blocksBricks = false;
+            }
+        }
+
         elements.Remove(element);
         if (listener != null)
         {
