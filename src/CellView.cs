@@ -126,6 +126,7 @@ public sealed class CellView : ICellDataListener
             {
                 if (_elementViewsByData.ContainsKey(element))
                 {
+                    _elementViews.Remove(_elementViewsByData[element]);
                     _elementViewsByData[element].Clear();
                 }
 
