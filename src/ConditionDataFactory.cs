@@ -12,14 +12,17 @@ public sealed class ConditionDataFactory {
 			if(conds == null) {
 				conds = new List<BaseConditionData>();
 			}
-			conds.Add(CreateCondition(levelLib, condition, savedData != null ? savedData[condition.id] : (ConditionItemSaveData?)null));
+			BaseConditionData cond = CreateCondition(levelLib, condition, savedData != null ? savedData[condition.id] : (ConditionItemSaveData?)null);
+			if(cond != null) {
+				conds.Add(cond);
+			}
 		}
 
 		return conds;
 	}
 
 	static BaseConditionData CreateCondition(LevelLibItem levelLib, Condition item, ConditionItemSaveData? savedData = null) {
-		// An id with no case here gives null, and that null is still added to the list. Score (0)
+		// An id with no case here gives null, and the caller leaves it out of the list. Score (0)
 		// and id 17 have no case.
 		switch(item.id) {
 			case ConditionDataType.GUIDE_HOR:
