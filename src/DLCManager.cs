@@ -162,10 +162,10 @@ public class DLCManager
             yield break;
         }
 
-        // The callback receives true whether or not the download succeeded.
+        // The callback receives true only when the download succeeded.
         yield return DownloadAssetBundleEnumerator(url, shortUrl, (bundleref) =>
         {
-            if (callback != null) callback(true);
+            if (callback != null) callback(bundleref != null);
         });
     }
 
