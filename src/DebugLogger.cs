@@ -608,14 +608,15 @@ public class DebugLogger : MonoBehaviour
 	
 	private void SaveServerList()
 	{
+		List<LogForm> pendingList = _sendErrorList.Concat(_localErrorList).ToList();
 
-		if (_sendErrorList.Count <= 0)
+		if (pendingList.Count <= 0)
 		{
 			PlayerPrefs.DeleteKey(LOG_FILE_NAME);
 		}
 		else
 		{
-			MessageList sendList = new MessageList(_sendErrorList);
+			MessageList sendList = new MessageList(pendingList);
 			PlayerPrefs.SetString(LOG_FILE_NAME, sendList.Json);
 			PlayerPrefs.Save();
 		}
