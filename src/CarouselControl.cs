@@ -18,7 +18,7 @@ public class CarouselControl
     
     private RectTransform _parent;
     private GameObject _imagePrefab;
-    private List<CarouselImage> _images;
+    private List<CarouselImage> _images = new List<CarouselImage>();
     private Transform _carouselPointContent;
     private Image _lastCarouselPoint;
     private List<Image> _carouselPoints = new List<Image>();
@@ -189,7 +189,7 @@ public class CarouselControl
         }
         _carouselPoints.Clear();
         _carouselPoints = null;
-        Object.Destroy(_carouselPointContent.gameObject);
+        if (_carouselPointContent != null) Object.Destroy(_carouselPointContent.gameObject);
         _carouselPointContent = null;
         _lastCarouselPoint = null;
         // This unloads the shared settings asset itself, so later instances load it afresh.

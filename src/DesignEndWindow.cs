@@ -147,6 +147,7 @@ public class DesignEndWindow : BaseWindow
 
     private void ClearPreviews()
     {
+        if (_previews == null) return;
         foreach (var texture in _previews)
         {
             Destroy(texture);
@@ -260,8 +261,8 @@ public class DesignEndWindow : BaseWindow
         _confirmCallback = null;
         _closeCallback = null;
 
-        // Throws if the window closes before any photos were created, because _previews is still
-        // null then.
+        // Does nothing if the window closes before any photos were created, because _previews is
+        // still null then.
         ClearPreviews();
 
         ClearFinalizer();
