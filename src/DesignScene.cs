@@ -217,7 +217,12 @@ public class DesignScene : MonoBehaviour
 
     private void ValidateCanLike()
     {
-        // Assumes currentItem is set; a design with no photos leaves it null when Load calls this.
+        // A design with no photos leaves currentItem null; the like button then stays hidden.
+        if (currentItem == null)
+        {
+            return;
+        }
+
         _likesController.CheckCanLikeUserPhoto(currentItem.UserWorkPhoto, OnCanLikeDone);
     }
 
