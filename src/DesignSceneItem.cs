@@ -139,7 +139,7 @@ public class DesignSceneItem : MonoBehaviour
 
         _previewTexture = www.texture;
 
-        preview.texture = www.texture;
+        preview.texture = _previewTexture;
     }
 
 
