@@ -58,9 +58,11 @@ public class DialogueBubble : MonoBehaviour
                 _text.alignment = TextAnchor.UpperLeft;
                 break;
 
-            // This case changes only alignment, keeping pivot, anchors and background scale from
-            // any earlier Setup.
             case FROM_LEFT_BOTTOM:
+                _bubbleBackground.localScale = new Vector3(1, -1, 1);
+                RectTransform.pivot = Vector2.zero;
+                RectTransform.anchorMin = Vector2.zero;
+                RectTransform.anchorMax = Vector2.zero;
                 _header.alignment = TextAnchor.UpperLeft;
                 _text.alignment = TextAnchor.UpperLeft;
                 break;
@@ -89,6 +91,7 @@ public class DialogueBubble : MonoBehaviour
 
     public void Show()
     {
+        _isHideInProgress = false;
         // Already visible: OnShown fires at once, because no idle enter event would come.
         if (_stateEvent.animator.GetCurrentAnimatorStateInfo(0).IsName("idle"))
         {

@@ -49,8 +49,11 @@ using UnityEngine.UI;
                     RectTransform.anchorMin = Vector2.up;
                     RectTransform.anchorMax = Vector2.up;
                     break;
-                // Left-bottom keeps the prefab's current pivot, anchors and background scale.
                 case FROM_LEFT_BOTTOM:
+                    _bubbleBackground.localScale = new Vector3(1f, -1f, 1f);
+                    RectTransform.pivot = Vector2.zero;
+                    RectTransform.anchorMin = Vector2.zero;
+                    RectTransform.anchorMax = Vector2.zero;
                     break;
                 case FROM_RIGHT_TOP:
                     _bubbleBackground.localScale = new Vector3(-1f, 1f, 1f);
