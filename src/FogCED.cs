@@ -22,7 +22,7 @@ public class FogCED : BaseCellElementData, ICellFallModifier
 
     public override void OnRemovedFromCell()
     {
-        _parentCell.hasFog = false;
+        _parentCell.RefreshHasFog();
     }
 
     #region ICellFallModifier     
