@@ -21,8 +21,8 @@ public class GreenCurvedArrow : MonoBehaviour
     public RectTransform RectTransform { get; protected set; }
 
     /// <summary>
-    /// Direction mirrors the arrow by negative local scale, so a right-bottom arrow keeps whatever
-    /// scale the prefab already has.
+    /// Direction mirrors the arrow by negative local scale, set explicitly for each of the four
+    /// corners.
     /// </summary>
     public virtual void Setup(Vector3 position, Vector2 offset, string direction = TO_RIGHT_BOTTOM, float rotationOffset = 0f)
     {
@@ -37,6 +37,7 @@ public class GreenCurvedArrow : MonoBehaviour
                 RectTransform.localScale = new Vector3(-1f, 1f, 1f); 
                 break;
             case GreenCurvedArrow.TO_RIGHT_BOTTOM:
+                RectTransform.localScale = new Vector3(1f, -1f, 1f); 
                 break;
             case GreenCurvedArrow.TO_RIGHT_TOP:
                 // Right-top resets the scale explicitly, which undoes any mirroring left from an
