@@ -36,12 +36,13 @@ public class HelperController {
 	}
 
 	/// <summary>
-	/// Assumes bubbles were created and a replica was shown; calling it with no dialogue running
-	/// hits null references.
+	/// Assumes bubbles were created; calling it with no dialogue running hits null references.
 	/// </summary>
 	public void StopDialogue() {
-		_currentDialogueBubble.OnShown -= OnCurrentBubbleShown;
-		_currentDialogueBubble.OnHide -= OnCurrentBubbleHide;
+		if (_currentDialogueBubble != null) {
+			_currentDialogueBubble.OnShown -= OnCurrentBubbleShown;
+			_currentDialogueBubble.OnHide -= OnCurrentBubbleHide;
+		}
 		_currentDialogueBubble = null;
 
 		GameObject.Destroy(_leftDialogueBubble.gameObject);
