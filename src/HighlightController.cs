@@ -42,6 +42,7 @@ public class HighlightController
         if (_isVisible)
         {
             ClearOutlines();
+            _style = Style.undefined;
         }
         else
         {
