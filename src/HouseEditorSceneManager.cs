@@ -170,6 +170,7 @@ public class HouseEditorSceneManager
 	    // When the running sale expires, wait for the next one to start.
 	    if (timeLeft < 0)
 	    {
+		    ActionController.Instance.OnStart -= ShowAction;
 		    ActionController.Instance.OnStart += ShowAction;
 	    }
     }
@@ -432,6 +433,9 @@ public class HouseEditorSceneManager
 				// The current item is committed before switching, so its move or purchase is not
 				// lost.
 				ForceSelectedDecorItemCommit();
+				Main.Instance.globalInputController.RemoveBackCommandListener(OnEditRemoveButtonClick);
+				Main.Instance.globalInputController.RemoveBackCommandListener(OnEditApplyButtonClick);
+				Main.Instance.globalInputController.AddBackCommandListener(OnEditApplyButtonClick);
 
 				_selectedDecorItemView = clickedDecorItemView;
 				_worldView.SelectDecorItem(_selectedDecorItemView);
