@@ -90,7 +90,7 @@ public class DesignGoalsWindow : BaseWindow
 
 	/// <summary>
 	/// The people are a fresh instance this window owns; they go under the dialogue bubbles. They
-	/// may come after the window has gone, or not at all when the house has no picture bundle.
+	/// may come after the window has gone, or as null when the house has no picture bundle.
 	/// </summary>
 	private void OnPeopleLoaded(GameObject people)
 	{

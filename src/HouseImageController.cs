@@ -16,6 +16,7 @@ public class HouseImageController {
 	private Action _onRootLoaded;
 	private Action _onRootLoadFailed;
 	private GameObject _root;
+	private bool _isRootLoadFailed;
 
 	/// <summary>
 	/// The callback runs on both success and failure, so callers cannot tell the two apart from it
@@ -76,8 +77,10 @@ public class HouseImageController {
 	private void GetBundleRoot() {
 		string url = GetUrl();
 		Debug.LogWarning($"Загружаю бандл с картинками, URL: {url}");
+		_isRootLoadFailed = false;
 
 		if (string.IsNullOrEmpty(url)) {
+			_isRootLoadFailed = true;
 			if (_onRootLoadFailed != null) {
 				_onRootLoadFailed();
 			}
@@ -86,9 +89,14 @@ public class HouseImageController {
 		DLCManager.DownloadAsset<GameObject>(url, ROOT, loadResult => {
 			GameObject root = loadResult as GameObject;
 			if (root == null) {
-				// A bundle without a "root" object throws inside the download callback, and queued
-				// requests are never answered.
-				throw new Exception("Отвратительно! Не удалось заполучить корневой объект из бандла с картинками!");
+				// A bundle without a "root" object is reported as a failed load, so queued
+				// requests are answered with null.
+				Debug.LogError("Отвратительно! Не удалось заполучить корневой объект из бандла с картинками!");
+				_isRootLoadFailed = true;
+				if (_onRootLoadFailed != null) {
+					_onRootLoadFailed();
+				}
+				return;
 			}
 
 			_root = root;
@@ -100,9 +108,14 @@ public class HouseImageController {
 
 	private void GetItemFromRoot(string name, Action<GameObject> callback) {
 		if (_root == null) {
-			// Queued on _onRootLoaded; if the URL is empty the root never loads and this callback
-			// never runs.
+			// A root that failed to load answers with null at once.
+			if (_isRootLoadFailed) {
+				callback(null);
+				return;
+			}
+			// Queued on _onRootLoaded; if the root fails to load this callback receives null.
 			_onRootLoaded += () => GetItemFromRoot(name, callback);
+			_onRootLoadFailed += () => callback(null);
 			return;
 		}
 

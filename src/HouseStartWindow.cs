@@ -38,7 +38,7 @@ public class HouseStartWindow : BaseWindow
 
 	/// <summary>
 	/// The people are a fresh instance this window owns. They may come after the window has gone,
-	/// or not at all when the house has no picture bundle.
+	/// or as null when the house has no picture bundle.
 	/// </summary>
 	private void OnPeopleLoaded(GameObject people)
 	{
