@@ -147,6 +147,11 @@ public class LibraryManager : SingletonBehavior<LibraryManager>
         string path = Application.streamingAssetsPath + "/" + fileName;
         WWW www = new WWW(path);
         yield return www;
+        if (!string.IsNullOrEmpty(www.error) || string.IsNullOrEmpty(www.text))
+        {
+            Debug.LogErrorFormat("LibraryManager -> CopyFromStreamingAssets: read failed. Error:{0}", www.error);
+            yield break;
+        }
         string loadedString = www.text;
 
         TryCreateLibraryFolder();
@@ -223,12 +228,9 @@ public class LibraryManager : SingletonBehavior<LibraryManager>
         Debug.Log("LibraryManager -> LoadLanguageCoroutine");
 
         yield return StartCoroutine(CopyFromStreamingAssets());
+        // The result reaches the caller through _callback once LoadLibrary, including any retry
+        // from the bundled copy, has finished.
+        this._callback = callback;
         yield return StartCoroutine(LoadLibrary());
-        // Uses the passed callback directly; LoadLibrary may also invoke a stored _callback from
-        // an earlier call.
-        if (callback != null)
-        {
-            callback.Invoke(true);
-        }
     }
 }
