@@ -37,11 +37,15 @@ public class LineBrickViewState : BaseBrickViewState, ITransformableBrickListene
     private void Spawn(BrickData brick, BrickView view)
     {
         DespawnStateObject();
-        // With no brick, _anim from a prior spawn is reused; if it is null the Find below throws.
+        // With no brick there is nothing to show, so nothing is spawned.
         if (_brick != null)
         {
             _anim = PFPoolManager.Instance.Spawn("line_" + brick.color.id, false);
             _anim.transform.SetParent(view.brickLayer.transform, false);
+        }
+        if (_anim == null)
+        {
+            return;
         }
         _body = _anim.transform.Find("body").gameObject;
         _body.gameObject.SetActive(true);
@@ -112,14 +116,14 @@ public class LineBrickViewState : BaseBrickViewState, ITransformableBrickListene
             
             _view.SetDefaultState();
             _anim = null;
-        }
 
-        if (_sharedIdleAnim != null)
-        {
-            _sharedIdleAnim.RemoveUse();
-            if (_sharedIdleAnim.IsComplete())
+            if (_sharedIdleAnim != null)
             {
-                _sharedIdleAnim = null;
+                _sharedIdleAnim.RemoveUse();
+                if (_sharedIdleAnim.IsComplete())
+                {
+                    _sharedIdleAnim = null;
+                }
             }
         }
     }
@@ -147,8 +151,12 @@ public class LineBrickViewState : BaseBrickViewState, ITransformableBrickListene
 
     private System.Collections.IEnumerator OnBlow()
     {
-        _anim.transform.Find("splash").gameObject.SetActive(true);
-        _body.gameObject.SetActive(false);
+        // Blown while a colour change had despawned it, there is nothing to splash.
+        if (_anim != null)
+        {
+            _anim.transform.Find("splash").gameObject.SetActive(true);
+            _body.gameObject.SetActive(false);
+        }
         
         yield return new WaitForSeconds(.95f);
         if (_view != null)
