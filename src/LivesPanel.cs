@@ -37,6 +37,8 @@ public class LivesPanel : MonoBehaviour
 
 		// Runs on the shared MainBehavior so the countdown keeps going while this panel is
 		// inactive; OnDestroy stops it there.
+		if(_timerRoutine != null)
+			MainBehavior.Instance.StopCoroutine(_timerRoutine);
 		_timerRoutine = MainBehavior.Instance.StartCoroutine(UpdateLivesTimer());
 	}
 
