@@ -38,8 +38,7 @@ public class SoftFlightAnimationsController
             _softFlightAnimations.Add(animation);
         }
 
-        // The countdown is set only here, so a second ShowSoftFlight starts from zero and the
-        // count goes negative.
+        // The countdown is set here and again at the start of every ShowSoftFlight.
         _currentAnimationsCount = _softFlightAnimations.Count;
     }
 
@@ -49,6 +48,7 @@ public class SoftFlightAnimationsController
                                 Vector3 curveOffset,
                                 float delay)
     {
+        _currentAnimationsCount = _softFlightAnimations.Count;
         for (int i = 0; i < _softFlightAnimations.Count; i++)
         {
             var animation = _softFlightAnimations[i];
@@ -63,8 +63,8 @@ public class SoftFlightAnimationsController
     {
         for (int i = 0; i < _softFlightAnimations.Count; i++)
         {
-            // Each icon fires OnFlyDone when stopped, which lowers the countdown.
-            _softFlightAnimations[i].StopAnimation();
+            // With fireCallback each icon fires OnFlyDone when stopped, which lowers the countdown.
+            _softFlightAnimations[i].StopAnimation(fireCallback);
         }
     }
 
@@ -87,6 +87,9 @@ public class SoftFlightAnimationsController
 
     private void OnAnimationPartDone()
     {
+        if (_currentAnimationsCount <= 0)
+            return;
+
         _currentAnimationsCount--;
 
         // Reports completion only at exactly zero, so extra callbacks after that do not report
