@@ -341,6 +341,7 @@ public class TutorialUtility {
     public void WaitForMouseCellUp(System.Action onFail, System.Action onSuccess) {
         _mouseUpOnCellAction = (x, y) => {
             SingletonBehavior<LevelScreen>.Instance.GetFieldHitArea().mouseUpDelegate -= _mouseUpOnCellAction;
+            _mouseUpOnCellAction = null;
             
             int row = PixToCell(y);
             int col = PixToCell(x);
@@ -380,17 +381,20 @@ public class TutorialUtility {
     }
 
     /// <summary>
-    /// The null check on the stored action stops onClick from running twice if the listener fires
+    /// The check against the stored action stops onClick from running twice if the listener fires
     /// again before removal takes effect. Clear also nulls the action.
     /// </summary>
     public void WaitForButtonClick(Button button, System.Action onClick) {
-        _waitForButtonClickAction = () => {
-            if (button == null || _waitForButtonClickAction == null) return;
-            button.onClick.RemoveListener(_waitForButtonClickAction);
+        UnityAction action = null;
+        action = () => {
+            if (button == null) return;
+            button.onClick.RemoveListener(action);
+            if (_waitForButtonClickAction != action) return;
             _waitForButtonClickAction = null;
             if (onClick != null) onClick();
         };
-        button.onClick.AddListener(_waitForButtonClickAction);
+        _waitForButtonClickAction = action;
+        button.onClick.AddListener(action);
     }
 
     /// <summary>
@@ -701,8 +705,10 @@ public class TutorialUtility {
         for (var i = upperLeftCellRow; i <= lowerRightCellRow; i++) {
             for (var j = upperLeftCellCol; j <= lowerRightCellCol; j++) {
                 CellData cell = SingletonBehavior<LevelScreen>.Instance.Level.field.GetCell(i, j, false);
+                if (cell == null) continue;
                 
                 BrickData data = cell.fixedBrick;
+                if (data == null) continue;
                 var brickView = SingletonBehavior<LevelScreen>.Instance.GetFieldView().GetBrickView(data);
                 
                 pulseSeq.Insert(0, brickView.brickLayer.transform.DOScale(new Vector3(1.2f, 1.2f, 1.2f), 0.5f));
@@ -773,5 +779,9 @@ public class TutorialUtility {
         LevelScreen.OnBoostReadyToUse -= _waitForBoostReadyToUse;
         if (_waitForClickCoroutine != null ) SingletonBehavior<MainBehavior>.Instance.StopCoroutine(_waitForClickCoroutine);
         _waitForButtonClickAction = null;
+        if (_mouseUpAction != null) SingletonBehavior<LevelScreen>.Instance.GetFieldHitArea().mouseUpDelegate -= _mouseUpAction;
+        if (_mouseUpOnCellAction != null) SingletonBehavior<LevelScreen>.Instance.GetFieldHitArea().mouseUpDelegate -= _mouseUpOnCellAction;
+        _mouseUpAction = null;
+        _mouseUpOnCellAction = null;
     }
 }
