@@ -87,6 +87,7 @@ namespace UI
         private void UpdateView(int idx)
         {
             _loadingFX.SetActive(false);
+            Destroy(preview.texture);
             preview.texture = null;
 
             AbortCurrentLoadingCoroutineIfNeed();
