@@ -68,8 +68,8 @@ public class UserSessionData
         this.counter = currentSave.count;
         this._endTime = currentSave.endSessionTime;
         this.RegisterStamp = currentSave.registerStamp;
-        // With no save, _endTime is 0 and inactivity becomes the full current timestamp.
-        inactivity = PFExtension.GetTimestampInMilliseconds() - _endTime;
+        // With no save, _endTime is 0 and inactivity is reported as zero.
+        inactivity = _endTime > 0 ? PFExtension.GetTimestampInMilliseconds() - _endTime : 0;
     }
 
     public void LoadFromPlayerPrefs()
