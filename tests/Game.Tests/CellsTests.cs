@@ -45,8 +45,9 @@ namespace Game.Tests
             SettingsManager.SetLanguage("en");
             bool? loaded = null;
             bool? reloaded = null;
+            int startCalls = 0;
 
-            LibraryManager.Instance.CreateLibrary(ok => loaded = ok);
+            LibraryManager.Instance.CreateLibrary(ok => { loaded = ok; startCalls++; });
             EngineLoop.RunUntil(() => loaded != null);
             SettingsManager.SetLanguage(language);
             LibraryManager.Instance.LoadLanguage(ok => reloaded = ok);
@@ -62,6 +63,8 @@ namespace Game.Tests
             Assert.Contains(language, SettingsLibrary.Instance.locale.available);
             Assert.False(string.IsNullOrEmpty(Localization.Instance.locale.UI.level.win.title));
             Assert.True(reloaded);
+            // The reload answers its own caller only; the start's step does not run again.
+            Assert.Equal(1, startCalls);
             Assert.Equal(cancel, Localization.Instance.locale.UI.alerts.cancel);
             DeleteFolder(EngineLoop.PersistentDataPath);
         }
@@ -144,6 +147,10 @@ namespace Game.Tests
             treasureLevel.timeLineManager.Update(1000);
             Assert.Equal(2, treasureLevel.conditionManager.ConditionByType(typeof(TreasureConditionData)).currentCount);
             Assert.False(treasureLevel.conditionManager.IsCompleteMainConditions());
+
+            // A score goal listed among the conditions is the score goal the manager adds itself.
+            LevelData listedScoreLevel = EffectsBoard.Load(EffectsBoard.OneMoveRows(), "", "", "{\"id\":0,\"fields\":{}}");
+            Assert.True(listedScoreLevel.conditionManager.TestScoreOnlyCondition());
 
             // 96 cells less the disabled one in column 11, less the 80 the goal leaves free.
             Assert.Equal(15, Level(11).conditionManager.ConditionByType(typeof(SprawlerConditionData)).TargetCount);

@@ -387,6 +387,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RotatedFogMovesOnAndLeavesItsCellOpen()
+        {
+            LevelData level = EffectsBoard.Load(EffectsBoard.OneMoveRows(), "{\"x\":4,\"y\":3,\"value\":{\"id\":10}}");
+            CellData center = level.field.GetCell(4, 4);
+
+            level.field.effectsManager.Rotate(center);
+
+            Assert.True(center.topRightCell.hasFog && center.topRightCell.blocksBricks);
+            Assert.False(center.topCell.hasFog || center.topCell.blocksBricks);
+        }
+
+        private class CountingActor : IActor
+        {
+            public int plays;
+            public ActorManager Manager { get; set; }
+            public void Play() { plays++; }
+        }
+
+        [Fact]
+        public void ActorRemovedJustBeforeItsTurnLetsNoPlayedActorPlayAgain()
+        {
+            var actors = new ActorCollection { type = typeof(CountingActor) };
+            actors.Init(null);
+            CountingActor first = new CountingActor(), next = new CountingActor(), last = new CountingActor();
+            actors.Add(first);
+            actors.Add(next);
+            actors.Add(last);
+            actors.OnStartNewTurn();
+
+            actors.Update();
+            actors.Remove(next);
+            actors.Update();
+
+            Assert.Equal(1, first.plays);
+            Assert.Equal(1, last.plays);
+            Assert.True(actors.IsStable);
+        }
+
+        [Fact]
         public void TimerBombOutOfTurnsFailsTheLevel()
         {
             LevelData level = EffectsBoard.Load(EffectsBoard.OneMoveRows());

@@ -304,6 +304,22 @@ namespace Game.Tests
             Assert.Equal(before, play.Colours());
         }
 
+        [Fact]
+        public void GloveTappedWithoutADragIsPutAwayAndTheNextDragLeavesTheTappedBrick()
+        {
+            var play = new ModelLevel(1);
+            BrickData tapped = play.Cell(2, 2).fixedBrick;
+            float cell = BaseFieldView.CELL_SIZE * BaseFieldView.fieldScale;
+
+            play.screen.ProcessBoostItemClick(BoostLibrary.Instance.GetItem(BoostLibrary.ID_ACTION_FREE_SWAP));
+            play.hitArea.mouseDownDelegate(2 * cell, 2 * cell);
+            play.hitArea.mouseUpDelegate(2 * cell, 2 * cell);
+            Assert.Null(play.level.ActiveBoost);
+
+            play.Drag(6, 9, 6, 10);
+            Assert.Same(play.Cell(2, 2), tapped.FixedCell);
+        }
+
         [Theory]
         [InlineData("aaa---------", typeof(BaseMatchData), 3, 0)]
         [InlineData("aaaa--------", typeof(FourMatchData), 4, BrickLibrary.ID_LINE)]
