@@ -29,8 +29,8 @@ namespace Game.Tests
             return LoadLevel(id);
         }
 
-        // Job 4 as well: the language chosen in the settings reloads the library in it (offline:
-        // the bundled copy).
+        // The language chosen in the settings reloads the library in it (offline: the bundled
+        // copy).
         [Theory]
         [InlineData("en", "Cancel")]
         [InlineData("ru", "Отмена")]

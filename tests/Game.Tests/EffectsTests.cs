@@ -199,10 +199,10 @@ namespace Game.Tests
 
         private const string Fog = "{\"x\":10,\"y\":3,\"value\":{\"id\":10}}";
 
-        // Job 10: after a matching swap the turn's actors play: a fog nobody touched spreads, and
+        // After a matching swap the turn's actors play: a fog nobody touched spreads, and
         // the fly generator brings a fly.
         [Fact]
-        public void Job10_AfterATurnFogSpreadsAndTheFlyGeneratorBringsAFly()
+        public void AfterATurnFogSpreadsAndTheFlyGeneratorBringsAFly()
         {
             LevelData level = EffectsBoard.Load(EffectsBoard.OneMoveRows(), Fog,
                 "{\"id\":7,\"fields\":{\"probability\":1,\"totalCount\":1,\"onFieldCount\":1}}");
@@ -214,11 +214,11 @@ namespace Game.Tests
             Assert.Equal(1, EffectsBoard.Count(level, c => c.hasFly));
         }
 
-        // Job 11: a level boost (lantern) chosen on the level screen and tapped on a cell hits its
+        // A level boost (lantern) chosen on the level screen and tapped on a cell hits its
         // row and column and counts as a boost; a double tap on a bomb offers the super bomb buff,
         // which once confirmed blasts the 5x5 square around it.
         [Fact]
-        public void Job11_LanternBoostAndSuperBombBuffThroughTheLevelScreen()
+        public void LanternBoostAndSuperBombBuffThroughTheLevelScreen()
         {
             var play = new ModelLevel(1);
             RecordingEffectsListener view = new RecordingEffectsListener();
@@ -251,10 +251,10 @@ namespace Game.Tests
             Assert.Contains("BuffEnd", view.calls);
         }
 
-        // Job 12: a boost (fan) used on a board without moves ends the turn with a reshuffle that
+        // A boost (fan) used on a board without moves ends the turn with a reshuffle that
         // leaves the same bricks, no match and a move.
         [Fact]
-        public void Job12_DeadBoardIsReshuffledAfterABoost()
+        public void DeadBoardIsReshuffledAfterABoost()
         {
             LevelData level = EffectsBoard.Load(EffectsBoard.DeadRows(), Fog);
             SwapSearchManager search = level.field.swapManager.swapSearchManager;

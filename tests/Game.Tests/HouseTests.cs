@@ -45,7 +45,7 @@ namespace Game.Tests
             return go.GetComponent<Collider>();
         }
 
-        // Job 14: the house steps pass in their order and each brings its part of the HUD.
+        // The house steps pass in their order and each brings its part of the HUD.
         [Fact]
         public void HouseTutorialStepsPassInOrderAndUnlockTheHud()
         {
@@ -80,7 +80,7 @@ namespace Game.Tests
                 "DesignEndButtonTutorial", "Instadesign", "BattleButtonTutorial" }, player.currentData.passedTutors);
         }
 
-        // Job 14: in the editor's main view the play step raises the play button, lets only it be
+        // In the editor's main view the play step raises the play button, lets only it be
         // pressed, and on its click saves itself, hides its tooltip and puts the button back.
         [Fact]
         public void PlayStepRaisesThePlayButtonUntilItIsPressed()
@@ -158,7 +158,7 @@ namespace Game.Tests
             Assert.True(tutorial.CanShowBattleButton());
         }
 
-        // Job 15: a shop item is placed (valid in the room, not in a wall), turned, bought and sold.
+        // A shop item is placed (valid in the room, not in a wall), turned, bought and sold.
         [Fact]
         public void DecorItemIsPlacedTurnedBoughtAndSold()
         {
@@ -216,7 +216,7 @@ namespace Game.Tests
             Assert.False(panel.IsOpened);
         }
 
-        // Job 16: the house goals are met by buying decor; finishing pays the house drop and moves
+        // The house goals are met by buying decor; finishing pays the house drop and moves
         // the player to the next house.
         [Fact]
         public void FinishingTheHousePaysItsDropAndStartsTheNextHouse()
@@ -245,7 +245,7 @@ namespace Game.Tests
             Assert.False(progress.IsHouseComplete);
         }
 
-        // Job 17: the start view is the centre of the house's camera limits at the middle angle.
+        // The start view is the centre of the house's camera limits at the middle angle.
         [Fact]
         public void StartCameraViewIsTheMiddleOfTheHouseLimits()
         {
@@ -258,7 +258,7 @@ namespace Game.Tests
             Assert.Equal(new Vector3(10f, 7f, 10f), start.position);
         }
 
-        // Job 17: a horizontal swipe over the photo view turns to the next or previous camera,
+        // A horizontal swipe over the photo view turns to the next or previous camera,
         // within the cameras there are; a short move does nothing.
         [Fact]
         public void PhotoViewSwipesThroughTheCameras()
@@ -284,7 +284,7 @@ namespace Game.Tests
             Assert.Equal(3, pager.HBox.childCount);
         }
 
-        // Job 17: opening the plan of house 1 the first time runs its dialogue, left and right
+        // Opening the plan of house 1 the first time runs its dialogue, left and right
         // bubbles by turns, a tap moving it on once the bubble is shown; then it counts as shown.
         [Fact]
         public void DesignPlanDialogueRunsReplicaByReplica()

@@ -189,15 +189,15 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// The match-3 model (survey A): jobs 8, 9 and 12 through MainLogic, then the rules they rest
-    /// on. Level ids are those of StreamingAssets/Library_en.txt (1 colour goal, 2 score only,
+    /// The match-3 model: play, special bricks, hints and rewind through MainLogic, then the rules
+    /// they rest on. Level ids are those of StreamingAssets/Library_en.txt (1 colour goal, 2 score only,
     /// 3 time, 9 hamster road).
     /// </summary>
     [Collection("Engine")]
     public class ModelTests
     {
         [Fact]
-        public void Job08_ShippedLevelIsPlayedWithFieldSwapsToAWin()
+        public void ShippedLevelIsPlayedWithFieldSwapsToAWin()
         {
             var play = new ModelLevel(1);
             ColorLibItem goalColour = ColorLibrary.Instance.GetItem(1);
@@ -221,7 +221,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void Job08_TurnsRunOutAndTheContinueOfferDecidesTheLevel(bool accept)
+        public void TurnsRunOutAndTheContinueOfferDecidesTheLevel(bool accept)
         {
             var play = new ModelLevel(1);
             play.Paint(null, null, null, null, null, null, "--a---------", "aa----------");
@@ -251,7 +251,7 @@ namespace Game.Tests
         [InlineData(null, "--a---------", "aa-a--------", 6, 2, 7, 2, typeof(LineBrickState))]
         [InlineData(null, "--a---------", "aa-aa-------", 6, 2, 7, 2, typeof(ColorBombBrickState))]
         [InlineData("--c---------", "--c---------", "cc-c--------", 7, 3, 7, 2, typeof(BombBrickState))]
-        public void Job09_MatchShapesLeaveTheirSpecialBrickWhereTheSwapEnded(string row5, string row6, string row7, int row, int col, int toRow, int toCol, Type special)
+        public void MatchShapesLeaveTheirSpecialBrickWhereTheSwapEnded(string row5, string row6, string row7, int row, int col, int toRow, int toCol, Type special)
         {
             var play = new ModelLevel(1);
             play.Paint(null, null, null, null, null, row5, row6, row7);
@@ -277,7 +277,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Job12_IdleBoardShowsAHintAndRewindTakesBackTheTurn()
+        public void IdleBoardShowsAHintAndRewindTakesBackTheTurn()
         {
             var play = new ModelLevel(1);
             var listeners = play.level.field.cells.Where(c => c.fixedBrick != null).Select(c => { var listener = new HintListener(); c.fixedBrick.listener = listener; return listener; }).ToList();

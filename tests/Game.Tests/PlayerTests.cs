@@ -95,7 +95,7 @@ public class PlayerTests : IDisposable
 		get { return _server.State.FindPlayer(SharedPrefs.UniqueId); }
 	}
 
-	// ---- jobs ----
+	// ---- play through the player ----
 
 	[Fact]
 	public void Coins_ChangeSpendSaveAndSync()

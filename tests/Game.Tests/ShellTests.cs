@@ -49,7 +49,7 @@ public class ShellTests : IDisposable
 		DeleteFolder(_dir);
 	}
 
-	// ---- jobs ----
+	// ---- the shell ----
 
 	[Fact]
 	public void SceneSwitch_LoadsInstadesignBehindTheLoaderAndHidesIt()
@@ -293,7 +293,7 @@ public class ShellTests : IDisposable
 		Assert.Equal(9, _main.player.lastWinLevelId);
 	}
 
-	// ---- rules under the jobs ----
+	// ---- rules under the shell ----
 
 	[Fact]
 	public void CloseImmediately_TakesTheWindowOffItsStack()

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static TestSupport;
 
-// Job 1: the start, as the host runs scene 0.
+// The start, as the host runs scene 0.
 [Collection("Engine")]
 public class StartTests : IDisposable
 {

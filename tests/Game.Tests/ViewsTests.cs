@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestSupport;
 
-// Level screen, board views and HUD (job 13), then the rules they rest on.
+// Level screen, board views and HUD, then the rules they rest on.
 [Collection("Engine")]
 public class ViewsTests : IDisposable
 {
@@ -57,7 +57,7 @@ public class ViewsTests : IDisposable
 		DeleteFolder(_dir);
 	}
 
-	// ---- job 13 ----
+	// ---- level screen ----
 
 	[Fact]
 	public void LevelHud_GoalsTurnsCoinFlightsAndLeaving()
@@ -241,7 +241,7 @@ public class ViewsTests : IDisposable
 		Assert.All(bricks, b => Assert.True(b.GetComponent<Animator>().enabled));
 	}
 
-	// Job 14: each level step of the shipped library starts when its level is played and ends with
+	// Each level step of the shipped library starts when its level is played and ends with
 	// its move: the swap its cells allow, which makes the step's special brick, or the double tap
 	// on the bomb of the super bomb step and the free alert's OK.
 	[Theory]
