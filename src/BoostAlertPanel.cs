@@ -197,8 +197,8 @@ public class BoostAlertPanel : MonoBehaviour
     {
         if (_boost != null)
         {
-            // Boost 15 is never closed by clicking outside the panel.
-            if (_boost.id != 15)
+            // The extra-turns boost is never closed by clicking outside the panel.
+            if (_boost.id != BoostLibrary.ID_EXTRA_TURNS)
             {
                 if (!_bankWindowIsOpen)
                 {

@@ -51,12 +51,12 @@ public class BoostLogic : IBoostLogic
         // exist when this object is built.
         _strategies = new Dictionary<int, StrategyValue>
         {
-            [12] = new StrategyValue
+            [BoostLibrary.ID_ACTION_HIT] = new StrategyValue
             {
                 prepare = Process1ClickBoost,
                 exec = param => { return _level.boostManager.TryProcessSlingshot((CellData)param[0]); }
             },
-            [7] = new StrategyValue
+            [BoostLibrary.ID_ACTION_FREE_SWAP] = new StrategyValue
             {
                 prepare = ProcessGloveClickBoost,
                 exec = param =>
@@ -65,12 +65,12 @@ public class BoostLogic : IBoostLogic
                     return true;
                 }
             },
-            [10] = new StrategyValue
+            [BoostLibrary.ID_ACTION_TRANSFORM_TO_LINE] = new StrategyValue
             {
                 prepare = Process1ClickBoost,
                 exec = param => { return _level.boostManager.TryProcessMachete((CellData)param[0]); }
             },
-            [17] = new StrategyValue
+            [BoostLibrary.ID_SHUFFLE] = new StrategyValue
             {
                 prepare = ProcessNoClickBoost,
                 exec = param =>
@@ -80,7 +80,7 @@ public class BoostLogic : IBoostLogic
                 },
                 check = null
             },
-            [9] = new StrategyValue
+            [BoostLibrary.ID_SHOVEL] = new StrategyValue
             {
                 prepare = ProcessNoClickBoost,
                 exec = param =>
@@ -90,7 +90,7 @@ public class BoostLogic : IBoostLogic
                 },
                 check = _level.boostManager.CanUseShovel
             },
-            [29] = new StrategyValue
+            [BoostLibrary.ID_CUTCHAINS] = new StrategyValue
             {
                 prepare = ProcessNoClickBoost,
                 exec = param =>
@@ -100,19 +100,19 @@ public class BoostLogic : IBoostLogic
                 },
                 check = _level.boostManager.CanUseCutChains
             },
-            [11] = new StrategyValue
+            [BoostLibrary.ID_ROCKET] = new StrategyValue
             {
                 prepare = ProcessDirectedBoost,
                 exec = param => { return _level.boostManager.TryProcessRocket((Vector2)param[0], (CellData)param[1]); },
                 isVertical = true
             },
-            [6] = new StrategyValue
+            [BoostLibrary.ID_FREEZE_TIME] = new StrategyValue
             {
                 prepare = ProcessNoClickBoost,
                 exec = param => { return _level.boostManager.ProcessFreezeTime(); },
                 check = _level.boostManager.CanFreezeTime,
             },
-            [5] = new StrategyValue
+            [BoostLibrary.ID_SWATTER] = new StrategyValue
             {
                 prepare = ProcessNoClickBoost,
                 exec = param =>
@@ -122,7 +122,7 @@ public class BoostLogic : IBoostLogic
                 },
                 check = _level.boostManager.CanUseSwatter
             },
-            [4] = new StrategyValue
+            [BoostLibrary.ID_FAN] = new StrategyValue
             {
                 prepare = ProcessNoClickBoost,
                 exec = param =>
@@ -132,19 +132,19 @@ public class BoostLogic : IBoostLogic
                 },
                 check = _level.boostManager.CanUseFan
             },
-            [22] = new StrategyValue
+            [BoostLibrary.ID_SPRAWL_LINE] = new StrategyValue
             {
                 prepare = ProcessDirectedBoost,
                 exec =
                     param => { return _level.boostManager.ProcessSprawlLine((Vector2)param[0], (CellData)param[1]); },
                 isVertical = false
             },
-            [24] = new StrategyValue
+            [BoostLibrary.ID_DISTILLATION] = new StrategyValue
             {
                 prepare = Process1ClickBoost,
                 exec = param => { return _level.boostManager.ProcessDistillation((CellData)param[0]); }
             },
-            [25] = new StrategyValue
+            [BoostLibrary.ID_REWIND] = new StrategyValue
             {
                 prepare = ProcessNoClickBoost,
                 exec = param =>
@@ -154,7 +154,7 @@ public class BoostLogic : IBoostLogic
                 },
                 check = CanUseRewind
             },
-            [26] = new StrategyValue
+            [BoostLibrary.ID_DARTS] = new StrategyValue
             {
                 prepare = ProcessNoClickBoost,
                 exec = param =>
@@ -163,7 +163,7 @@ public class BoostLogic : IBoostLogic
                     return true;
                 }
             },
-            [27] = new StrategyValue
+            [BoostLibrary.ID_LANTERN] = new StrategyValue
             {
                 prepare = Process1ClickBoost,
                 exec = param => { return _level.boostManager.TryProcessLantern((CellData)param[0]); }

@@ -30,7 +30,7 @@ public class BoostManager
         // Empty, covered or plain cells all get the crosshit buff.
         if (cell.fixedBrick == null || cell.fixedBrick.State == null || cell.coversBricks || cell.fixedBrick.State is SimpleBrickState)
         {
-            var buff = BoostLibrary.Instance.GetItem(32);
+            var buff = BoostLibrary.Instance.GetItem(BoostLibrary.ID_SUPER_CELL_HIT);
             if (buff == null)
                 return null;
 
@@ -40,7 +40,7 @@ public class BoostManager
         }
         if (cell.fixedBrick.State is LineBrickState)
         {
-            var buff = BoostLibrary.Instance.GetItem(33);
+            var buff = BoostLibrary.Instance.GetItem(BoostLibrary.ID_SUPER_LINE_BRICK_HIT);
             if (buff == null)
                 return null;
 
@@ -50,7 +50,7 @@ public class BoostManager
         }
         if (cell.fixedBrick.State is ColorBombBrickState)
         {
-            var buff = BoostLibrary.Instance.GetItem(35);
+            var buff = BoostLibrary.Instance.GetItem(BoostLibrary.ID_SUPER_COLOR_BOMB_HIT);
             if (buff == null)
                 return null;
 
@@ -60,7 +60,7 @@ public class BoostManager
         }
         if (cell.fixedBrick.State is BombBrickState)
         {
-            var buff = BoostLibrary.Instance.GetItem(34);
+            var buff = BoostLibrary.Instance.GetItem(BoostLibrary.ID_SUPER_BOMB_HIT);
             if (buff == null)
                 return null;
 
@@ -249,9 +249,9 @@ public class BoostManager
 
     public bool ProcessFreezeTime()
     {
-        // The first property of boost item 6 is multiplied by 1000, so it counts seconds and
+        // The first property of the freeze-time boost is multiplied by 1000, so it counts seconds and
         // frozenTimeLeft holds milliseconds.
-        _level.frozenTimeLeft = BoostLibrary.Instance.GetItem(6).properties[0].value * 1000;
+        _level.frozenTimeLeft = BoostLibrary.Instance.GetItem(BoostLibrary.ID_FREEZE_TIME).properties[0].value * 1000;
         if (_level.boostListener != null)
             _level.boostListener.OnFrozenStatusChanged();
 

@@ -246,16 +246,16 @@ public sealed class MainLogic
                     _level.ContinuePlayWithBoost(additionalTurnsCount, 2);
                     break;
                 case 3:
-                    _level.ContinuePlayWithBoost(BoostLibrary.Instance.GetItem(16).properties[0].value, 3);
+                    _level.ContinuePlayWithBoost(BoostLibrary.Instance.GetItem(BoostLibrary.ID_ADDITIONAL_TIME).properties[0].value, 3);
                     break;
                 case 1:
-                    _level.ContinuePlayWithBoost(BoostLibrary.Instance.GetItem(18).properties[0].value, 1);
+                    _level.ContinuePlayWithBoost(BoostLibrary.Instance.GetItem(BoostLibrary.ID_ADDITIONAL_TIMERBOMB_TURNS).properties[0].value, 1);
                     break;
                 case 0:
                     _level.ContinuePlayWithBoost(1, 0);
                     break;
                 case 4:
-                    _level.ContinuePlayWithBoost(_level.isTimeRestricted ? BoostLibrary.Instance.GetItem(16).properties[0].value : BoostLibrary.Instance.GetItem(15).properties[0].value, 4);
+                    _level.ContinuePlayWithBoost(_level.isTimeRestricted ? BoostLibrary.Instance.GetItem(BoostLibrary.ID_ADDITIONAL_TIME).properties[0].value : BoostLibrary.Instance.GetItem(BoostLibrary.ID_EXTRA_TURNS).properties[0].value, 4);
                     break;
             }
         }

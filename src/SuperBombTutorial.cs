@@ -8,7 +8,7 @@ public class SuperBombTutorial : BoostTutorial
     {
         // Both are assigned first, so they are set when base.Init() runs.
         _cell = new Cell(4, 6);
-        _boost = BoostLibrary.Instance.GetItem(34);
+        _boost = BoostLibrary.Instance.GetItem(BoostLibrary.ID_SUPER_BOMB_HIT);
 
         base.Init();
     }

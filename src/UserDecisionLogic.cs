@@ -50,7 +50,7 @@ public class UserDecisionLogic : IDecisionLogic
             {
                 _mainLogic.Pause();
 
-                var boost = BoostLibrary.Instance.GetItem(15);
+                var boost = BoostLibrary.Instance.GetItem(BoostLibrary.ID_EXTRA_TURNS);
 
                 Action<bool> callback = success =>
                 {
@@ -145,7 +145,7 @@ public class UserDecisionLogic : IDecisionLogic
                     cell.fixedBrick.IsSuper = false;
             }
 
-            if (boost.id == 35 && success)
+            if (boost.id == BoostLibrary.ID_SUPER_COLOR_BOMB_HIT && success)
                 return;
             _mainLogic.Level.boostManager.ClearSuperBoost(null);
         });

@@ -182,11 +182,11 @@ public class UserInputLogic : IInputLogic
 
         if (Input.GetKeyDown(KeyCode.G))
         {
-            return CreateDebugBoost(7);
+            return CreateDebugBoost(BoostLibrary.ID_ACTION_FREE_SWAP);
         }
         if (Input.GetKeyDown(KeyCode.Backspace))
         {
-            return CreateDebugBoost(25);
+            return CreateDebugBoost(BoostLibrary.ID_REWIND);
         }
 
         return false;
