@@ -242,20 +242,20 @@ public sealed class MainLogic
         {
             switch (failedRestrictionsList[i])
             {
-                case 2:
-                    _level.ContinuePlayWithBoost(additionalTurnsCount, 2);
+                case RestrictionType.TURN:
+                    _level.ContinuePlayWithBoost(additionalTurnsCount, RestrictionType.TURN);
                     break;
-                case 3:
-                    _level.ContinuePlayWithBoost(BoostLibrary.Instance.GetItem(BoostLibrary.ID_ADDITIONAL_TIME).properties[0].value, 3);
+                case RestrictionType.TIME:
+                    _level.ContinuePlayWithBoost(BoostLibrary.Instance.GetItem(BoostLibrary.ID_ADDITIONAL_TIME).properties[0].value, RestrictionType.TIME);
                     break;
-                case 1:
-                    _level.ContinuePlayWithBoost(BoostLibrary.Instance.GetItem(BoostLibrary.ID_ADDITIONAL_TIMERBOMB_TURNS).properties[0].value, 1);
+                case RestrictionType.BOMB:
+                    _level.ContinuePlayWithBoost(BoostLibrary.Instance.GetItem(BoostLibrary.ID_ADDITIONAL_TIMERBOMB_TURNS).properties[0].value, RestrictionType.BOMB);
                     break;
-                case 0:
-                    _level.ContinuePlayWithBoost(1, 0);
+                case RestrictionType.LOCUST:
+                    _level.ContinuePlayWithBoost(1, RestrictionType.LOCUST);
                     break;
-                case 4:
-                    _level.ContinuePlayWithBoost(_level.isTimeRestricted ? BoostLibrary.Instance.GetItem(BoostLibrary.ID_ADDITIONAL_TIME).properties[0].value : BoostLibrary.Instance.GetItem(BoostLibrary.ID_EXTRA_TURNS).properties[0].value, 4);
+                case RestrictionType.POINTS:
+                    _level.ContinuePlayWithBoost(_level.isTimeRestricted ? BoostLibrary.Instance.GetItem(BoostLibrary.ID_ADDITIONAL_TIME).properties[0].value : BoostLibrary.Instance.GetItem(BoostLibrary.ID_EXTRA_TURNS).properties[0].value, RestrictionType.POINTS);
                     break;
             }
         }
