@@ -264,11 +264,11 @@ public sealed class FieldData
 			return result.ToArray ();
 		};
 
-		Map.Element[] portalInRight = getSpecified (elements, 14);
-		Map.Element[] portalOutLeft = getSpecified (elements, 15);
+		Map.Element[] portalInRight = getSpecified (elements, CellElementLibrary.ID_PORTAL_IN);
+		Map.Element[] portalOutLeft = getSpecified (elements, CellElementLibrary.ID_PORTAL_OUT);
 
-		Map.Element[] portalInDown= getSpecified (elements, 16);
-		Map.Element[] portalOutUp = getSpecified (elements, 17);
+		Map.Element[] portalInDown= getSpecified (elements, CellElementLibrary.ID_COLOR_PORTAL_IN);
+		Map.Element[] portalOutUp = getSpecified (elements, CellElementLibrary.ID_COLOR_PORTAL_OUT);
 
 		// Entry portals (ids 14 and 16) must pair one-to-one with exit portals (ids 15 and 17). A
 		// count mismatch, a duplicate portalID among the entries, or an entry without a matching
@@ -311,7 +311,7 @@ public sealed class FieldData
 		int length = elements.Length;
 		//Booster slot test
 		for (int i = 0; i < length; i++) {
-			if (elements [i].value.id == 19) {
+			if (elements [i].value.id == CellElementLibrary.ID_TRASH) {
 				CellData cell = GetCell (elements [i].y, elements [i].x);
 				SpawnCellElement (cell, new CEDParamStruct () {
 					id = elements [i].value.id,
@@ -328,7 +328,7 @@ public sealed class FieldData
 		//Setup caterpillar roads
 		List<CaterpillarRoadCED> allRoads = new List<CaterpillarRoadCED>();
 		for (int i = 0; i < length; i++) {
-			if (elements [i].value.id == 34) {
+			if (elements [i].value.id == CellElementLibrary.ID_CATERPILLAR_ROAD) {
 				CellData cell = GetCell (elements [i].y, elements [i].x);
 
 				allRoads.Add(SpawnCellElement (cell, new CEDParamStruct () {
@@ -347,12 +347,12 @@ public sealed class FieldData
 			}
 		}
 		for (int i = 0; i < length; i++) {
-			if (elements [i].value.id == 20) {
+			if (elements [i].value.id == CellElementLibrary.ID_LOCUST_GENERATOR) {
 				_hasLocust = true;
 			}
-			// Brick elements are handled later in LoadBrickElements, after the bricks exist. Ids
-			// 19 and 34 were already spawned above.
-			if (!BrickElementFactory.IsBrickElement (elements [i].value.id) && elements [i].value.id != 19 && elements [i].value.id != 34) {
+			// Brick elements are handled later in LoadBrickElements, after the bricks exist. Trash
+			// and caterpillar roads were already spawned above.
+			if (!BrickElementFactory.IsBrickElement (elements [i].value.id) && elements [i].value.id != CellElementLibrary.ID_TRASH && elements [i].value.id != CellElementLibrary.ID_CATERPILLAR_ROAD) {
 				CellData cell = GetCell (elements [i].y, elements [i].x);
 				// On a trash cell the element is stored as a drop inside the trash rather than
 				// placed on the cell.
@@ -428,9 +428,9 @@ public sealed class FieldData
 		for (int i = 0; i < cells.Length; i++) {
 			if (cells [i].hasTrash) {
 				TrashCED trash = cells [i].GetElementData (typeof(TrashCED)) as TrashCED;
-				if (trash.HasDrop (31)) {
+				if (trash.HasDrop (CellElementLibrary.ID_PREGNENERATED_NUT)) {
 					numberOfNutsToGenerate--;
-				} else if (trash.HasDrop (28)) {
+				} else if (trash.HasDrop (CellElementLibrary.ID_SHELL_LEAF)) {
 					nutsPossibleCells.Add (cells [i]);
 				}
 			} else if (cells [i].hasShellLeaf) {
@@ -490,7 +490,7 @@ public sealed class FieldData
 		return (cell != null)
 			&& (cell.hasPregeneratedNut
 			|| cell.hasNut
-			|| (cell.hasTrash && (cell.GetElementData (typeof(TrashCED)) as TrashCED).HasDrop (31)));
+			|| (cell.hasTrash && (cell.GetElementData (typeof(TrashCED)) as TrashCED).HasDrop (CellElementLibrary.ID_PREGNENERATED_NUT)));
 	}
 
 	public BaseCellElementData SpawnCellElement (CellData cell, CEDParamStruct param)
@@ -516,12 +516,12 @@ public sealed class FieldData
 		int length = gems.Length;
 		for (int i = 0; i < length; i++) {
 			CellData cell = GetCell (gems [i].y, gems [i].x);
-			if (gems [i].value.id == 6) {
-				// Caterpillar cells (gem id 6) are recorded. Gem id 2 and element id 20 both mark
-				// the level as having locust.
+			if (gems [i].value.id == BrickLibrary.ID_CATERPILLAR) {
+				// Caterpillar cells are recorded. A locust gem and a locust generator element both
+				// mark the level as having locust.
 				_caterpillars = _caterpillars ?? new List<CellData> ();
 				_caterpillars.Add (cell);
-			} else if (gems [i].value.id == 2) {
+			} else if (gems [i].value.id == BrickLibrary.ID_LOCUST) {
 				_hasLocust = true;
 			}
 			// As with cell elements, a gem on a trash cell becomes a drop. The final true argument
