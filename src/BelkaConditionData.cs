@@ -5,8 +5,8 @@ public class BelkaConditionData : BaseConditionData {
 	public BelkaConditionData(Condition item, ConditionItemSaveData? savedData, LevelLibItem levelLib) : base(item, savedData, levelLib) {
 		// Takes the larger of the element count at index 30 and the total of the special generator
 		// with id 14. A missing generator counts as 0.
-		_targetCount = levelLib.ConditionElementsCount [30];
-		LevelGeneratorStruct generator = levelLib.GetSpecialGeneratorById (14);
+		_targetCount = levelLib.ConditionElementsCount [CellElementLibrary.ID_BELKA];
+		LevelGeneratorStruct generator = levelLib.GetSpecialGeneratorById (SpecialGeneratorLibrary.ID_NUTS);
 		// This value shadows the base target, so TargetCount, IsDone and CompletePercentage are
 		// all overridden to read it.
 		_targetCount = System.Math.Max (_targetCount, generator != null ? generator.Props.totalCount : 0);

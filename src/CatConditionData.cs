@@ -5,7 +5,7 @@ public class CatConditionData : BaseConditionData {
 	public CatConditionData(Condition item, ConditionItemSaveData? savedData, LevelLibItem levelLib)  : base(item, savedData, levelLib) {
 		// Uses this class's own target, read from index 25, in place of the base one. Fish blows
 		// stop counting once the condition is done.
-		_targetCount = levelLib.ConditionElementsCount[25];
+		_targetCount = levelLib.ConditionElementsCount[CellElementLibrary.ID_CAT];
 	}
 
 	public override int TargetCount {

@@ -44,7 +44,7 @@ public sealed class ColorShellCED : BaseCellElementData
                 // this element.
                 _field.level.ChangeScore(_libItem.points);
 
-		        _field.level.conditionManager.CountByType(3);
+		        _field.level.conditionManager.CountByType(ConditionType.Shell);
 		        _parentCell.RemoveElement(this);
 	        }
             return true;

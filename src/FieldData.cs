@@ -419,7 +419,7 @@ public sealed class FieldData
 		// The target total comes from special generator 14. Nuts already present, in trash drops
 		// (31) or in shell leaves, count toward the total. Only trash holding drop 28 or an empty
 		// shell leaf can receive a new nut.
-		LevelGeneratorStruct generator = level.LibItem.GetSpecialGeneratorById (14);
+		LevelGeneratorStruct generator = level.LibItem.GetSpecialGeneratorById (SpecialGeneratorLibrary.ID_NUTS);
 		if (generator == null) {
 			return;
 		}

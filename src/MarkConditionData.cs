@@ -5,7 +5,7 @@ public class MarkConditionData : BaseConditionData {
 	public MarkConditionData(Condition item, ConditionItemSaveData? savedData, LevelLibItem levelLib)  : base(item, savedData, levelLib) {
 		// The target comes from the element count at index 3. Mark events stop counting once done,
 		// with no listener notified.
-		this._targetCount = levelLib.ConditionElementsCount[3];
+		this._targetCount = levelLib.ConditionElementsCount[CellElementLibrary.ID_MARKER];
 	}
 
 	public override int TargetCount {

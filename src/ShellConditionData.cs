@@ -6,7 +6,7 @@ public class ShellConditionData : BaseConditionData
         base(item, savedData, levelLib)
     {
         // The target is the sum of two layout element counts, so both kinds count toward one goal.
-        _targetCount = levelLib.ConditionElementsCount[18] + levelLib.ConditionElementsCount[21];
+        _targetCount = levelLib.ConditionElementsCount[CellElementLibrary.ID_SHELL] + levelLib.ConditionElementsCount[CellElementLibrary.ID_COLOR_SHELL];
     }
 
     public override int TargetCount
@@ -21,7 +21,7 @@ public class ShellConditionData : BaseConditionData
 
     public override void CountByType(int typeId)
     {
-        if (typeId == 3)
+        if (typeId == ConditionDataType.SHELL)
         {
             // Counting stops at the target, so the percentage never goes above 1.
             if (!IsDone)

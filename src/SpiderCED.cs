@@ -73,7 +73,7 @@ public class SpiderCED : BaseCellElementData
             if (isAliveLeg)
             {
                 _aliveLegs++;
-                leg = (SpiderLegCED) _field.SpawnCellElement(cells[idx], new CEDParamStruct { id = 1002, parent = this, index = idx });    
+                leg = (SpiderLegCED) _field.SpawnCellElement(cells[idx], new CEDParamStruct { id = CellElementLibrary.ID_SPIDER_LEG, parent = this, index = idx });    
             }                
             
             // A dead slot keeps a null entry so list positions stay equal to leg indices.

@@ -8,7 +8,7 @@ public class SpiderConditionData : BaseConditionData
         base(item, savedData, levelLib)
     {
         // Counts whole spiders from the layout; legs are tracked apart in the partial count.
-        _targetCount = levelLib.ConditionElementsCount[7];
+        _targetCount = levelLib.ConditionElementsCount[CellElementLibrary.ID_SPIDER];
 
         // Restores leg progress from a save so the percentage survives a reload.
         if (savedData != null)
@@ -29,7 +29,7 @@ public class SpiderConditionData : BaseConditionData
 
     public override void CountByType(int typeId)
     {
-        if (typeId == 9)
+        if (typeId == ConditionDataType.SPIDER)
         {
             if (!IsDone)
             {
@@ -37,7 +37,7 @@ public class SpiderConditionData : BaseConditionData
             }
         }
 
-        if (typeId == 1000)
+        if (typeId == ConditionDataType.SPIDER_PARTIAL)
         {
             if (!IsDone)
             {

@@ -18,7 +18,7 @@ public class SpiderCountableConditionData : BaseConditionData
 
     public override void CountByType(int typeId)
     {
-        if (typeId == 9)
+        if (typeId == ConditionDataType.SPIDER)
         {
             if (!IsDone)
             {
@@ -26,7 +26,7 @@ public class SpiderCountableConditionData : BaseConditionData
             }
         }
 
-        if (typeId == 1000)
+        if (typeId == ConditionDataType.SPIDER_PARTIAL)
         {
             if (!IsDone)
             {

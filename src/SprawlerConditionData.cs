@@ -54,14 +54,14 @@ public class SprawlerConditionData : BaseConditionData
                 switch (element.value.id)
                 {
                     
-                    case 12:
+                    case CellElementLibrary.ID_ROTATOR:
                     {
                         fieldsList[12 * element.y + element.x] = false;
                         break;
                     }
-                    // Element 25 covers a 3 by 3 block starting at the element; the loop bounds clip
-                    // it at the board edge.
-                    case 25:
+                    // A cat covers a 3 by 3 block starting at the element; the loop bounds clip it at
+                    // the board edge.
+                    case CellElementLibrary.ID_CAT:
                     {
                         for (int i = element.y; i < 8 && (i < element.y + 3); i++)
                         {
@@ -101,7 +101,7 @@ public class SprawlerConditionData : BaseConditionData
 
     public override void CountByType(int typeId)
     {
-        if (typeId == 13)
+        if (typeId == ConditionDataType.SPRAWLER)
         {
             if (!IsDone)
             {

@@ -23,7 +23,7 @@ public class StarManager : BaseGenerator, IActor
     /// </summary>
     public void Load()
     {
-        LoadParams(_field.level.LibItem.GetSpecialGeneratorById(5));
+        LoadParams(_field.level.LibItem.GetSpecialGeneratorById(SpecialGeneratorLibrary.ID_STAR));
         _field.actorManager.Add(this);
     }
 

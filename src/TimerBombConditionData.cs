@@ -9,7 +9,7 @@ public class TimerBombConditionData : BaseConditionData
 
     public override void CountByType(int typeId)
     {
-        if (typeId == 16)
+        if (typeId == ConditionDataType.TIMER_BOMB)
         {
             if (!IsDone)
             {

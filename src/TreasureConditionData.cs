@@ -6,7 +6,7 @@ public class TreasureConditionData : BaseConditionData
         base(item, savedData, levelLib)
     {
         // The target is the layout's count for index 5.
-        _targetCount = levelLib.ConditionElementsCount[5];
+        _targetCount = levelLib.ConditionElementsCount[CellElementLibrary.ID_TREASURE];
     }
 
     public override int TargetCount
@@ -21,7 +21,7 @@ public class TreasureConditionData : BaseConditionData
 
     public override void CountByType(int typeId)
     {
-        if (typeId == 8) //точно там сокровище
+        if (typeId == ConditionDataType.TREASURE) //точно там сокровище
         {
             if (!IsDone)
             {

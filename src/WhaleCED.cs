@@ -29,7 +29,7 @@ public class WhaleCED : BaseCellElementData {
 			CellData cell = this._field.GetCell(row, col);
 
 			WhaleBodyCED body = (WhaleBodyCED)this._field.SpawnCellElement(cell, new CEDParamStruct() {
-				id = 1004
+				id = CellElementLibrary.ID_WHALE_BODY
 			});
 			this._bodies.Add(body);
 		}

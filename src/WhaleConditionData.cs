@@ -6,7 +6,7 @@ public class WhaleConditionData : BaseConditionData
         base(item, savedData, levelLib)
     {
         // The target is the layout's count for index 27.
-        _targetCount = levelLib.ConditionElementsCount[27];
+        _targetCount = levelLib.ConditionElementsCount[CellElementLibrary.ID_WHALE];
     }
 
     public override int TargetCount
@@ -26,7 +26,7 @@ public class WhaleConditionData : BaseConditionData
 
     public override void CountByType(int typeId)
     {
-        if (typeId == 14) //точно там кит
+        if (typeId == ConditionDataType.WHALE) //точно там кит
         {
             if (!IsDone)
             {

@@ -15,7 +15,7 @@ namespace Garmerel.Log.Node {
 		/// Listed only in the Level scene, and only when the level has special generator 6.
 		/// </summary>
 		public override bool IsVisible () {
-			return SceneManager.GetActiveScene().name == "Level" && LevelRoundFlow.Instance.LevelData.LibItem.GetSpecialGeneratorById(6) != null;
+			return SceneManager.GetActiveScene().name == "Level" && LevelRoundFlow.Instance.LevelData.LibItem.GetSpecialGeneratorById(SpecialGeneratorLibrary.ID_LOCUST) != null;
 		}
 	}
 }
