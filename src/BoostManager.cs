@@ -150,7 +150,7 @@ public class BoostManager
             _level.endTurnManager.OnUserUsedBoost();
         }, null, "slingshot boost endturnmanager notification");
         // An empty entry 1050 long keeps the timeline busy until the panel's wait ends.
-        _level.timeLineManager.Add(350 + 700, (object[] param) =>
+        _level.timeLineManager.Add(SLINGSHOT_HIT_DELAY + 700, (object[] param) =>
         {
 
         }, null, "slingshot boost wait end for boosts panel");

@@ -205,14 +205,14 @@ public class LevelRoundFlow
 
 	private void UpdateMainLogic()
 	{
-		float num = _mainLogic.timeScale;
+		float timeScale = _mainLogic.timeScale;
 		int timer = GetTimer();
-		if (_mainLogic != null && num >= 0f)
+		if (_mainLogic != null && timeScale >= 0f)
 		{
 			// Elapsed real milliseconds scaled by timeScale and capped at 80, so a long stall
 			// advances logic by at most 80 ms; a negative scale skips the update but still moves
 			// the stamp.
-			_mainLogic.Update(Mathf.Min((int)(num * (float)(timer - _timeStamp)), 80));
+			_mainLogic.Update(Mathf.Min((int)(timeScale * (timer - _timeStamp)), EngineTimeManager.MAX_TIME_DELTA));
 		}
 		_timeStamp = timer;
 	}
@@ -249,14 +249,14 @@ public class LevelRoundFlow
 			int softCount = SettingsLibrary.Instance.client.levelRewardSettings.softCount;
 			// Turns left before effects plus effect bricks count as extra reward logged and saved
 			// with the level.
-			int num = _levelData.leftTurnBeforeEffects + _levelData.fxBrickCount;
+			int bonusCount = _levelData.leftTurnBeforeEffects + _levelData.fxBrickCount;
 			player.ChangeLives(1);
 			WindowsManager.Instance.ShowLevelCompleteWindow(softCount, 0, OnResultWindowDone);
 			player.lastWinLevelId = id;
 			player.currentData.levelQTY++;
 			player.LastWinLevelOrder = _levelLibItem.order;
-			LogManager.Instance.Table.AddLevel(LogTable.ActionLogTable.ActionLogTableStatus.complete, _levelLibItem.id, GetTimer() - _timeOfBegin, softCount + num, 0, _levelData.leftTurnBeforeEffects, levelBoughtBoostCount, levelBoostHardCount, _levelData.conditionManager.GetIds(), _levelData.conditionManager.GetPercentages());
-			Main.Instance.player.SaveCompletedLevel(_levelLibItem, num);
+			LogManager.Instance.Table.AddLevel(LogTable.ActionLogTable.ActionLogTableStatus.complete, _levelLibItem.id, GetTimer() - _timeOfBegin, softCount + bonusCount, 0, _levelData.leftTurnBeforeEffects, levelBoughtBoostCount, levelBoostHardCount, _levelData.conditionManager.GetIds(), _levelData.conditionManager.GetPercentages());
+			Main.Instance.player.SaveCompletedLevel(_levelLibItem, bonusCount);
 			ExternalLoggerManager.Instance.LogLevelWin(_levelLibItem.id, _levelLibItem.order, player.currentData.currency);
 		}
 		else

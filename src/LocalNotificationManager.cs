@@ -79,7 +79,7 @@ public class LocalNotificationManager
 
     private static void CreateLevelRespawnNotifications()
     {
-        var lib = NotificationLibrary.Instance.GetItem(1);
+        var lib = NotificationLibrary.Instance.GetItem(NotificationLibrary.LEVEL_RESPAWN);
         if (lib == null)
             return;
 
@@ -110,7 +110,7 @@ public class LocalNotificationManager
 
     private static void CreateRetentionNotifications()
     {
-        var lib = NotificationLibrary.Instance.GetItem(3);
+        var lib = NotificationLibrary.Instance.GetItem(NotificationLibrary.RETENTION);
         if (lib == null)
             return;
         var dayInterval = 1;

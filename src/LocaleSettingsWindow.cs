@@ -80,8 +80,8 @@ public class LocaleSettingsWindow : BaseWindow
         // With 9 languages the label reads "1/3" on the first page.
         _pagination.pageNumberTF.text = (_currentPageId + 1) + "/" + (1 + (_localeDatas.Count - 1) / BUTTONS_PER_PAGE);
 
-        // The loop uses a fixed 4, so the serialized button array needs at least four entries.
-        for (int i = 0; i < 4; i++)
+        // The serialized button array needs at least BUTTONS_PER_PAGE entries.
+        for (int i = 0; i < BUTTONS_PER_PAGE; i++)
         {
             LocaleButton button = _localeButtons[i];
 

@@ -51,8 +51,8 @@ public class PlayerData
         public Dictionary<string, int> ToDict()
         {
             var dict = new Dictionary<string, int>();
-            var softLibItem = CurrencyLibrary.Instance.GetItem(1);
-            var hardLibItem = CurrencyLibrary.Instance.GetItem(2);
+            var softLibItem = CurrencyLibrary.Instance.GetItem(CurrencyLibrary.SOFT_STARS_ID);
+            var hardLibItem = CurrencyLibrary.Instance.GetItem(CurrencyLibrary.HARD_CRYSTALS_ID);
             dict[softLibItem.name] = soft;
             dict[hardLibItem.name] = hard;
             return dict;

@@ -250,7 +250,7 @@ public class PlayerModel
         currentData.currency.soft += value;
         if (value > 0)
         {
-            ExternalLoggerManager.Instance.LogCurrencyAcquired(CurrencyLibrary.Instance.GetItem(1),
+            ExternalLoggerManager.Instance.LogCurrencyAcquired(CurrencyLibrary.Instance.GetItem(CurrencyLibrary.SOFT_STARS_ID),
                 value, saveAsEarned);
 
             if (saveAsEarned)
@@ -307,7 +307,7 @@ public class PlayerModel
 
         if (value > 0)
         {
-            ExternalLoggerManager.Instance.LogCurrencyAcquired(CurrencyLibrary.Instance.GetItem(2),
+            ExternalLoggerManager.Instance.LogCurrencyAcquired(CurrencyLibrary.Instance.GetItem(CurrencyLibrary.HARD_CRYSTALS_ID),
                 value, saveAsEarned);
         }
 

@@ -71,8 +71,8 @@ public class Price
     public Dictionary<string, int> ToDict()
     {
         Dictionary<string, int> result = new Dictionary<string, int>();
-        CurrencyLibItem lSoft = CurrencyLibrary.Instance.GetItem(1);
-        CurrencyLibItem lHard = CurrencyLibrary.Instance.GetItem(2);
+        CurrencyLibItem lSoft = CurrencyLibrary.Instance.GetItem(CurrencyLibrary.SOFT_STARS_ID);
+        CurrencyLibItem lHard = CurrencyLibrary.Instance.GetItem(CurrencyLibrary.HARD_CRYSTALS_ID);
         // Keys come from the currency library names, so both entries always appear, even at zero.
         result[lSoft.name] = this._soft;
         result[lHard.name] = this._hard;

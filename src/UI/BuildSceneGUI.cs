@@ -930,7 +930,7 @@ namespace UI
                 if (cost > 0)
                 {
                     // Currency item 2 supplies the title shown after the cost.
-                    descr = descr + " " + cost + " " + CurrencyLibrary.Instance.GetItem(2).title;
+                    descr = descr + " " + cost + " " + CurrencyLibrary.Instance.GetItem(CurrencyLibrary.HARD_CRYSTALS_ID).title;
                 }
                 WindowsManager.Instance.ShowAlertWindow(alertData.title, descr, OnLivesAlertDone);
 
