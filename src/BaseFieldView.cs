@@ -166,8 +166,8 @@ public class BaseFieldView : MonoBehaviour, IFieldDataListener
     	int fieldCellCountCol = (_field.MaxCellCol - _field.MinCellCol) + 1;
     	int fieldCellCountRow = (_field.MaxCellRow - _field.MinCellRow) + 1;
 
-    	float middleRow = (float)_field.MinCellRow + (fieldCellCountRow / 2f);
-    	float middleCol = (float)_field.MinCellCol + (fieldCellCountCol / 2f);
+    	float middleRow = _field.MinCellRow + (fieldCellCountRow / 2f);
+    	float middleCol = _field.MinCellCol + (fieldCellCountCol / 2f);
 
     	Vector3 position = levelUtility.CalculateCellWorldPosition(middleRow, middleCol);
 

@@ -39,7 +39,7 @@ public class ConditionBubble : MonoBehaviour {
 
         // Non-color goals allow only one animation per panel item at a time; color gems may
         // overlap.
-        if (conditionType != (int) ConditionType.COLOR && 
+        if (conditionType != ConditionType.COLOR && 
             _animatedPanelItems.Contains(panelItem)) {
             return;
         }
@@ -50,19 +50,19 @@ public class ConditionBubble : MonoBehaviour {
         instance.transform.position = worldPosition;
 
         switch (conditionType) {
-            case (int) ConditionType.COLOR:                
+            case ConditionType.COLOR:                
                 AnimateColorGem(instance, colorId, panelItem);
                 break;
-            case (int) ConditionType.SHELL:                
+            case ConditionType.SHELL:                
                 AnimateMechanics(instance, _shellAnimPrefab, panelItem);
                 break;
-            case (int) ConditionType.DROP:               
+            case ConditionType.DROP:               
                 AnimateMechanics(instance, _paintDropAnimPrefab, panelItem);
                 break;
-            case (int) ConditionType.HAMSTER:                
+            case ConditionType.HAMSTER:                
                 AnimateMechanics(instance, _hamsterPrefab, panelItem);
                 break;
-            case (int) ConditionType.ICE:                
+            case ConditionType.ICE:                
                 AnimateMechanics(instance, _icePrefab, panelItem);
                 break;
             default:

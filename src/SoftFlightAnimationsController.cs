@@ -55,7 +55,7 @@ public class SoftFlightAnimationsController
             animation.gameObject.SetActive(true);
             // Starts are staggered: with a delay of 0.1, icon 0 waits 0.22 s, icon 1 0.32 s, icon
             // 2 0.42 s.
-            animation.StartAnimation(position, targetPosition, curveOffset, ANIM_FLIGHT_DURATION,curveCoeffitient, delay * ((float)i + START_DELAY_MULTIPLIER));
+            animation.StartAnimation(position, targetPosition, curveOffset, ANIM_FLIGHT_DURATION,curveCoeffitient, delay * (i + START_DELAY_MULTIPLIER));
         }
     }
 
