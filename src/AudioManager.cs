@@ -289,8 +289,7 @@ public class AudioManager : MonoBehaviour
 
     private AudioClip GetAudioClip(string audioName)
     {
-        AudioClip snd =  Resources.Load(audioName) as AudioClip;
-        return snd;
+        return Resources.Load(audioName) as AudioClip;
     }
 
     public void ButtonPressed(string soundName)

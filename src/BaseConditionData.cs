@@ -53,8 +53,7 @@ public class BaseConditionData {
 	public int CompletePercentage100 {
 		get {
 			// The cast truncates: 0.999 becomes 99, not 100.
-			int c = (int) (this.CompletePercentage * 100f);
-			return c;
+			return (int) (this.CompletePercentage * 100f);
 		}
 	}
 

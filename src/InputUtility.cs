@@ -64,8 +64,7 @@ public class InputUtility
 		if (go == null)
 			return null;
 
-		LeanTouch lt = go.GetComponent<LeanTouch>();
-		return lt;
+		return go.GetComponent<LeanTouch>();
 	}
 
 	public static void LockUi(Canvas canvas)

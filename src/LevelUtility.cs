@@ -94,8 +94,7 @@ public class LevelUtility
         get
         {
             Canvas canvas = WindowsManager.Instance.GetCurrentCanvas();
-            var rect = canvas.GetComponent<RectTransform>();
-            return rect;
+            return canvas.GetComponent<RectTransform>();
         }
     }
 }

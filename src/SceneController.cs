@@ -195,8 +195,7 @@ public class SceneController {
 #region HOUSE
 
 	public Scene GetCurrentHouseScene() {
-		Scene houseScene = SceneManager.GetSceneByName(HOUSE_SCENE_NAME);
-		return houseScene;
+		return SceneManager.GetSceneByName(HOUSE_SCENE_NAME);
 	}
 
 	public void LoadHouseScene(HouseLibItem libItem, Action onDone) {

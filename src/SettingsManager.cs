@@ -133,8 +133,7 @@ public class SettingsManager : MonoBehaviour
 
 	static string[] SplitSettingData(string settingData)
 	{
-		var splittedSetting = settingData.Split(' ');
-		return splittedSetting;
+		return settingData.Split(' ');
 	}
 
 	static string ParseSettingName(string settingData)
