@@ -109,7 +109,7 @@ public class ConditionBubble : MonoBehaviour {
         var sprite = _graphics.GetSprite(10, colorId);
         bubble.GetComponent<Image>().sprite = sprite;
 
-        GameObject effect = Instantiate(_graphics.GetColorGemEffect(colorId), bubble.transform);
+        Instantiate(_graphics.GetColorGemEffect(colorId), bubble.transform);
 
         // X and Y are tweened with separate eases to make a curved one-second flight; at 0.9 s the
         // bubble shrinks to 0.8, returns to 1, and is destroyed at about 1.4 s.

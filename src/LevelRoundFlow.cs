@@ -133,7 +133,6 @@ public class LevelRoundFlow
 
 	private void HandleStartData(object[] obj)
 	{
-		int id = _levelLibItem.id;
 		PlayerModel player = Main.Instance.player;
 		player.ChangeLives(-1);
 	}

@@ -176,7 +176,6 @@ public class PinchZoom : MonoBehaviour, IScrollHandler, IDragHandler
 
     void SetPosition(PointerEventData eventData)
     {
-        var rt = GetComponent<RectTransform>();
         _rectTransfrom.position = new Vector2(_rectTransfrom.position.x + eventData.delta.x, _rectTransfrom.position.y + eventData.delta.y);
     }
 }

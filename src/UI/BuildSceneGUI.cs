@@ -349,7 +349,6 @@ namespace UI
         /// </summary>
         private void TryShowWindowsOnLoad()
         {
-            int houseId = _playerModel.GetHouse().id;
             HouseProgressController houseProgressController = Main.Instance.houseProgressController;
             
             if (_houseLib == null)
