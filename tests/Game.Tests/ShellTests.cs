@@ -237,7 +237,8 @@ public class ShellTests : IDisposable
 		LogManager.Instance.Table.AddAuthorize();
 		LogManager.Instance.TrySend();
 		Assert.True(WaitFor(() => _server.State.Stats.Count > 0));
-		RunFrames(2);
+		// The file is rewritten when the server's answer is back, which can take more than a frame.
+		WaitFor(() => !File.ReadAllText(file).Contains("click_bank_button"));
 
 		Assert.Contains("click_bank_button", _server.State.Stats[0]);
 		Assert.Contains("authorize", _server.State.Stats[0]);
