@@ -309,11 +309,9 @@ namespace Game.Tests
         {
             var play = new ModelLevel(1);
             BrickData tapped = play.Cell(2, 2).fixedBrick;
-            float cell = BaseFieldView.CELL_SIZE * BaseFieldView.fieldScale;
 
             play.screen.ProcessBoostItemClick(BoostLibrary.Instance.GetItem(BoostLibrary.ID_ACTION_FREE_SWAP));
-            play.hitArea.mouseDownDelegate(2 * cell, 2 * cell);
-            play.hitArea.mouseUpDelegate(2 * cell, 2 * cell);
+            Swipe(play.hitArea, 2, 2, 2, 2);
             Assert.Null(play.level.ActiveBoost);
 
             play.Drag(6, 9, 6, 10);
