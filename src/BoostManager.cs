@@ -349,12 +349,11 @@ public class BoostManager
         {
             currentCell = squareCells[i];
             _level.field.fallManager.SetCellLockTimeout(currentCell, 2100);
-            // One notification is queued per square cell, so OnUserUsedBoost is called four times.
-            _level.timeLineManager.Add(2100, (object[] param) =>
-            {
-                _level.endTurnManager.OnUserUsedBoost();
-            }, null, "discillation boost endturnmanager notification");
         }
+        _level.timeLineManager.Add(2100, (object[] param) =>
+        {
+            _level.endTurnManager.OnUserUsedBoost();
+        }, null, "discillation boost endturnmanager notification");
         _level.field.effectsManager.Distillation(cell);
         return true;
     }

@@ -14,6 +14,7 @@ public class ColorPortalCED : BaseCellElementData
     {
         base.Init(parentCell, field, param);
         parentCell.isColorPortal = true;
+        color = ColorLibrary.Instance.GetItem(param.color);
 
         if (parentCell.bottomPortal != null)
         {
@@ -27,6 +28,6 @@ public class ColorPortalCED : BaseCellElementData
     
     public override CEDParamStruct SaveToObject()
     {
-        return new CEDParamStruct { id = _libItem.id };
+        return new CEDParamStruct { id = _libItem.id, color = color != null ? color.id : 0 };
     }
 }

@@ -228,12 +228,12 @@ public class ComboManager {
 	}
 
 	/// <summary>
-	/// Moves the brick from one cell into the other and tries a match there. If the same brick is
-	/// still in place afterwards, meaning no match took it, it takes 3 hits. Bricks that react to
-	/// preswap are left where they are.
+	/// Moves the brick from one cell into the other, which the effect has emptied, and tries a match
+	/// there. If the same brick is still in place afterwards, meaning no match took it, it takes 3
+	/// hits. Bricks that react to preswap, or whose way is taken, are left where they are.
 	/// </summary>
 	void ImitateHalfSwap(CellData from, CellData to) {
-		if(from.fixedBrick == null || to.fixedBrick == null || from.fixedBrick.reactsToPreswap) {
+		if(from.fixedBrick == null || to.fixedBrick != null || from.fixedBrick.reactsToPreswap) {
 			return;
 		}
 

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 public sealed class ConditionDataFactory {
 
 	/// <summary>
-	/// Returns null, not an empty list, when the level has no conditions. With saved data present,
-	/// every condition id must be a key in it, or the indexer throws.
+	/// Returns null, not an empty list, when the level has no conditions. Saved data is keyed by
+	/// place in the goal list, after the score goal at 0 (ConditionDataManager.SaveToObject).
 	/// </summary>
 	public static List<BaseConditionData> CreateConditions(LevelLibItem levelLib, Dictionary<int, ConditionItemSaveData> savedData = null) {
 		List<BaseConditionData> conds = null;
@@ -12,7 +12,7 @@ public sealed class ConditionDataFactory {
 			if(conds == null) {
 				conds = new List<BaseConditionData>();
 			}
-			BaseConditionData cond = CreateCondition(levelLib, condition, savedData != null ? savedData[condition.id] : (ConditionItemSaveData?)null);
+			BaseConditionData cond = CreateCondition(levelLib, condition, savedData != null && savedData.ContainsKey(conds.Count + 1) ? savedData[conds.Count + 1] : (ConditionItemSaveData?)null);
 			if(cond != null) {
 				conds.Add(cond);
 			}

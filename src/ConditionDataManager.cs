@@ -220,10 +220,10 @@ public class ConditionDataManager {
 	public ConditionSaveData SaveToObject() {
 		var data = new Dictionary<int, ConditionItemSaveData>();
 
-		// Keyed by type, so two conditions of the same type overwrite each other in the saved
-		// data.
+		// Keyed by place in the list, the score goal first at 0, so two goals of one type keep
+		// their own counts.
 		foreach(BaseConditionData condition in this._level.ConditionList) {
-			data[condition.Type] = condition.SaveToObject();
+			data[data.Count] = condition.SaveToObject();
 		}
 
 		var output = new ConditionSaveData() {

@@ -4,10 +4,13 @@ internal class FountainConditionData : BaseConditionData {
 
 	public override void CountByType(int typeId) {
 		base.CountByType (typeId);
-		// Counts fountain events against the base target from the fields, with no listener
-		// notified.
+		// Counts fountain events against the base target from the fields.
 		if (typeId == ConditionDataType.FOUNTAIN && !IsDone) {
     		currentCount++;
+
+			if (listener != null) {
+				listener.UpdateState();
+			}
 		}
 	}
 }

@@ -386,6 +386,7 @@ public class UserInputLogic : IInputLogic
         }
 
         swapSourceCell = null;
+        _hasBeenSwaped = false;
 
         if (feedbackCell != null && feedbackCell.HasFeedback)
         {

@@ -14,6 +14,16 @@ namespace Game.Tests
     [Collection("Engine")]
     public class CellsTests
     {
+        private class GoalItem : IConditionItem
+        {
+            public int updates;
+
+            public void UpdateState()
+            {
+                updates++;
+            }
+        }
+
         /// <summary>
         /// Level ids equal their orders in the shipped data. By id, since GetItemByOrder keeps the
         /// items of the first load.
@@ -103,6 +113,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RewindKeepsEachColourGoalsCountAndTheColourPortalsColour()
+        {
+            LevelData level = EffectsBoard.Load(EffectsBoard.OneMoveRows(), "{\"x\":5,\"y\":3,\"value\":{\"id\":16,\"portalID\":1,\"color\":3}},{\"x\":5,\"y\":5,\"value\":{\"id\":17,\"portalID\":1,\"color\":3}}", "",
+                "{\"id\":10,\"fields\":{\"count\":5,\"color\":1}},{\"id\":10,\"fields\":{\"count\":5,\"color\":2}}");
+            level.field.SimpleBlowBrick(level.field.GetCell(4, 2).fixedBrick);
+
+            level.LoadFromObject(level.SaveToObject());
+
+            Assert.Equal(new[] { 1, 0 }, level.ConditionList.OfType<ColorConditionData>().OrderBy(c => c.Color.id).Select(c => c.currentCount));
+            Assert.Equal(3, ((ColorPortalCED)level.field.GetCell(3, 5).GetElementData(typeof(ColorPortalCED))).color.id);
+        }
+
+        [Fact]
         public void NutOfABrokenShellLeafCountsForTheBelkaWhenItLands()
         {
             LevelData level = Level(8);
@@ -151,6 +174,14 @@ namespace Game.Tests
             // A score goal listed among the conditions is the score goal the manager adds itself.
             LevelData listedScoreLevel = EffectsBoard.Load(EffectsBoard.OneMoveRows(), "", "", "{\"id\":0,\"fields\":{}}");
             Assert.True(listedScoreLevel.conditionManager.TestScoreOnlyCondition());
+            listedScoreLevel.LoadFromObject(listedScoreLevel.SaveToObject());
+
+            // A filled jug counts for the fountain goal and its goals panel item hears of it.
+            LevelData fountainLevel = Level(7);
+            var fountainItem = new GoalItem();
+            fountainLevel.ConditionList.Single(c => c.Type == ConditionDataType.FOUNTAIN).listener = fountainItem;
+            fountainLevel.conditionManager.CountByType(ConditionType.ObjectiveFull);
+            Assert.Equal(1, fountainItem.updates);
 
             // 96 cells less the disabled one in column 11, less the 80 the goal leaves free.
             Assert.Equal(15, Level(11).conditionManager.ConditionByType(typeof(SprawlerConditionData)).TargetCount);

@@ -313,18 +313,33 @@ namespace Game.Tests
             Assert.All(square, b => Assert.True(EffectsBoard.IsGone(b)));
         }
 
+        // The neighbour takes the pie's emptied cell and matches the two bricks above it there.
         [Fact]
-        public void PieMovedTowardsANeighbourHitsEveryCellToTheEdge()
+        public void PieMovedTowardsANeighbourHitsEveryCellToTheEdgeAndTheNeighbourTakesItsPlace()
         {
             LevelData level = EffectsBoard.Load(EffectsBoard.OneMoveRows());
             BrickData pie = EffectsBoard.Put(level, 4, 4, BrickLibrary.ID_PIE);
+            List<BrickData> above = new List<BrickData> { EffectsBoard.Put(level, 2, 4, 1), EffectsBoard.Put(level, 3, 4, 1) };
+            EffectsBoard.Put(level, 4, 5, 1);
             List<BrickData> path = EffectsBoard.Bricks(level, c => c.row == 4 && c.col > 4);
 
             EffectsBoard.Swap(level, 4, 4, 4, 5);
 
             Assert.True(EffectsBoard.IsGone(pie));
             Assert.All(path, b => Assert.True(EffectsBoard.IsGone(b)));
+            Assert.All(above, b => Assert.True(EffectsBoard.IsGone(b)));
             Assert.Equal(1, level.turnsPassed);
+        }
+
+        [Fact]
+        public void DistillationOnASquareCountsAsOneBoost()
+        {
+            LevelData level = EffectsBoard.Load(EffectsBoard.OneMoveRows());
+
+            Assert.True(level.boostManager.ProcessDistillation(level.field.GetCell(4, 4)));
+            EffectsBoard.Settle(level);
+
+            Assert.Equal(1, level.endTurnManager.boostsUsed);
         }
 
         [Fact]

@@ -365,6 +365,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TapAfterASlideSwapSelectsTheTappedBrick()
+        {
+            var play = new ModelLevel(2);
+            play.Paint();
+            play.Drag(5, 5, 5, 6);
+
+            Swipe(play.hitArea, 2, 2, 2, 2);
+
+            Assert.Same(play.Cell(2, 2), Field<CellData>(play.main.UserInputLogic, "clickSourceCell"));
+        }
+
+        [Fact]
         public void MatchOfThreeScoresItsBricksAndTheNeighbourHitBreaksGarbage()
         {
             var play = new ModelLevel(2);
