@@ -118,7 +118,7 @@ public class BattleScreen : MonoBehaviour {
         {
             WindowsManager.Instance.ShowBattleResultWindow(_currentBattleData, battleResult, OnResultWindowDone);
             LogManager.Instance.Table.AddBattleResult(_currentBattleData, battleResult);
-            AudioManager.Instance.PlaySound(_currentBattleData.SelectedIndex != battleResult.WinPlayerIndex ? "UI/guess_insta" : "UI/non_guess_insta");
+            AudioManager.Instance.PlaySound(_currentBattleData.SelectedIndex == battleResult.WinPlayerIndex ? "UI/guess_insta" : "UI/non_guess_insta");
         }
         else
         {

@@ -199,12 +199,10 @@ public class FieldView : BaseFieldView, IEffectsListener {
 			timeLineManager.Add(delays[i], param => {
 				ImpactFrom((CellData) param[0], (float) param[1], (float) param[2]);
 			}, cells[i], 1.25f, 4f);
-
-			// One delayed effect is queued per delay, not one per call, so onComplete can run many
-			// times.
-			if (onComplete != null)
-				_field.delayedEffectManager.Add(new DelayedEffect(onComplete));
 		}
+
+		if (onComplete != null)
+			_field.delayedEffectManager.Add(new DelayedEffect(onComplete));
 	}
 
 	public void OnSuperColorBombHit(List<CellData> cells, List<int> delays, CellData epicenter, Action<object[]> onComplete = null) {
@@ -216,10 +214,9 @@ public class FieldView : BaseFieldView, IEffectsListener {
 			timeLineManager.Add(delays[i], param => {
 				ImpactFrom((CellData)param[0], (float)param[1], (float)param[2]);
 			}, cells[i], 1.25f, 4f);
-
-			// This sits inside the loop, so onComplete is scheduled once per delay.
-			if (onComplete != null) _field.level.timeLineManager.Add(animation.duration, onComplete, null);
 		}
+
+		if (onComplete != null) _field.level.timeLineManager.Add(animation.duration, onComplete, null);
 	}
 
 	public void OnSuperColorBomb(CellData cell) {

@@ -146,6 +146,7 @@ public class LevelProgressPanel : MonoBehaviour
 		}
 		Main.Instance.player.SetFakeSoftCount(Main.Instance.player.FakeSoftCount + _initialFakeTurnCount);
 		_initialFakeTurnCount = (_fakeTurnCount = -1);
+		UpdateTurnCount();
 	}
 
 	public bool HasActiveSoftFlightAnimations()

@@ -21,7 +21,7 @@ public class ShellCEV : BaseCellElementView {
     }
 
     private void AddIdleAnim() {
-        _baseAnim = PFPoolManager.Instance.Spawn("shellCrash1", false);
+        _baseAnim = PFPoolManager.Instance.Spawn("shellCrash" + _shelElement.level, false);
         _baseAnim.transform.SetParent(_cellView.backLayer);
 
         _cellView.fieldView.AddFromCellToShellLayer(_baseAnim);   

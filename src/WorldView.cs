@@ -332,7 +332,7 @@ public class WorldView : MonoBehaviour
     {
         var ray  = renderManager.SimpleCamera.ScreenPointToRay(screenPoint);
         var hits = Physics.RaycastAll(ray, 100, raycastMask);
-        // Both lookups scan the unordered hit list backward and take the first match.
+        // Any hit of the selected item counts, whatever the order of the hit list.
         for(int i = hits.Length - 1; i >= 0; --i )
         {
             var hit                  = hits[i];
@@ -347,6 +347,9 @@ public class WorldView : MonoBehaviour
     {
         var ray  = renderManager.SimpleCamera.ScreenPointToRay(screenPoint);
         var hits = Physics.RaycastAll(ray, 100, raycastMask);
+        // RaycastAll gives no order: the farthest hit goes first, so the backward scan takes the
+        // nearest item.
+        Array.Sort(hits, (a, b) => b.distance.CompareTo(a.distance));
         for(int i = hits.Length - 1; i >= 0; --i )
         {
             var hit                  = hits[i];

@@ -175,6 +175,23 @@ public class ViewsTests : IDisposable
 	}
 
 	[Fact]
+	public void ShellView_ShowsTheLevelsTheShellHasLeft()
+	{
+		RegisterPool("shellCrash1", "shell");
+		RegisterPool("shellCrash2", "shell");
+		RegisterPrefab("Chains", typeof(Animator));
+		LevelScreen screen = OpenLevel(4);
+		CloseStartWindow();
+		CellData cell = screen.Level.field.GetCell(4, 3);
+		ICellElementView shell = screen.GetFieldView().GetCellView(cell).GetElementsViews()[cell.GetElementData(typeof(ShellCED))];
+		Assert.StartsWith("shellCrash2", Field<GameObject>(shell, "_baseAnim").name);
+
+		cell.TakeHit(HitType.MATCH, cell.fixedBrick.color);
+
+		Assert.StartsWith("shellCrash1", Field<GameObject>(shell, "_baseAnim").name);
+	}
+
+	[Fact]
 	public void BrickView_FollowsHintColourAndSpecialTransform()
 	{
 		LevelScreen screen = OpenLevel(2);
