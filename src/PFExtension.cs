@@ -17,13 +17,12 @@ public static class PFExtension
     public static string ToString(this float input, string format, bool truncateZeroesAtEnd)
     {
         string result = input.ToString(format);
-        if (!truncateZeroesAtEnd)
+        // Assumes a dot as decimal separator; a result without one has no fraction to strip.
+        if (!truncateZeroesAtEnd || result.IndexOf('.') < 0)
             return result;
 
         char[] arrResult = result.ToCharArray();
 
-        // Assumes a dot as decimal separator; an all-zero result such as "0" would shrink until
-        // the array is empty and the index check throws.
         while (arrResult[arrResult.Length - 1] == '0')
         {
             char[] arrDummy = new char[arrResult.Length - 1];

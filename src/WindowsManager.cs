@@ -79,8 +79,10 @@ public class WindowsManager : MonoBehaviour
     private void OnSceneChanged(Scene scene1, Scene scene2)
     {
         // A scene change destroys the open windows without going through RemoveOpened, so the
-        // curtain count is reset here; the window lists are not cleared.
+        // curtain count is reset here and the destroyed windows leave the lists.
         _curtainCounter = 0;
+        _openedWindows.RemoveAll(window => window == null);
+        _openedPopups.RemoveAll(window => window == null);
     }
 
     public BaseWindow Show(string path)
@@ -262,10 +264,9 @@ public class WindowsManager : MonoBehaviour
 
     public void DestroyAll()
     {
-        // Popups are destroyed without lowering the curtain count, unlike the windows below, so
-        // the curtain may stay up after this call.
         foreach (var popup in _openedPopups)
         {
+            RemoveCurtain();
             Destroy(popup.gameObject);                
         }
 

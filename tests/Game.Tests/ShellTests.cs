@@ -51,12 +51,16 @@ public class ShellTests : IDisposable
 
 	// ---- the shell ----
 
+	// A window of the old scene goes with it and leaves the windows manager's stack.
 	[Fact]
 	public void SceneSwitch_LoadsInstadesignBehindTheLoaderAndHidesIt()
 	{
 		RegisterLoaderScene();
 		EngineLoop.RegisterScene(SceneController.INSTADESIGN_SCENE_NAME, scene => new GameObject("InstadesignRoot"));
 		SceneController controller = _main.sceneController;
+		WindowsManager manager = CreateWindowsUI(_main);
+		RegisterWindow<AlertWindow>("AlertWindow");
+		manager.ShowAlertWindow("title", "text", ok => { });
 
 		controller.LoadInstadesignScene(new List<object> { 7 });
 		Assert.True(controller.isLoadingNow);
@@ -66,6 +70,8 @@ public class ShellTests : IDisposable
 		Assert.Equal(SceneController.INSTADESIGN_SCENE_NAME, SceneManager.GetActiveScene().name);
 		Assert.False(SceneManager.GetSceneByName(SceneController.LOADER_SCENE_NAME).isLoaded);
 		Assert.Equal(new List<object> { 7 }, controller.paramsList);
+		Assert.Null(UnityEngine.Object.FindObjectOfType<AlertWindow>());
+		Assert.False(manager.OpenedWindowsExist);
 	}
 
 	[Fact]
